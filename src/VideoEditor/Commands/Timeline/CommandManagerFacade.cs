@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using GuiLabs.Undo;
+using VideoEditor;
+using VideoEditor.Components.Markup.Components.ViewModel;
+using VideoEditor.Components.Markup.Types;
+using VideoEditor.Components.MarkupTimeline;
+using VideoEditor.Model.ActiveObjectModel;
+using VideoEditor.Model.ScenarioModel;
+using VideoEditor.UI;
+using VideoEditor.UI.PropertyDialogs;
+using VideoEditor.UI.Service;
+
+#region Markup
+
+/// <summary>
+/// Open property dialog for active object dubble-click handler
+/// </summary>
+public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindowModel>
+{
+    private ActiveObject _activeObject;
+    private ActiveContent _aco_original;
+    private MarkupSection _section;
+
+    public InteractionEditCommand(MainWindowModel model)
+        : base(model)
+    {
+    }
+
+    public override void Execute(object parameter)
+    {
+        Model.PauseVideo();
+
+        base.Execute(parameter);
+
+        Model.ActionManager.RecordAction(this);
+    }
+
+    protected override void ExecuteCore()
+    {
+        _activeObject = (ActiveObject)this.LastParameter;
+        if (_activeObject == null)
+            return;
+
+        if (_activeObject.Kind == ActiveObjectKind.SavedObject)
+        {
+            int currentFrame = this.Model.Project.Videos.SelectedItem.CurrentVideoFrame;
+            _section = (from s in this._activeObject.Markup.Timeline.Sections where (s.ContainsFrame(currentFrame)) select s).SingleOrDefault();
+
+            var sectionOnTime = _section as MarkupSectionOnTime;
+            if (sectionOnTime == null)
+                return;
+
+            var onTimeElement = sectionOnTime.OnTimeElement;
+
+            switch (_activeObject.ContentType)
+            {
+                case ActiveObjectType.Image:
+                    var imageContent = (ActiveContentImage) _activeObject.Content;
+                    imageContent.PositionX = onTimeElement.Rectangle.Location.X;
+                    imageContent.PositionY = onTimeElement.Rectangle.Location.Y;
+                    imageContent.Width = onTimeElement.Rectangle.Size.Width;
+                    imageContent.Height = onTimeElement.Rectangle.Size.Height;
+                    break;
+                case ActiveObjectType.Popup:
+                    var popupContent = (ActiveContentPopup) _activeObject.Content;
+                    popupContent.PositionX = onTimeElement.Rectangle.Location.X;
+                    popupContent.PositionY = onTimeElement.Rectangle.Location.Y;
+                    popupContent.Width = onTimeElement.Rectangle.Size.Width;
+                    popupContent.Height = onTimeElement.Rectangle.Size.Height;
+                    break;
+            }
+        }
+
+        if (Model.PropertyDialogModel.IsDialogVisible)
+            return;
+
+        switch (_activeObject.ContentType)
+        {
+            case ActiveObjectType.Popup:
+                Model.PropertyDialogModel.SetDialog(new PropertyDialogPopup());
+                break;
+            case ActiveObjectType.Sidebar:
+                Model.PropertyDialogModel.SetDialog(new PropertyDialogSidebar());
+                break;
+            case ActiveObjectType.Image:
+                Model.PropertyDialogModel.SetDialog(new PropertyDialogImage());
+                break;
+            case ActiveObjectType.Link:
+                Model.PropertyDialogModel.SetDialog(new PropertyDialogLink());
+                break;
+            case (ActiveObjectType.Popup | ActiveObjectType.Sidebar):
+                return;
+            default:
+                return;
+        }
+
+        var messagingHelper = EventControllerFactory.GetMessagingHelper(this);
+        messagingHelper.Subscribe(typeof(PropertyDialogVisibilityChangedHandler), OnPropertyDialogVisibilityChanged);
+
+        Model.PropertyDialogModel.OriginalObject = _activeObject;
+        Model.PropertyDialogModel.ShowDialog();
+    }
+
+    protected override void UnExecuteCore()
+    {
+        if (_aco_original == null)
+        {
+            return;
+        }
+
+        if (_aco_original is ActiveContentImage)
+        {
+            _activeObject.ContentType = ActiveObjectType.Image;
+        }
+        else if (_aco_original is ActiveContentPopup)
+        {
+            _activeObject.ContentType = ActiveObjectType.Popup;
+        }
+        else if (_aco_original is ActiveContentSidebar)
+        {
+            _activeObject.ContentType = ActiveObjectType.Sidebar;
+        }
+        else if (_aco_original is ActiveContentLink)
+        {
+            _activeObject.ContentType = ActiveObjectType.Link;
+        }
+        
+        _activeObject.Content = _aco_original;
+
+        Model.MarkupControlViewModel.SetActiveObjectContentProperty(_activeObject.ID, true);
+        Model.MarkupControlViewModel.UpdateMarkup();
+    }
+
+    public override bool CanExecute(object parameter)
+    {
+        var activeObject = parameter as ActiveObject;
+        if (activeObject == null)
+            return false;
+
+        // Cannot modify locked objects
+        if (activeObject.IsLocked || (Model.MarkupControlViewModel == null))
+        {
+            return false;
+        }
+
+        if (activeObject.Kind == ActiveObjectKind.SavedObject)
+        {
+            var hl = EventControllerFactory.GetMessagingHelper(this);
+            var result = new CheckFrameEventArgs();
+            result.ActiveObject = activeObject;
+            hl.Raise(typeof(CheckFrameForActiveObjectHandler), this, result);
+
+            if (result.CanRead == false)
+                return false;
+        }
+
+        return true;
+    }
+}
+
+#endregion
+
+namespace VideoEditor.Commands.Timeline
+{
+    #region Scenario
+
+    /// <summary>
+    /// Создать сценарий перемещения курсора на последнюю активность на таймлайне разметки
+    /// </summary>
+    public sealed class AddLastActionScenarioFromCursorCommand : ScenarioCommandBase
+    {
+        private ScenarioCommand _scenarioCommand;
+
+        public AddLastActionScenarioFromCursorCommand(MarkupTimelineModel model)
+            : base(model)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            base.Execute(parameter);
+
+            this.Model.ActionManager.RecordAction(this);
+        }
+
+        protected override void ExecuteCore()
+        {
+            var project = Model.Project;
+            var scenario = project.Scenarios.SelectedItem;
+
+            if (this._scenarioCommand == null)
+            {
+                var currentFrame = project.Videos.SelectedItem.CurrentVideoFrame;
+                _scenarioCommand = new ScenarioCommand(scenario) { Type = ScenarioCommandType.GotoLastAction, FromFrame = currentFrame, FromVideoFile = project.Videos.SelectedItem, ToVideoFile = project.Videos.SelectedItem };
+
+                this.Model.Commands.AddLastActionScenarioFromCursorCommand = new AddLastActionScenarioFromCursorCommand(Model);
+            }
+
+            scenario.Commands.Add(_scenarioCommand);
+        }
+
+        protected override void UnExecuteCore()
+        {
+            var scenario = this.Model.Project.Scenarios.SelectedItem;
+
+            if (this._scenarioCommand != null)
+            {
+                scenario.Commands.Remove(this._scenarioCommand);
+            }
+        }
+    }
+
+    #endregion
+}
+namespace VideoEditor.UI.Dialogs
+{
+    /// <summary>
+    /// Dialog for choosing markers. Uses separate dialog model.
+    /// </summary>
+    public sealed partial class SelectMarkerWindow : Window
+    {
+        public SelectMarkerWindow()
+        {
+            this.InitializeComponent();
+
+            ViewModel.SelectMarkerWindow = this;
+            SourceInitialized += SelectMarkerWindowSourceInitialized;
+        }
+
+        #region Public properties
+
+
+        public bool IsProjectProperties { get; set; }
+
+        public MainWindowModel MainWindowModel
+        {
+            get { return ViewModel.MainWindowModel; }
+            set
+            {
+                ViewModel.MainWindowModel = value;
+            }
+        }
+
+        private SelectMarkerViewModel ViewModel
+        {
+            get { return (SelectMarkerViewModel) DataContext; }
+        }
+        #endregion
+
+        private void SelectMarkerWindowSourceInitialized(object sender, EventArgs e)
+        {
+            var listView = UIHelper.FindChild<ListView>(this, elem => true);
+            if (listView == null)
+                return;
+
+            listView.ScrollIntoView(listView.SelectedItem);
+        }
+
+        private void TitleMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            DragMove();
+        }
+
+    }
+}

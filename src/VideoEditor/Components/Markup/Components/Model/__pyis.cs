@@ -1,0 +1,10 @@
+using System;
+using ___zalroto;
+
+namespace VideoEditor.Components.Markup.Components.Model
+{
+    /// <summary>
+    /// Returns a handler carrying MarkupSectionsEventArgs for changes to the section collection.
+    /// </summary>
+    public delegate EventHandler<MarkupSectionsEventArgs> MarkupSectionsCollectionChangedHandler();
+}

@@ -1,0 +1,9 @@
+namespace VideoEditor.Components.Markup.Drawing
+{
+    public enum CanvyToolType
+    {
+        Selection,
+        Rect,
+        Poly
+    }
+}

@@ -1,0 +1,9 @@
+namespace VideoEditor.Components.Markup.Drawing
+{
+    public enum CanvyZIndices
+    {
+        Background,
+        Figure,
+        Point
+    }
+}

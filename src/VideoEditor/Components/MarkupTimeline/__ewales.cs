@@ -1,0 +1,11 @@
+using System;
+using VideoEditor.Components.VideoViewer;
+using ___zalroto;
+
+namespace VideoEditor.Components.MarkupTimeline
+{
+    /// <summary>
+    /// Returns a handler carrying ActiveObjectLockArgs for changes to the lock state.
+    /// </summary>
+    public delegate EventHandler<ActiveObjectLockArgs> ActiveObjectLockChangedHandler();
+}

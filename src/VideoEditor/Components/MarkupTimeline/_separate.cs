@@ -1,0 +1,16 @@
+using VideoEditor.Model.ActiveObjectModel.Area;
+using VideoEditor.UI.Effects;
+using VideoEditor.UI.SampleProperties;
+using VideoEditor.UI.VolumeAdjustment;
+using VideoEditor.Model.ActiveObjectModel;
+using System;
+using System.Windows.Controls.Primitives;
+using ___zalroto;
+
+namespace VideoEditor.Components.MarkupTimeline
+{
+    /// <summary>
+    /// Returns a handler carrying MarkupTimelineModelArgs and takes no arguments itself.
+    /// </summary>
+    public delegate EventHandler<MarkupTimelineModelArgs> MarkupTimelineModelHandler();
+}

@@ -1,0 +1,11 @@
+using System;
+using ___zalroto;
+
+namespace VideoEditor.Components.MediaPlayer
+{
+    /// <summary>
+    /// The handler it returns takes StateChangedEventArgs rather than arguments specific to
+    /// stopping.
+    /// </summary>
+    public delegate EventHandler<StateChangedEventArgs> StopVideoPlayingHandler();
+}

@@ -1,0 +1,11 @@
+using System;
+using VideoEditor.UI;
+using VideoEditor.ServerInteraction;
+
+namespace VideoEditor.Events
+{
+    /// <summary>
+    /// Делегат для обработчика события SimpleDialog.
+    /// </summary>
+    public delegate EventHandler SampleDialogHandler();
+}

@@ -1,0 +1,8 @@
+namespace VideoEditor.Model.ActiveObjectModel
+{
+    public enum ActiveContentEnableBehavior
+    {
+        Click,
+        Hover
+    }
+}

@@ -1,0 +1,9 @@
+namespace VideoEditor.Model.ActiveObjectModel
+{
+    public enum ActiveContentLinkTarget
+    {
+        None,
+        Blank,
+        Self
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace VideoEditor.Model.ActiveObjectModel
+{
+    public enum ActiveContentSidebarLocation
+    {
+        Right,
+        Left,
+        Top,
+        Bottom
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using VideoEditor.UI;
+using VideoEditor.UI.Events;
+using ___zalroto;
+
+namespace VideoEditor.Model.ActiveObjectModel
+{
+    /// <summary>
+    /// Делегат для обработчика события ActiveObjectsCollectionChanged
+    /// </summary>
+    public delegate EventHandler<ActiveObjectChangedEventArgs> ActiveObjectsCollectionChangedHandler();
+}

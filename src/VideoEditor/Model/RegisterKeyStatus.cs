@@ -1,0 +1,8 @@
+namespace VideoEditor.Model {
+    public enum RegisterKeyStatus {
+        TrialPeriod,
+        Registred,
+        Cancel,
+        Beta
+    }
+}

@@ -1,0 +1,10 @@
+namespace VideoEditor.Model.ScenarioModel
+{
+    public enum ScenarioCommandType
+    {
+        Jump,
+        Stop,
+        GotoLastAction,
+        Pause
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using VideoEditor.Model.ActiveObjectModel;
+using ___zalroto;
+
+namespace VideoEditor.Model
+{
+    /// <summary>
+    /// Делегат для обработчика события ProjectChanged.
+    /// </summary>
+    public delegate EventHandler<ProjectChangedArgs> ProjectChangedHandler();
+}

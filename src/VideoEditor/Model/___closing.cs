@@ -1,0 +1,10 @@
+using System;
+using ___zalroto;
+
+namespace VideoEditor.Model
+{
+    /// <summary>
+    /// Делегат для обработчика события ProjectLoading.
+    /// </summary>
+    public delegate EventHandler<ProjectLoadingArgs> ProjectLoadingHandler();
+}

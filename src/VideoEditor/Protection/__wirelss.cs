@@ -1,0 +1,10 @@
+using System;
+using ___zalroto;
+
+namespace VideoEditor.Protection
+{
+    /// <summary>
+    /// Takes no arguments and returns an EventHandler rather than receiving event arguments itself.
+    /// </summary>
+    public delegate EventHandler<ReadyEventArgs> RegisterEditorHandler();
+}

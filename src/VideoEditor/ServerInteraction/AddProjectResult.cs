@@ -1,0 +1,14 @@
+namespace VideoEditor.ServerInteraction
+{
+    public enum AddProjectResult
+    {
+        UploadSuccess,
+        UploadError,
+        UserNotRegistered,
+        UserLoginError,
+        UserNotActivatedLimitExcept,
+        ErrorParameters,
+        TimeoutExpired,
+        LargeVideo
+    }
+}  

@@ -1,0 +1,11 @@
+namespace VideoEditor.ServerInteraction {
+    public enum StatusRegisterKeyResult {
+        RegisterSuccess,
+        UnknownUser,
+        UnknownKey,
+        ExceededKey,
+        Error,
+        ErrorResponse,
+        TimeoutExpired
+    }
+}

@@ -1,0 +1,7 @@
+namespace VideoEditor.ServerInteraction {
+    public enum VideoStatus {
+        Already,
+        Absent,
+        RequestError
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using ___zalroto;
+
+namespace VideoEditor.UI.PropertyDialogs
+{
+    /// <summary>
+    /// The handler it returns takes NotificationEventArgs, although the delegate name mentions
+    /// appending widgets.
+    /// </summary>
+    public delegate EventHandler<NotificationEventArgs> AppendWidgetHandler();
+}

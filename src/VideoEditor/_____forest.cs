@@ -1,0 +1,10 @@
+using System;
+using ___zalroto;
+
+namespace VideoEditor
+{
+    /// <summary>
+    /// Returns a handler carrying ActionManagerArgs and takes no arguments itself.
+    /// </summary>
+    public delegate EventHandler<ActionManagerArgs> ActionManagerHandler();
+}

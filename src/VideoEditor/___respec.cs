@@ -1,0 +1,14 @@
+using System;
+using ___zalroto;
+
+namespace VideoEditor
+{
+    /// <summary>
+    /// Each delegate here returns a handler whose type is fixed by its event-args class.
+    /// </summary>
+    public delegate EventHandler<DoneEventArgs> LoadWidgetsHandler();
+
+    public delegate EventHandler<InteractionEventArgs> MainWindowInteractionHandler();
+
+    public delegate EventHandler<MainWindowModelArgs> MainWindowModelInitializeHandler();
+}

@@ -1,0 +1,12 @@
+namespace ___zalroto
+{
+    /// <summary>
+    /// Pending is member zero, so an unassigned ProjectChange reads as Pending.
+    /// </summary>
+    public enum ProjectChange
+    {
+        Pending,
+        Updated,
+        Cancelled
+    }
+}

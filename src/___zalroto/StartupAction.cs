@@ -1,0 +1,11 @@
+namespace ___zalroto
+{
+    /// <summary>
+    /// Login is member zero, so the default startup action is Login, not Guest.
+    /// </summary>
+    public enum StartupAction
+    {
+        Login,
+        Guest
+    }
+}

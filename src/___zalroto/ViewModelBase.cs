@@ -1,0 +1,8 @@
+namespace ___zalroto;
+
+using System.ComponentModel;
+
+public abstract class ViewModelBase : INotifyPropertyChanged
+{
+    public event PropertyChangedEventHandler PropertyChanged;
+}
