@@ -328,7 +328,7 @@ public sealed partial class RegisterUserCommand : ModelCommandBase<Authenticatio
             Model.MainWindowModel.ActivationLockVisibility = System.Windows.Visibility.Hidden;
 
             // refresh user panel info
-            var eventController = EventControllerFactory.GetEventController(this);
+            var eventController = EventControllerFactory.GetController(this);
             eventController.RaiseEvent(typeof(SampleDialogHandler), this, EventArgs.Empty);
         }
     }
@@ -396,7 +396,7 @@ public sealed class AddHotspotCommand : ModelCommandBase<VideoEditor.MainWindowM
     public AddHotspotCommand(VideoEditor.MainWindowModel model)
         : base(model)
     {
-        _eventController = EventControllerFactory.GetEventController(this);
+        _eventController = EventControllerFactory.GetController(this);
     }
 
     /// <summary>

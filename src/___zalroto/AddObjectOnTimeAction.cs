@@ -33,7 +33,7 @@ namespace ___zalroto
             IsInitialized = false;
             InsertIndex = -1;
 
-            _eventController = EventControllerFactory.agq(this);
+            _eventController = EventControllerFactory.GetController(this);
 
             var w = new SelectObjectTypeView();
             w.Owner = Application.Current.MainWindow;
@@ -177,7 +177,7 @@ namespace ___zalroto
                         return;
                 }
 
-                _eventController.apw(typeof(VideoEditor.UI.PropertyDialogs.PropertyDialogVisibilityChangedHandler), new Action<object, System.EventArgs>(OnPropertyDialogVisibilityChanged));
+                _eventController.AddHandler(typeof(VideoEditor.UI.PropertyDialogs.PropertyDialogVisibilityChangedHandler), new Action<object, System.EventArgs>(OnPropertyDialogVisibilityChanged));
                 Model.PropertyDialogModel.OriginalObject = _activeObject;
                 Model.PropertyDialogModel.ShowDialog();
             }
@@ -191,8 +191,8 @@ namespace ___zalroto
                 if (_activeObject.Markup.Timeline.Sections.Count > 0)
                 {
                     Model.Project.ActiveObjects.Insert(InsertIndex, _activeObject);
-                    _eventController.apv(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Add });
-                    _eventController.apv(typeof(VideoEditor.Model.ActiveObjectModel.SelectedActiveObjectChangedHandler), this, new SelectedActiveObjectChangedArgs { Source = this, ActiveObject = _activeObject });
+                    _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Add });
+                    _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.SelectedActiveObjectChangedHandler), this, new SelectedActiveObjectChangedArgs { Source = this, ActiveObject = _activeObject });
                 }
             }
         }
@@ -205,7 +205,7 @@ namespace ___zalroto
                 return;
             }
 
-            _eventController.apx(typeof(VideoEditor.UI.PropertyDialogs.PropertyDialogVisibilityChangedHandler), new Action<object, System.EventArgs>(OnPropertyDialogVisibilityChanged));
+            _eventController.RemoveHandler(typeof(VideoEditor.UI.PropertyDialogs.PropertyDialogVisibilityChangedHandler), new Action<object, System.EventArgs>(OnPropertyDialogVisibilityChanged));
 
             if (!Model.PropertyDialogModel.Result)
             {
@@ -282,8 +282,8 @@ namespace ___zalroto
             _activeObject.Markup.Timeline.Sections.Add(section);
             Model.Project.ActiveObjects.Insert(0, _activeObject);
 
-            _eventController.apv(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Add });
-            _eventController.apv(typeof(VideoEditor.Model.ActiveObjectModel.SelectedActiveObjectChangedHandler), this, new SelectedActiveObjectChangedArgs { Source = this, ActiveObject = _activeObject });
+            _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Add });
+            _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.SelectedActiveObjectChangedHandler), this, new SelectedActiveObjectChangedArgs { Source = this, ActiveObject = _activeObject });
 
             InsertIndex = Model.Project.ActiveObjects.IndexOf(_activeObject);
             Model.ShowRegServComment = false;
@@ -368,7 +368,7 @@ namespace ___zalroto
             }
 
             Model.Project.ActiveObjects.Remove(_activeObject);
-            _eventController.apv(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Remove });
+            _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Remove });
         }
     }
 

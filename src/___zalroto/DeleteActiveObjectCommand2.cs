@@ -12,7 +12,7 @@ namespace ___zalroto
         public DeleteActiveObjectCommand2(MainWindowModel model)
             : base(model)
         {
-            _eventController = EventControllerFactory.agq(this);
+            _eventController = EventControllerFactory.GetController(this);
         }
 
         #region Private Fields
@@ -67,7 +67,7 @@ namespace ___zalroto
             }
 
             Model.Project.ActiveObjects.Remove(_activeObject);
-            _eventController.apv(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Remove });
+            _eventController.RaiseEvent(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Remove });
 
             #region Reinit all indicies after remove
 
@@ -104,7 +104,7 @@ namespace ___zalroto
             var list = Model.Project.ActiveObjects;
 
             list.Insert(_activeObjectIndex, _activeObject);
-            _eventController.apv(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Add });
+            _eventController.RaiseEvent(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Add });
 
             Model.MarkupTimelineModel.SelectedActiveObject = list[_activeObjectIndex];
             

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using VideoEditor.Utils;
 
 namespace ___zalroto {
 	/// <summary>
@@ -28,6 +27,67 @@ namespace ___zalroto {
 		/// конструктор
 		/// </summary>
 		public EventHub() {
+		}
+
+		/// <summary>
+		/// the hub shared by every component, so that events reach all subscribers
+		/// </summary>
+		public static EventHub Default {
+			get {
+				lock (hubs) {
+					EventHub hub;
+					if (!hubs.TryGetValue(typeof(EventHub), out hub)) {
+						hub = new EventHub();
+						hubs.Add(typeof(EventHub), hub);
+					}
+					return hub;
+				}
+			}
+		}
+
+		/// <summary>
+		/// subscribes the handler to the event named by its handler type
+		/// </summary>
+		public void AddHandler(Type eventType, Action<object, EventArgs> handler) {
+			lock (handlers) {
+				List<Action<object, EventArgs>> list;
+				if (!handlers.TryGetValue(eventType, out list)) {
+					list = new List<Action<object, EventArgs>>();
+					handlers.Add(eventType, list);
+				}
+				list.Add(handler);
+			}
+		}
+
+		public void RemoveHandler(Type eventType, Action<object, EventArgs> handler) {
+			lock (handlers) {
+				List<Action<object, EventArgs>> list;
+				if (handlers.TryGetValue(eventType, out list))
+					list.Remove(handler);
+			}
+		}
+
+		/// <summary>
+		/// removes every handler of the event
+		/// </summary>
+		public void RemoveHandler(Type eventType) {
+			lock (handlers)
+				handlers.Remove(eventType);
+		}
+
+		/// <summary>
+		/// calls every handler of the event in the order of subscription
+		/// </summary>
+		public void RaiseEvent(Type eventType, object sender, EventArgs args) {
+			Action<object, EventArgs>[] list;
+			lock (handlers) {
+				List<Action<object, EventArgs>> subscribed;
+				if (!handlers.TryGetValue(eventType, out subscribed))
+					return;
+				list = subscribed.ToArray();
+			}
+			foreach (var handler in list)
+				handler(sender, args);
 		}
 	}
 }

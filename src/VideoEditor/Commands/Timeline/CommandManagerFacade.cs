@@ -99,8 +99,8 @@ public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindow
                 return;
         }
 
-        var messagingHelper = EventControllerFactory.GetMessagingHelper(this);
-        messagingHelper.Subscribe(typeof(PropertyDialogVisibilityChangedHandler), OnPropertyDialogVisibilityChanged);
+        var messagingHelper = EventControllerFactory.GetController(this);
+        messagingHelper.AddHandler(typeof(PropertyDialogVisibilityChangedHandler), OnPropertyDialogVisibilityChanged);
 
         Model.PropertyDialogModel.OriginalObject = _activeObject;
         Model.PropertyDialogModel.ShowDialog();
@@ -150,10 +150,10 @@ public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindow
 
         if (activeObject.Kind == ActiveObjectKind.SavedObject)
         {
-            var hl = EventControllerFactory.GetMessagingHelper(this);
+            var hl = EventControllerFactory.GetController(this);
             var result = new CheckFrameEventArgs();
             result.ActiveObject = activeObject;
-            hl.Raise(typeof(CheckFrameForActiveObjectHandler), this, result);
+            hl.RaiseEvent(typeof(CheckFrameForActiveObjectHandler), this, result);
 
             if (result.CanRead == false)
                 return false;

@@ -16,7 +16,7 @@ namespace VideoEditor.Commands.Timeline
             : base(model)
         {
             CopiedActiveObject = null;
-            _eventController = ___zalroto.EventControllerFactory.agq(this);
+            _eventController = ___zalroto.EventControllerFactory.GetController(this);
         }
 
         public ActiveObject CopiedActiveObject
@@ -27,7 +27,7 @@ namespace VideoEditor.Commands.Timeline
 
         public override void Execute(object parameter)
         {
-            _eventController.apv(typeof(StopVideoPlayingHandler), this, EventArgs.Empty);
+            _eventController.RaiseEvent(typeof(StopVideoPlayingHandler), this, EventArgs.Empty);
             base.Execute(parameter);
             var activeObject = parameter as ActiveObject ?? Model.SelectedActiveObject;
             CopiedActiveObject = (ActiveObject) activeObject.Clone();
@@ -35,7 +35,7 @@ namespace VideoEditor.Commands.Timeline
             try
             {
                 Clipboard.Clear();
-                Clipboard.SetData(___zalroto.ReservedStatics.blo("~\\KVIZp]UZ\\K"), CopiedActiveObject.ID);
+                Clipboard.SetData(ReservedStatics.blo("~\\KVIZp]UZ\\K"), CopiedActiveObject.ID);
             }
             catch (Exception)
             {

@@ -48,9 +48,9 @@ namespace VideoEditor.Components.MarkupTimelineObject
             var grid = UIHelper.FindVisualParent<DataGrid>(this);
             if (grid != null)
             {
-                _scrollViewer = UIHelper.FindVisualParent<ScrollViewer>(grid, p => p.Name == ___zalroto.ReservedStatics.blo("L\\MPSSiVZH"));
-                _cursor = UIHelper.FindVisualChildByName<Grid>(_scrollViewer, ___zalroto.ReservedStatics.blo("iV[ZP|JMLPM"));
-                _scrollArea = UIHelper.FindChild<Grid>(_scrollViewer, p => p.Name == ___zalroto.ReservedStatics.blo("L\\MPSSxMV["));
+                _scrollViewer = UIHelper.FindVisualParent<ScrollViewer>(grid, p => p.Name == ReservedStatics.blo("L\\MPSSiVZH"));
+                _cursor = UIHelper.FindVisualChildByName<Grid>(_scrollViewer, ReservedStatics.blo("iV[ZP|JMLPM"));
+                _scrollArea = UIHelper.FindChild<Grid>(_scrollViewer, p => p.Name == ReservedStatics.blo("L\\MPSSxMV["));
          }
         }
 
@@ -110,7 +110,7 @@ namespace VideoEditor.Components.MarkupTimelineObject
         private void ReleaseShiftCapture(FrameworkElement element)
         {
             var item = UIHelper.FindVisualParent<ListBoxItem>(element);
-            var itemGrid = UIHelper.FindVisualChildByName<Grid>(item, ___zalroto.ReservedStatics.blo("LZ\\KVPQ"));
+            var itemGrid = UIHelper.FindVisualChildByName<Grid>(item, ReservedStatics.blo("LZ\\KVPQ"));
             element.ReleaseMouseCapture();
             var model = Model.TimelineModel;
             var timelineWidth = model.ScaleWidth;
@@ -143,7 +143,7 @@ namespace VideoEditor.Components.MarkupTimelineObject
                 }
                 double px = e.GetPosition(grid).X;
                 var item = UIHelper.FindVisualParent<ListBoxItem>((UIElement) sender);
-                var itemGrid = UIHelper.FindVisualChildByName<Grid>(item, ___zalroto.ReservedStatics.blo("LZ\\KVPQ"));
+                var itemGrid = UIHelper.FindVisualChildByName<Grid>(item, ReservedStatics.blo("LZ\\KVPQ"));
                 double delta = _startPosition - px;
                 if (_itemShift < delta)
                 {
@@ -216,7 +216,7 @@ namespace VideoEditor.Components.MarkupTimelineObject
             var listBox = UIHelper.FindVisualParent<ListBox>((UIElement) sender);
             _startPosition = e.GetPosition(listBox).X;
             var item = UIHelper.FindVisualParent<ListBoxItem>((UIElement) sender);
-            var itemGrid = UIHelper.FindVisualChildByName<Grid>(item, ___zalroto.ReservedStatics.blo("LZ\\KVPQ"));
+            var itemGrid = UIHelper.FindVisualChildByName<Grid>(item, ReservedStatics.blo("LZ\\KVPQ"));
             _itemShift = item.Margin.Left;
             _itemWidth = itemGrid.Width;
             _cursorStart = _startPosition;
@@ -243,7 +243,7 @@ namespace VideoEditor.Components.MarkupTimelineObject
         {
             element.ReleaseMouseCapture();
             var item = UIHelper.FindVisualParent<ListBoxItem>(element);
-            var itemGrid = UIHelper.FindVisualChildByName<Grid>(item, ___zalroto.ReservedStatics.blo("LZ\\KVPQ"));
+            var itemGrid = UIHelper.FindVisualChildByName<Grid>(item, ReservedStatics.blo("LZ\\KVPQ"));
             var margin = _leftResizer
                 ? item.Margin
                 : new Thickness(item.Margin.Left + itemGrid.Width - Model.TimelineModel.TimelineFrameWidth, 0, 0, 0);
@@ -271,7 +271,7 @@ namespace VideoEditor.Components.MarkupTimelineObject
                     delta = _cursorShift;
                 }
                 var item = UIHelper.FindVisualParent<ListBoxItem>((UIElement) sender);
-                var itemGrid = UIHelper.FindVisualChildByName<Grid>(item, ___zalroto.ReservedStatics.blo("LZ\\KVPQ"));
+                var itemGrid = UIHelper.FindVisualChildByName<Grid>(item, ReservedStatics.blo("LZ\\KVPQ"));
                 double shift = item.Margin.Left;
                 double tfw = Model.TimelineModel.TimelineFrameWidth;
                 double timelineWidth = Model.TimelineModel.ScaleWidth;

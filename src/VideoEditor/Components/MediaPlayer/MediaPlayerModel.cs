@@ -17,8 +17,8 @@ public sealed class MediaPlayerModel : INotifyPropertyChanged
 
     public MediaPlayerModel()
     {
-        this._eventController = EventControllerFactory.agq(this);
-        this._eventController.apw(typeof(StopVideoPlayingHandler), this.HandleStopVideoPlaying);
+        this._eventController = EventControllerFactory.GetController(this);
+        this._eventController.AddHandler(typeof(StopVideoPlayingHandler), this.HandleStopVideoPlaying);
 
         #region ctor
 
@@ -100,7 +100,7 @@ public sealed class MediaPlayerModel : INotifyPropertyChanged
             this._isInitialized = value;
             this.OnPropertyChanged("IsInitialized");
 
-            this._eventController.apv(
+            this._eventController.RaiseEvent(
                 typeof(MediaChangedHandler),
                 this,
                 new VideoFileEventArgs { VideoFile = this.MediaElement.VideoFile });

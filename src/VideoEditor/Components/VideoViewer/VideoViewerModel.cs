@@ -332,7 +332,7 @@ namespace VideoEditor.Components.VideoViewer
 					if (args.IsDown && !args.IsRepeat && Commands.PlayVideoCommand.CanExecute(null))
 					{
 						var caller = new RequestPermissionArgs {Sender = this, EventType = typeof(KeyEventArgs)};
-						_eventController.CallEvent(typeof(RequestPermissionHandler), this, caller);
+						_eventController.RaiseEvent(typeof(RequestPermissionHandler), this, caller);
 						if (caller.Handled)
 						{
 							Commands.PlayVideoCommand.Execute(null);
@@ -536,7 +536,7 @@ namespace VideoEditor.Components.VideoViewer
 					break;
 				case ZoomLevel.ShowAll:
 					var caller = new CropRectEventArgs();
-					_eventController.CallEvent(typeof(RequestActiveObjectsAreaRectHandler), this, caller);
+					_eventController.RaiseEvent(typeof(RequestActiveObjectsAreaRectHandler), this, caller);
 					if (caller.ActiveObjectsAreaRect.IsEmpty)
 					{
 						width = ActualSize.Width;
@@ -663,7 +663,7 @@ namespace VideoEditor.Components.VideoViewer
 
 			// Zooming only happens if a permission handler marks the request as handled.
 			var caller = new RequestPermissionArgs {Sender = this, EventType = typeof(VideoZoomHandler)};
-			_eventController.CallEvent(typeof(RequestPermissionHandler), this, caller);
+			_eventController.RaiseEvent(typeof(RequestPermissionHandler), this, caller);
 			if (!caller.Handled)
 				return;
 

@@ -94,7 +94,7 @@ namespace VideoEditor.Model.ActiveObjectModel
             {
                 EventHub controller = EventControllerFactory.GetController(this);
                 var sizeEventArgs = new SizeEventArgs();
-                controller.Send(typeof(VideoAreaSizeHandler), this, sizeEventArgs);
+                controller.RaiseEvent(typeof(VideoAreaSizeHandler), this, sizeEventArgs);
                 return sizeEventArgs.Size;
             }
         }

@@ -43,7 +43,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             _container = new MarkupItemContainer(this);
             _markupLayout = new MarkupLayout();
 
-            EventControllerFactory.Proxify(this).Observe(typeof(ActiveObjectLockChangedHandler),
+            EventControllerFactory.GetController(this).AddHandler(typeof(ActiveObjectLockChangedHandler),
                     HandleActiveObjectLockChanged);
         }
 
@@ -341,8 +341,8 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 _markupLayout = null;
             });
                         
-            var observable = EventControllerFactory.Proxify(this);
-            observable.StopObserving(typeof(ActiveObjectLockChangedHandler));
+            var observable = EventControllerFactory.GetController(this);
+            observable.RemoveHandler(typeof(ActiveObjectLockChangedHandler));
         }
 
         void HandleActiveObjectLockChanged(object sender, EventArgs eventArgs)
@@ -533,7 +533,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
 
             var requestSender = new
                 RequestPermissionArgs() { receiver = this, eventHandlerType = typeof(MouseButtonEventHandler) };
-            EventControllerFactory.Proxify(this).InvokeOnObserver(typeof(RequestPermissionHandler), this, requestSender);
+            EventControllerFactory.GetController(this).RaiseEvent(typeof(RequestPermissionHandler), this, requestSender);
             if (!requestSender.success) {
                 return;
             }
@@ -1100,7 +1100,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 markupItem.Visibility = Visibility.Hidden;
             }
 
-            EventControllerFactory.Proxify(this).InvokeOnObserver(
+            EventControllerFactory.GetController(this).RaiseEvent(
                 typeof(MarkupSectionsCollectionChangedHandler),
                 this,
                 new MarkupSectionsEventArgs() {

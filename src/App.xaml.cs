@@ -1,0 +1,31 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+
+namespace VideoEditor
+{
+    /// <summary>
+    /// The program: creates the main window and its model at start-up.
+    /// </summary>
+    public partial class App : Application
+    {
+        /// <summary>The project file named on the command line, opened at start-up.</summary>
+        public static string StartupProjectPath { get; private set; }
+
+        public static string CurrentVersion
+        {
+            get { return Assembly.GetExecutingAssembly().GetName().Version.ToString(); }
+        }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            StartupProjectPath = e.Args.FirstOrDefault();
+            var window = new MainWindow();
+            var model = new MainWindowModel(window);
+            window.DataContext = model;
+            MainWindow = window;
+            window.Show();
+        }
+    }
+}

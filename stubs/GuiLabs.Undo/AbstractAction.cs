@@ -1,0 +1,32 @@
+// Stand-in for GuiLabs.Undo: the base of every undoable action.
+namespace GuiLabs.Undo
+{
+  public abstract class AbstractAction
+  {
+    public virtual bool CanExecute()
+    {
+      return true;
+    }
+
+    public virtual bool CanUnExecute()
+    {
+      return true;
+    }
+
+    public void Execute()
+    {
+      if (CanExecute())
+        ExecuteCore();
+    }
+
+    public void UnExecute()
+    {
+      if (CanUnExecute())
+        UnExecuteCore();
+    }
+
+    protected abstract void ExecuteCore();
+
+    protected abstract void UnExecuteCore();
+  }
+}
