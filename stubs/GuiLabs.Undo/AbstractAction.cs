@@ -25,8 +25,12 @@ namespace GuiLabs.Undo
         UnExecuteCore();
     }
 
-    protected abstract void ExecuteCore();
+    protected virtual void ExecuteCore()
+    {
+    }
 
-    protected abstract void UnExecuteCore();
+    protected virtual void UnExecuteCore()
+    {
+    }
   }
 }
