@@ -201,6 +201,39 @@ namespace VideoEditor.Components.Markup.AutoTracking
         }
 
         /// <summary>
+        /// Finds the template in the image by the normalised correlation coefficient: Correlation is
+        /// the best score (1 for a perfect match), Location the top-left corner of the best place.
+        /// A template that does not fit into the image is first scaled to the image's size, so two
+        /// images of different sizes are compared as a whole. A template of one colour correlates
+        /// with nothing (0; OpenCV itself would give 1).
+        /// </summary>
+        public static MatchResult Correlation(Image<Bgr, byte> image, Image<Bgr, byte> template)
+        {
+            Image<Bgr, byte> scaled = template.Width > image.Width || template.Height > image.Height
+                ? template.Resize(image.Width, image.Height, Emgu.CV.CvEnum.INTER.CV_INTER_LINEAR)
+                : template;
+
+            using (Image<Gray, float> match = image.MatchTemplate(scaled, Emgu.CV.CvEnum.TM_TYPE.CV_TM_CCOEFF_NORMED))
+            {
+                double[] minValues, maxValues, minColours, maxColours;
+                System.Drawing.Point[] minLocations, maxLocations, minPlaces, maxPlaces;
+                match.MinMax(out minValues, out maxValues, out minLocations, out maxLocations);
+                scaled.MinMax(out minColours, out maxColours, out minPlaces, out maxPlaces);
+                bool plain = minColours.SequenceEqual(maxColours);
+
+                if (scaled != template) scaled.Dispose();
+
+                return new MatchResult
+                {
+                    Correlation = plain ? 0 : maxValues[0],
+                    Location = ToPointDouble(maxLocations[0]),
+                    Img1 = image,
+                    Img2 = template
+                };
+            }
+        }
+
+        /// <summary>
         /// Builds a scale pyramid of the image: upward steps while the larger side stays below
         /// maxSize, then downward steps while the smaller side stays at least minSize. The original
         /// is always included, whatever its size. Each PyrUp doubles and each PyrDown halves both
