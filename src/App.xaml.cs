@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using System.Windows;
+using VideoEditor.Model;
 
 namespace VideoEditor
 {
@@ -11,6 +12,9 @@ namespace VideoEditor
     {
         /// <summary>The project file named on the command line, opened at start-up.</summary>
         public static string StartupProjectPath { get; private set; }
+
+        /// <summary>The portal user; MainWindowModel.User is the same object.</summary>
+        public static ActioUser CurrentUser { get; set; }
 
         public static string CurrentVersion
         {

@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Input;
+using VideoEditor.ServerInteraction;
 
 namespace VideoEditor
 {
@@ -15,6 +17,19 @@ namespace VideoEditor
         private void ExitClick(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        /// <summary>
+        /// A widget dragged from the widgets popup is dropped as "Service" data into the HTML
+        /// editors of the property windows.
+        /// </summary>
+        private void ServicesPreviewMouseMove(object sender, MouseEventArgs e)
+        {
+            var service = lstServices.SelectedItem as Service;
+            if (e.LeftButton == MouseButtonState.Pressed && service != null)
+            {
+                DragDrop.DoDragDrop(lstServices, new DataObject("Service", service), DragDropEffects.Copy);
+            }
         }
     }
 }

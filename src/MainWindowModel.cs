@@ -20,6 +20,7 @@ namespace VideoEditor
 
             UndoCommand = new UndoCommand(this);
             RedoCommand = new RedoCommand(this);
+            InitializePortal();
         }
 
         #region Properties

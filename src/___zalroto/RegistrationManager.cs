@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Security.Cryptography;
 using System.Management;
+using VideoEditor.Log;
 using VideoEditor.Model;
 using VideoEditor.UI.Dialogs;
 using VideoEditor.Properties;

@@ -29,7 +29,7 @@ namespace VideoEditor.Commands
             string pwd = Model.UserPwd;
             string portal = Model.PortalAddress;
 
-            CalmenoUser user = null;
+            ActioUser user = null;
 
             Model.MessageForeground = new SolidColorBrush(Colors.Orange);
             Action addAction = () =>
@@ -37,7 +37,7 @@ namespace VideoEditor.Commands
                     try
                     {
                         user = ServerInteractionModule.Instance.UserAuthentication(portal, login, pwd);
-                        if (user.Status == EnumStatusUser.Ok)
+                        if (user.Status == UserStatus.Online)
                         {
                             SettingsProject.Instance.LastUserMail = login;
                             SettingsProject.Instance.LastUserPwd = pwd;
@@ -98,13 +98,13 @@ namespace VideoEditor.Commands
                 return;
             }
 
-            if (user.Status == EnumStatusUser.Ok)
+            if (user.Status == UserStatus.Online)
             {
                 Model.MessageForeground = Brushes.White;
             }
 
             App.CurrentUser = user;
-            if (Model.CurrentWindow != null && user.Status==EnumStatusUser.Ok)
+            if (Model.CurrentWindow != null && user.Status==UserStatus.Online)
             {
                 Model.CurrentWindow.Close();
             }

@@ -32,7 +32,7 @@ namespace VideoEditor.Commands
                     MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
                 return;
             }
-            if (App.CurrentUser.Status != UserStatus.LoggedIn)
+            if (App.CurrentUser.Status != UserStatus.Online)
             {
                 MessageBox.Show(App.Current.MainWindow, LocalizedStrings.MsgUploadErrorNeedLogin, "Upload project",
                     MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);

@@ -383,7 +383,7 @@ namespace VideoEditor.Protection
         {
             // Registration needs a logged-in user. Otherwise only a message is shown and no dialog
             // opens.
-            if (user.Status != UserStatus.LogToProduct)
+            if (user.Status != UserStatus.Online)
             {
                 MessageBox.Show(System.Windows.Application.Current.MainWindow, LocalizedStrings.MsgLoginFirst,
                         "Register serial key", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);

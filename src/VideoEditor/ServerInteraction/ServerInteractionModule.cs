@@ -981,7 +981,7 @@ namespace VideoEditor.ServerInteraction
             return res;
         }
         
-        public CalmenoUser UserAuthentication(string portal, string login, string pwd)
+        public ActioUser UserAuthentication(string portal, string login, string pwd)
         {
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(portal + ServerUser);
             req.Timeout = 10000;
@@ -1000,7 +1000,7 @@ namespace VideoEditor.ServerInteraction
 
             var encoded_magic = this.EncodeRequest(encODD, ServerInteractionModule.pwdclient);
 
-            CalmenoUser user = new CalmenoUser();
+            ActioUser user = new ActioUser();
             user.Login = login;
             user.Password = pwd;
             user.PasswordHash = cryptPwd;
@@ -1084,7 +1084,7 @@ namespace VideoEditor.ServerInteraction
         /// </summary>
         /// <param name="str"></param>
         /// <param name="magic"></param>
-        private void ParseUserAuthenticationResult(string str, string magic, CalmenoUser user)
+        private void ParseUserAuthenticationResult(string str, string magic, ActioUser user)
         {
             int result = -1;
             string magic_number = null;

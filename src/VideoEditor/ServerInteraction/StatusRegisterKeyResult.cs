@@ -3,7 +3,8 @@ namespace VideoEditor.ServerInteraction {
         RegisterSuccess,
         UnknownUser,
         UnknownKey,
-        ExceededKey,
+        ReservedKey,
+        ExhaustedKey,
         Error,
         ErrorResponse,
         TimeoutExpired

@@ -3,6 +3,7 @@ using System.Linq;
 using ___zalroto;
 using VideoEditor.Common;
 using VideoEditor.ServerInteraction;
+using VideoEditor.UI.Service;
 using VideoEditor.UI.Dialogs;
 
 namespace VideoEditor.Commands.WidgetsCommands {

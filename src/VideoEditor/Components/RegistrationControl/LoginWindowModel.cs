@@ -6,6 +6,7 @@ using System.Windows.Media;
 using VideoEditor.Commands;
 using VideoEditor.Common;
 using VideoEditor.Log;
+using VideoEditor.Model;
 using VideoEditor.Protection;
 using VideoEditor.UI.Dialogs;
 
@@ -382,7 +383,7 @@ namespace VideoEditor.Components.RegistrationControl
             {
                 // The getter also fires UserOnline, so each binding read while the user is online
                 // raises the event again, with null event args.
-                if (App.CurrentUser != null && App.CurrentUser.Status == UserStatuses.Online)
+                if (App.CurrentUser != null && App.CurrentUser.Status == UserStatus.Online)
                 {
                     OnUserOnline(this, null);
                     return Visibility.Collapsed;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using VideoEditor.Components.RegistrationControl;
-using VideoEditor.Classes;
 
 namespace VideoEditor.UI.Dialogs
 {
@@ -43,6 +42,9 @@ namespace VideoEditor.UI.Dialogs
         /// </summary>
         private void PwdBoxOriginalPasswordChanged(object sender, RoutedEventArgs e)
         {
+            // A PasswordBox cannot be bound, so the typed password is handed to the model here.
+            Model.UserPwd = pwdBoxOriginal.Password;
+
             if (Model.Mode == LoginWindowMode.Login)
             {
                 pwdBoxRp.Foreground = System.Windows.Media.Brushes.Black;

@@ -188,7 +188,7 @@ namespace VideoEditor.UI.PropertyDialogs {
 	/// list is refreshed, and each click toggles it.
 	/// </summary>
 	private void BtnWidgetsClick(object sender, RoutedEventArgs e) {
-	    if (App.CurrentUser.Status != UserStatus.LoggedIn) {
+	    if (App.CurrentUser.Status != UserStatus.Online) {
 	        MessageBox.Show(Application.Current.MainWindow, LocalizedStrings.MsgNeedLogin, "Login", MessageBoxButton.OK,
 	            MessageBoxImage.Asterisk, MessageBoxResult.OK);
 	        return;

@@ -120,6 +120,21 @@ namespace VideoEditor.UI.Service
             return doc.DocumentNode.WriteTo();
         }
 
+        /// <summary>
+        /// Turns a value the portal sends with HTML entities back into text; a value that is
+        /// itself HTML is sanitized as well, as it goes to an HTML editor.
+        /// </summary>
+        public static string DecodeText(string text, bool isHtml)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return text;
+            }
+
+            var decoded = HtmlEntity.DeEntitize(text);
+            return isHtml ? Sanitize(decoded) : decoded;
+        }
+
         private static void RemoveScriptUrls(HtmlNode root)
         {
             foreach (var node in root.DescendantsAndSelf())

@@ -1,0 +1,66 @@
+using VideoEditor.Resources;
+using VideoEditor.ServerInteraction;
+
+/// <summary>
+/// The newer code's entry to the portal: each call hands on to the ServerInteractionModule member
+/// that does the same work.
+/// </summary>
+public sealed class ServiceApi
+{
+    private static ServiceApi _instance;
+
+    public static ServiceApi Instance
+    {
+        get { return _instance ?? (_instance = new ServiceApi()); }
+    }
+
+    /// <summary>
+    /// The support page named in the registration error message.
+    /// </summary>
+    public string ServerSupportUrl
+    {
+        get { return LocalizedStrings.LnkSupport; }
+    }
+
+    /// <summary>
+    /// The serial number of the volume with the given drive letter.
+    /// </summary>
+    public static string azl(string driveLetter)
+    {
+        return ServerInteractionModule.GetVolumeSerial(driveLetter);
+    }
+
+    /// <summary>
+    /// Encodes a value with the given password, as stored settings keep it.
+    /// </summary>
+    public string ayy(string value, string password)
+    {
+        return ServerInteractionModule.Instance.EncodeRequest(value, password);
+    }
+
+    public RegisterUserResult RegisterUser(string portal, string mail, string pwd)
+    {
+        return ServerInteractionModule.Instance.RegisterUser(portal, mail, pwd);
+    }
+
+    /// <summary>
+    /// The portal's form for creating a widget of the given type.
+    /// </summary>
+    public ServiceFormData GetService(string portal, string serviceType)
+    {
+        return ServerInteractionModule.Instance.GetCreateServiceForm(portal, serviceType);
+    }
+
+    /// <summary>
+    /// The portal's form for editing the widget.
+    /// </summary>
+    public ServiceFormData azu(string portal, Service service)
+    {
+        return ServerInteractionModule.Instance.GetEditServiceForm(portal, service);
+    }
+
+    public bool DeleteService(string portal, Service service)
+    {
+        return ServerInteractionModule.Instance.DeleteService(portal, service);
+    }
+}
