@@ -52,7 +52,11 @@ namespace VideoEditor.Log
 
         private static XDocument Load()
         {
-            return ExistsFile() ? XDocument.Load(FilePath) : new XDocument(new XElement(RootName));
+            if (!ExistsFile())
+                return new XDocument(new XElement(RootName));
+            // Read through a stream: XDocument.Load(string) takes the path as a URI.
+            using (var stream = File.OpenRead(FilePath))
+                return XDocument.Load(stream);
         }
 
         private static XElement Section(XDocument document, string section, bool create)

@@ -14,6 +14,7 @@ namespace VideoEditor.ServerInteraction
     public class ServiceFormData : ModelBase
     {
         private double _progressValue;
+        private object _currentWindow;
         private ICommand _saveCommand;
         private ICommand _uploadFileCommand;
 
@@ -35,7 +36,12 @@ namespace VideoEditor.ServerInteraction
         /// <summary>The field last edited: an uploaded image's address goes there.</summary>
         public ServiceFormVarItem FileVarible { get; set; }
 
-        public EditServiceWindow CurrentWindow { get; set; }
+        /// <remarks>Held in an object field, so the class also loads where WPF is missing (the tests under Mono).</remarks>
+        public EditServiceWindow CurrentWindow
+        {
+            get { return (EditServiceWindow)_currentWindow; }
+            set { _currentWindow = value; }
+        }
 
         public MainWindowModel MainModel { get; set; }
 

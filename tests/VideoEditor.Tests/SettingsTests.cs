@@ -1,0 +1,47 @@
+using System.IO;
+using System.Text;
+using VideoEditor.Log;
+using Xunit;
+
+public class SettingsTests
+{
+    [Fact]
+    public void SettingsProjectKeepsAccountAndPortalAddress()
+    {
+        string file = XmlSettingsProgram.FilePath;
+        string saved = File.Exists(file) ? File.ReadAllText(file) : null;
+        try
+        {
+            new SettingsProject { PortalAddress = "http://127.0.0.1:1", LastUserMail = "user@portal.test", LastUserPwd = "secret" }.WriteToXmlFile();
+            var read = new SettingsProject();
+            read.ReadFromXmlFile();
+
+            Assert.Equal("http://127.0.0.1:1", read.PortalAddress);
+            Assert.Equal("user@portal.test", read.LastUserMail);
+            Assert.Equal("secret", read.LastUserPwd);
+            Assert.DoesNotContain("user@portal.test", File.ReadAllText(file));
+        }
+        finally
+        {
+            if (saved == null) File.Delete(file); else File.WriteAllText(file, saved);
+        }
+    }
+
+    [Fact]
+    public void EncryptedXmlSettingsReadsTheNewestValueAndStoresNoPlainText()
+    {
+        string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        try
+        {
+            new EncryptedXmlSettings(file, Encoding.UTF8.GetBytes("key"))["mail"] = "old@portal.test";
+            new EncryptedXmlSettings(file, Encoding.UTF8.GetBytes("key"))["mail"] = "user@portal.test";
+
+            Assert.Equal("user@portal.test", new EncryptedXmlSettings(file, Encoding.UTF8.GetBytes("key"))["mail"]);
+            Assert.DoesNotContain("portal.test", File.ReadAllText(file));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+}
