@@ -20,6 +20,17 @@ namespace VideoEditor
         }
 
         /// <summary>
+        /// The widgets popup reads the user's widgets from the portal each time it opens, from the
+        /// menu or from a property window's widgets button.
+        /// </summary>
+        private void PopupInfoOpened(object sender, System.EventArgs e)
+        {
+            var model = (MainWindowModel)DataContext;
+            model.ShowServicePopupMessage = Visibility.Collapsed;
+            model.UpdateServicesList();
+        }
+
+        /// <summary>
         /// A widget dragged from the widgets popup is dropped as "Service" data into the HTML
         /// editors of the property windows.
         /// </summary>

@@ -7,7 +7,6 @@ using VideoEditor.Commands.WidgetsCommands;
 using VideoEditor.Log;
 using VideoEditor.Model;
 using VideoEditor.ServerInteraction;
-using VideoEditor.UI.Dialogs;
 using VideoEditor.UI.Service;
 
 namespace VideoEditor
@@ -124,7 +123,8 @@ namespace VideoEditor
         #endregion
 
         /// <summary>
-        /// Reads the widget types and the user's widgets from the portal again.
+        /// Reads the widget types and the user's widgets from the portal again (each time the
+        /// widgets popup opens, and after a widget is saved or deleted).
         /// </summary>
         public void UpdateServicesList()
         {
@@ -136,20 +136,18 @@ namespace VideoEditor
 
             _servicesTypes = types == null ? new List<ServiceData>() : types.Values.ToList();
             _services = new ObservableCollection<Service>(_servicesTypes.SelectMany(t => t.Services));
-            if (PopupServiceData == null || !_servicesTypes.Any(t => t.ServiceType == PopupServiceData.ServiceType))
-            {
-                PopupServiceData = _servicesTypes.FirstOrDefault();
-            }
             OnPropertyChanged("ServicesTypes");
             OnPropertyChanged("Services");
+
+            // The type picked for a new widget stays picked when the portal still offers it.
+            string picked = PopupServiceData == null ? null : PopupServiceData.ServiceType;
+            PopupServiceData = _servicesTypes.FirstOrDefault(t => t.ServiceType == picked) ?? _servicesTypes.FirstOrDefault();
             ServiceIndex = _services.Count > 0 ? 0 : -1;
         }
 
         private void ShowServices()
         {
-            UpdateServicesList();
             MainWindow.popupInfo.PlacementTarget = null;
-            ShowServicePopupMessage = Visibility.Collapsed;
             ShowRegServComment = true;
             OnPropertyChanged("ShowRegServComment");
         }
