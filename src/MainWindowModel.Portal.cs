@@ -149,7 +149,6 @@ namespace VideoEditor
         {
             MainWindow.popupInfo.PlacementTarget = null;
             ShowRegServComment = true;
-            OnPropertyChanged("ShowRegServComment");
         }
     }
 }

@@ -31,8 +31,18 @@ namespace VideoEditor
 
         public ProgressDialogModel ProgressDialogModel { get; private set; }
 
-        /// <summary>Whether the comment about the portal registration is shown.</summary>
-        public bool ShowRegServComment { get; set; }
+        private bool _showRegServComment;
+
+        /// <summary>Whether the widgets popup is open.</summary>
+        public bool ShowRegServComment
+        {
+            get { return _showRegServComment; }
+            set
+            {
+                _showRegServComment = value;
+                OnPropertyChanged("ShowRegServComment");
+            }
+        }
 
         #endregion
 
