@@ -20,6 +20,8 @@ namespace VideoEditor
 
             UndoCommand = new UndoCommand(this);
             RedoCommand = new RedoCommand(this);
+
+            InitializeProject();
         }
 
         #region Properties

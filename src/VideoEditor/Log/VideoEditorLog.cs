@@ -10,7 +10,14 @@ namespace VideoEditor.Log
 
         public static string FilePath
         {
-            get { return Path.Combine(SettingsProject.CreateFolderCalmeno(), "VideoEditor.log"); }
+            // The folder SettingsProject.CreateFolderCalmeno() makes; named here while
+            // SettingsProject (which needs ServerInteractionModule) is not in the build yet.
+            get
+            {
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TordeNiaEditor");
+                Directory.CreateDirectory(folder);
+                return Path.Combine(folder, "VideoEditor.log");
+            }
         }
 
         public static void WriteException(Exception exception)

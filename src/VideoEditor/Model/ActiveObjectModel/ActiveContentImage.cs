@@ -5,6 +5,8 @@ namespace VideoEditor.Model.ActiveObjectModel
     using System.Windows.Controls;
     using System.Windows.Media.Imaging;
 
+    using ___zalroto;
+
     using VideoEditor.Components.VideoViewer;
     using VideoEditor.Log;
     using VideoEditor.Resources;
@@ -189,6 +191,11 @@ namespace VideoEditor.Model.ActiveObjectModel
             {
                 return new System.Windows.Point(PositionX, PositionY);
             }
+            set
+            {
+                PositionX = value.X;
+                PositionY = value.Y;
+            }
         }
 
         public double Width
@@ -268,6 +275,11 @@ namespace VideoEditor.Model.ActiveObjectModel
             get
             {
                 return new System.Windows.Size(Width, Height);
+            }
+            set
+            {
+                Width = value.Width;
+                Height = value.Height;
             }
         }
 

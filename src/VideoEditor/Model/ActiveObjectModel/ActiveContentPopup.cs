@@ -4,6 +4,7 @@ using System.Windows.Media;
 using VideoEditor.Components;
 using VideoEditor.Components.VideoViewer;
 using VideoEditor.Resources;
+using ___zalroto;
 
 namespace VideoEditor.Model.ActiveObjectModel {
     /// <summary>
@@ -79,6 +80,7 @@ namespace VideoEditor.Model.ActiveObjectModel {
 
         public Point Position {
             get { return new Point (PositionX, PositionY); }
+            set { PositionX = value.X; PositionY = value.Y; }
         }
 
         private double _anchorX;
@@ -115,6 +117,7 @@ namespace VideoEditor.Model.ActiveObjectModel {
 
         public Point Anchor {
             get { return new Point (AnchorX, AnchorY); }
+            set { AnchorX = value.X; AnchorY = value.Y; }
         }
 
         double _width = 0;
@@ -137,9 +140,9 @@ namespace VideoEditor.Model.ActiveObjectModel {
 
         private Size VideoArea {
             get { 
-                var rootviewmodel = this.RootViewModel();
+                var rootviewmodel = EventControllerFactory.GetController(this);
                 var size = new SizeEventArgs ();
-                rootviewmodel.Handle (typeof (VideoAreaSizeHandler), this, size);
+                rootviewmodel.RaiseEvent (typeof (VideoAreaSizeHandler), this, size);
                 return size.Size;
             }
         }
@@ -174,6 +177,7 @@ namespace VideoEditor.Model.ActiveObjectModel {
 
         public Size Size {
             get { return new Size (Width, Height); }
+            set { Width = value.Width; Height = value.Height; }
         }
 
         public Color Background {
@@ -211,6 +215,7 @@ namespace VideoEditor.Model.ActiveObjectModel {
         /// </summary>
         public double Transparency {
             get { return Background.A / 255.0; }
+            set { Background = Color.FromArgb ((byte) Math.Round (value * 255), Background.R, Background.G, Background.B); }
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ namespace VideoEditor.Model.ActiveObjectModel
     public sealed class ActiveObjectHotSpot : ActiveObject
     {
         private bool _hideTooltip;
+        private bool _isHiddenObject;
         private int _markerId;
         /// <summary>
         /// Starts empty rather than null so that bindings and comparisons never see null until a
@@ -16,6 +17,8 @@ namespace VideoEditor.Model.ActiveObjectModel
         /// </summary>
         private string _cursorUrl = string.Empty;
         private string _markerUrl = string.Empty;
+        private string _tooltip = string.Empty;
+        private bool _useCustomMarker;
 
         public ActiveObjectHotSpot(int id) : base(id)
         {
@@ -96,6 +99,74 @@ namespace VideoEditor.Model.ActiveObjectModel
                     OnPropertyChanged("HideTooltip");
                 }
             }
+        }
+
+        public string Tooltip
+        {
+            get
+            {
+                return _tooltip;
+            }
+            set
+            {
+                if (_tooltip != value)
+                {
+                    _tooltip = value;
+                    OnPropertyChanged("Tooltip");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether MarkerUrl, rather than the preset MarkerId, gives the marker.
+        /// </summary>
+        public bool UseCustomMarker
+        {
+            get
+            {
+                return _useCustomMarker;
+            }
+            set
+            {
+                if (_useCustomMarker != value)
+                {
+                    _useCustomMarker = value;
+                    OnPropertyChanged("UseCustomMarker");
+                }
+            }
+        }
+
+        public bool IsHiddenObject
+        {
+            get
+            {
+                return _isHiddenObject;
+            }
+            set
+            {
+                if (_isHiddenObject != value)
+                {
+                    _isHiddenObject = value;
+                    OnPropertyChanged("IsHiddenObject");
+                }
+            }
+        }
+
+        public override void CopyTo(ActiveObject target)
+        {
+            base.CopyTo(target);
+            var hotSpot = target as ActiveObjectHotSpot;
+            if (hotSpot == null)
+            {
+                return;
+            }
+            hotSpot.MarkerId = MarkerId;
+            hotSpot.MarkerUrl = MarkerUrl;
+            hotSpot.UseCustomMarker = UseCustomMarker;
+            hotSpot.CursorUrl = CursorUrl;
+            hotSpot.HideTooltip = HideTooltip;
+            hotSpot.Tooltip = Tooltip;
+            hotSpot.IsHiddenObject = IsHiddenObject;
         }
     }
 }

@@ -3,6 +3,6 @@ namespace VideoEditor.Model.ActiveObjectModel
     public enum ActiveObjectKind
     {
         OnTime,
-        Hotspot
+        HotSpot
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using VideoEditor.UI;
-using VideoEditor.UI.Events;
 using ___zalroto;
 
 namespace VideoEditor.Model.ActiveObjectModel

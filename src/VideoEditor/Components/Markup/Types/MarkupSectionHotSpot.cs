@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VideoEditor.Model.Entities;
 
 namespace VideoEditor.Components.Markup.Types
 {

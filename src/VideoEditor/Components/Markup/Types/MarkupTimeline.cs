@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using VideoEditor.Components.Markup.Components.ViewModel;
+using VideoEditor.Common;
 
 namespace VideoEditor.Components.Markup.Types
 {
@@ -11,7 +11,7 @@ namespace VideoEditor.Components.Markup.Types
     /// One timeline of marked-up frame ranges. Every section in it shares the timeline's ID.
     /// </summary>
     [Serializable]
-    public sealed class MarkupTimeline : UIModel
+    public sealed class MarkupTimeline : ModelBase
     {
         private readonly ObservableCollection<MarkupSection> _sections;
         private int _id;

@@ -10,6 +10,6 @@ namespace VideoEditor.Components.Markup.Types
     public enum MarkupType
     {
         OnTime,
-        Hotspot
+        HotSpot
     }
 }

@@ -1,0 +1,9 @@
+namespace ___zalroto
+{
+    /// <summary>
+    /// Base of the handlers that act on one type of object (ActionBase).
+    /// </summary>
+    public abstract class TypeHandler
+    {
+    }
+}
