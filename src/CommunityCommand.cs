@@ -387,7 +387,7 @@ public sealed class AddHotspotCommand : ModelCommandBase<VideoEditor.MainWindowM
     /// <summary>
     /// Active Object
     /// </summary>
-    private ActiveObjectBase _activeObject;
+    private ActiveObjectHotSpot _activeObject;
 
     /// <summary>
     /// Initialize command object
@@ -419,7 +419,7 @@ public sealed class AddHotspotCommand : ModelCommandBase<VideoEditor.MainWindowM
         // same ID and name instead of allocating a new one.
         if (!IsInitialized)
         {
-            _activeObject = new ActiveObjectBase(Model.Project.ActiveObjectId);
+            _activeObject = new ActiveObjectHotSpot(Model.Project.ActiveObjectId);
             _activeObject.ZIndex = Model.Project.ZIndex;
             var markupItem = (MarkupItem)LastParameter;
             markupItem.ActiveObject = _activeObject;

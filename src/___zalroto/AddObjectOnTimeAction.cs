@@ -191,7 +191,7 @@ namespace ___zalroto
                 if (_activeObject.Markup.Timeline.Sections.Count > 0)
                 {
                     Model.Project.ActiveObjects.Insert(InsertIndex, _activeObject);
-                    _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Add });
+                    _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, Action = NotifyCollectionChangedAction.Add });
                     _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.SelectedActiveObjectChangedHandler), this, new SelectedActiveObjectChangedArgs { Source = this, ActiveObject = _activeObject });
                 }
             }
@@ -220,7 +220,7 @@ namespace ___zalroto
                 ActiveObject = _activeObject,
                 ID = _activeObject.ID,
                 IsLocked = _activeObject.IsLocked,
-                Timeline = new MarkupTimelineData() { ID = _activeObject.ID }
+                Timeline = new MarkupTimeline() { ID = _activeObject.ID }
             };
             container.Timeline.TimelineContainer = container;
 
@@ -282,7 +282,7 @@ namespace ___zalroto
             _activeObject.Markup.Timeline.Sections.Add(section);
             Model.Project.ActiveObjects.Insert(0, _activeObject);
 
-            _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Add });
+            _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, Action = NotifyCollectionChangedAction.Add });
             _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.SelectedActiveObjectChangedHandler), this, new SelectedActiveObjectChangedArgs { Source = this, ActiveObject = _activeObject });
 
             InsertIndex = Model.Project.ActiveObjects.IndexOf(_activeObject);
@@ -291,7 +291,7 @@ namespace ___zalroto
             SetBackground(section.MarkupTimeline, section.OnTimeElement);
         }
 
-        private void SetBackground(MarkupTimelineData timeline, OnTimeElement parent)
+        private void SetBackground(MarkupTimeline timeline, OnTimeElement parent)
         {
             MarkupSection[] markupSectionArray = timeline.Sections.ToArray();
 
@@ -368,7 +368,7 @@ namespace ___zalroto
             }
 
             Model.Project.ActiveObjects.Remove(_activeObject);
-            _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Remove });
+            _eventController.RaiseEvent(typeof(VideoEditor.Model.ActiveObjectModel.ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, Action = NotifyCollectionChangedAction.Remove });
         }
     }
 

@@ -67,7 +67,7 @@ namespace ___zalroto
             }
 
             Model.Project.ActiveObjects.Remove(_activeObject);
-            _eventController.RaiseEvent(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Remove });
+            _eventController.RaiseEvent(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, Action = NotifyCollectionChangedAction.Remove });
 
             #region Reinit all indicies after remove
 
@@ -104,7 +104,7 @@ namespace ___zalroto
             var list = Model.Project.ActiveObjects;
 
             list.Insert(_activeObjectIndex, _activeObject);
-            _eventController.RaiseEvent(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, ke = NotifyCollectionChangedAction.Add });
+            _eventController.RaiseEvent(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = _activeObject, Action = NotifyCollectionChangedAction.Add });
 
             Model.MarkupTimelineModel.SelectedActiveObject = list[_activeObjectIndex];
             

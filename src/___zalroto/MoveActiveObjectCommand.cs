@@ -35,7 +35,7 @@ namespace ___zalroto
             list.Remove(activeObject);
             list.Insert(_indexTo, activeObject);
 
-            _eventController.RaiseEvent(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = list[_indexTo], ke = NotifyCollectionChangedAction.Move });
+            _eventController.RaiseEvent(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = list[_indexTo], Action = NotifyCollectionChangedAction.Move });
 
             for (var i = 0; i <= list.Count - 1; i++)
             {
@@ -56,7 +56,7 @@ namespace ___zalroto
             list.Remove(markupObj);
 
             list.Insert(_indexFrom, markupObj);
-            _eventController.RaiseEvent(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = list[_indexFrom], ke = NotifyCollectionChangedAction.Move });
+            _eventController.RaiseEvent(typeof(ActiveObjectsCollectionChangedHandler), this, new ActiveObjectChangedEventArgs { ActiveObject = list[_indexFrom], Action = NotifyCollectionChangedAction.Move });
 
             for (var i = 0; i <= list.Count - 1; i++)
             {

@@ -6,7 +6,7 @@ using VideoEditor.Components.PropertyGrid;
 using VideoEditor.Components.Markup;
 using VideoEditor.Components.Markup.Types;
 using VideoEditor.Model.ActiveObjectModel;
-using VideoEditor.Model.ProjectModel;
+using VideoEditor.Model;
 using VideoEditor.UI.PropertyDialogs;
 using Image = System.Windows.Controls.Image;
 

@@ -10,7 +10,7 @@ namespace VideoEditor.Converters
 			// Bounded objects with any other content type get an empty label.
 			string res = string.Empty;
 
-			if (obj.Kind == Kind.Bounded)
+			if (obj.Kind == ActiveObjectKind.OnTime)
 				switch (obj.ContentType)
 				{
 					case ActiveObjectType.Image:

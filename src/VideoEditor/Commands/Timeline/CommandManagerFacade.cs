@@ -46,7 +46,7 @@ public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindow
         if (_activeObject == null)
             return;
 
-        if (_activeObject.Kind == ActiveObjectKind.SavedObject)
+        if (_activeObject.Kind == ActiveObjectKind.OnTime)
         {
             int currentFrame = this.Model.Project.Videos.SelectedItem.CurrentVideoFrame;
             _section = (from s in this._activeObject.Markup.Timeline.Sections where (s.ContainsFrame(currentFrame)) select s).SingleOrDefault();
@@ -148,7 +148,7 @@ public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindow
             return false;
         }
 
-        if (activeObject.Kind == ActiveObjectKind.SavedObject)
+        if (activeObject.Kind == ActiveObjectKind.OnTime)
         {
             var hl = EventControllerFactory.GetController(this);
             var result = new CheckFrameEventArgs();

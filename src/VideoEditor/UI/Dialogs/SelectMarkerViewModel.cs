@@ -132,7 +132,7 @@ namespace VideoEditor.UI.Dialogs
                             index = 1;
                     }
                     PresetMarkers = MarkerFinder.GetMarkers(index - 1);
-                    var selectedActiveItem = _mainWindowModel.PropertyDialogModel.ActiveObject as ActiveObjectBase;
+                    var selectedActiveItem = _mainWindowModel.PropertyDialogModel.ActiveObject as VideoEditor.Model.ActiveObjectModel.ActiveObjectHotSpot;
                     if (selectedActiveItem != null)
                     {
                         useCustomMarker = selectedActiveItem.UseCustomMarker;
@@ -333,7 +333,7 @@ namespace VideoEditor.UI.Dialogs
             {
                 return new RelayCommand(parameter =>
                 {
-                    var selectedActiveItem = MainWindowModel.PropertyDialogModel.ActiveObject as ActiveObjectBase;
+                    var selectedActiveItem = MainWindowModel.PropertyDialogModel.ActiveObject as VideoEditor.Model.ActiveObjectModel.ActiveObjectHotSpot;
                     if (selectedActiveItem == null)
                         return;
 

@@ -98,7 +98,7 @@ namespace VideoEditor.Components.Markup.Components.Model
                 return null;
 
             var markups = _timelineContainers.Select(p => p.Timeline)
-                .SelectMany(p => p.Sections.OfType<HotspotSection>())
+                .SelectMany(p => p.Sections.OfType<MarkupSectionHotSpot>())
                 .Where(p => p.MarkupMap != null && p.ContainsFrame(FrameNumber))
                 .Select(p => p.MarkupMap)
                 .ToArray();
@@ -117,13 +117,13 @@ namespace VideoEditor.Components.Markup.Components.Model
             return result;
         }
 
-        public HotspotSection CreateCurrentMarkup()
+        public MarkupSectionHotSpot CreateCurrentMarkup()
         {
             MarkupMap markup = new MarkupMap { ID = -1 };
-            HotspotSection range = new HotspotSection
+            MarkupSectionHotSpot range = new MarkupSectionHotSpot
                 { StartingFrame = FrameNumber, Duration = 1, ID = -1 };
             range.SetMarkupMap(markup);
-            MarkupTimelineData timeline = new MarkupTimelineData()
+            Types.MarkupTimeline timeline = new Types.MarkupTimeline()
                 { ID = -1 };
             range.MarkupTimeline = timeline;
             timeline.Sections.Add(range);
@@ -169,9 +169,9 @@ namespace VideoEditor.Components.Markup.Components.Model
             // Part 2
             MarkupSection part2;
 
-            if (section is HotspotSection)
+            if (section is MarkupSectionHotSpot)
             {
-                part2 = (HotspotSection) section.Clone();
+                part2 = (MarkupSectionHotSpot) section.Clone();
                 part2.ID = section.ID;
                 part2.MarkupTimeline = markupTimeline;
                 part2.Duration = 1;
@@ -202,7 +202,7 @@ namespace VideoEditor.Components.Markup.Components.Model
             return part2;
         }
 
-        private void CheckFixTimeline(MarkupTimelineData markupTimeline)
+        private void CheckFixTimeline(Types.MarkupTimeline markupTimeline)
         {
             for (int i = 0; i < markupTimeline.Sections.Count - 1; i++)
             {
@@ -232,14 +232,14 @@ namespace VideoEditor.Components.Markup.Components.Model
             }
         }
 
-        public void AddMarkupTimeline(MarkupTimelineData markupTimeline)
+        public void AddMarkupTimeline(Types.MarkupTimeline markupTimeline)
         {
             TimelineContainer timelineContainer = new TimelineContainer { ID = markupTimeline.ID, Timeline = markupTimeline };
             markupTimeline.TimelineContainer = timelineContainer;
             _timelineContainers.Add(timelineContainer);
         }
 
-        public void RemoveMarkupTimeline(MarkupTimelineData markupTimeline)
+        public void RemoveMarkupTimeline(Types.MarkupTimeline markupTimeline)
         {
             TimelineContainer timelineContainer =
                 _timelineContainers.SingleOrDefault(p => p.ID == markupTimeline.ID);

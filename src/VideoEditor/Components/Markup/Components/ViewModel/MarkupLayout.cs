@@ -266,7 +266,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                     // Requires the chain from section to timeline to container to be non-null.
                     // Unlike CreateHotspot, this path does not check ActiveObject for null before
                     // reading IsLocked.
-                    HotspotSection section = element.MarkupMap.MarkupSection;
+                    MarkupSectionHotSpot section = element.MarkupMap.MarkupSection;
                     var timeline = section.MarkupTimeline;
                     var timelinecontainer = timeline.TimelineContainer;
                     var currentMarkupItem = timelinecontainer.ActiveObject;
@@ -351,7 +351,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         /// </summary>
         private void CreateHotspot(MarkupElement element)
         {
-            HotspotSection section = element.MarkupMap.MarkupSection;
+            MarkupSectionHotSpot section = element.MarkupMap.MarkupSection;
             var timeline = section.MarkupTimeline;
             var timelinecontainer = timeline.TimelineContainer;
             var currentMarkupItem = timelinecontainer.ActiveObject;
@@ -874,7 +874,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             Rect rect = figure.BoundingRectangle;
 
             element.Rectangle = new Rect(rect.X / Canvy.ActualWidth, rect.Y / Canvy.ActualHeight, rect.Width / Canvy.ActualWidth, rect.Height / Canvy.ActualHeight);
-            MarkupTimelineData timeline = section.MarkupTimeline;
+            Types.MarkupTimeline timeline = section.MarkupTimeline;
             foreach (MarkupSection current in timeline.Sections)
             {
                 var onTimeSection = current as MarkupSectionOnTime;

@@ -764,8 +764,8 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                             MarkupSection = markupSection
                         };
 
-                        if (markupSection is HotspotSection) {
-                            var mapSection = (HotspotSection)markupSection;
+                        if (markupSection is MarkupSectionHotSpot) {
+                            var mapSection = (MarkupSectionHotSpot)markupSection;
                             var markupElement =
                                 mapSection.MarkupElements.SingleOrDefault(p => p.ID == _selectedActiveObject.ID);
 
@@ -881,7 +881,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 return;
             }
 
-            var section = _dataModel.GetSection(item.ID) as HotspotSection;
+            var section = _dataModel.GetSection(item.ID) as MarkupSectionHotSpot;
             if (section == null) {
                 return;
             }
@@ -1062,7 +1062,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                                                               rect.Height/_canvy.ActualHeight);
             }
             else {
-                var mapSection = (HotspotSection)newSection;
+                var mapSection = (MarkupSectionHotSpot)newSection;
                 var markupMap = new MarkupMap() { MarkupSection = mapSection };
                 mapSection.SetMarkupMap(markupMap);
 
