@@ -26,7 +26,13 @@ namespace VideoEditor
             Project = project;
 
             SaveAsProjectCommand = new SaveAsProjectCommand(this);
+            InitializeProjectCommands();
         }
+
+        /// <summary>
+        /// Creates the other project commands (MainWindowModel.ProjectCommands.cs).
+        /// </summary>
+        partial void InitializeProjectCommands();
 
         #region Properties
 

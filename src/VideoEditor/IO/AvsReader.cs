@@ -171,7 +171,7 @@ namespace VideoEditor.IO
                                     ActiveContentLinkType linkTypeLink;
                                     Enum.TryParse((string)objHotSpotContent.Attribute("linkType"), out linkTypeLink);
                                     objLink.LinkType = linkTypeLink;
-                                    objLink.LinkTarget = ToLinkTarget((string)e.Attribute("urlTarget"));
+                                    objLink.LinkTarget = ToLinkTarget((string)objHotSpotContent.Attribute("urlTarget"));
                                     break;
                                 case "popup":
                                     objHotSpot.ContentType = ActiveObjectType.Popup;
@@ -232,7 +232,7 @@ namespace VideoEditor.IO
                                     
                                     objSidebar.Size = Extensions.FromAvsxToDouble((string)objHotSpotContent.Attribute("size"));
                                     ActiveContentSidebarLocation location;
-                                    Enum.TryParse((string)e.Attribute("location"), out location);
+                                    Enum.TryParse((string)objHotSpotContent.Attribute("location"), out location);
                                     objSidebar.Location = location;
 
                                     var colorStrSidebar = (string)objHotSpotContent.Attribute("color");
@@ -337,6 +337,9 @@ namespace VideoEditor.IO
                                 Enum.TryParse((string)e.Attribute("linkType"), out linkTypePopup);
                                 objOnTimePopup.LinkType = linkTypePopup;
                                 objOnTimePopup.LinkTarget = ToLinkTarget((string)e.Attribute("urlTarget"));
+                                ActiveContentPopupType onTimePopupType;
+                                Enum.TryParse((string)e.Attribute("type"), out onTimePopupType);
+                                objOnTimePopup.PopupType = onTimePopupType;
                                 break;
                             case "sidebar":
                                 objOnTime.ContentType = ActiveObjectType.Sidebar;
@@ -364,6 +367,7 @@ namespace VideoEditor.IO
                                 }
 
                                 objOnTimeSidebar.CloseButton = (bool)e.Attribute("closeButton");
+                                objOnTimeSidebar.HideSidebarButton = !((bool)e.Attribute("sideButton"));
                                 objOnTimeSidebar.Transparency = Extensions.FromAvsxToDouble((string)e.Attribute("opacity"));
                                 objOnTimeSidebar.LinkValue = (string)e.Attribute("linkValue");
                                 objOnTimeSidebar.Content = (string)e;
@@ -378,12 +382,13 @@ namespace VideoEditor.IO
                         }
 
                         // Only image, popup and sidebar names set a content type. Any other name
-                        // leaves None and the object is dropped, so locked is read, and required,
-                        // only for kept objects.
+                        // leaves None and the object is dropped, so locked and zindex are read, and
+                        // required, only for kept objects.
                         if (objOnTime.ContentType != ActiveObjectType.None) 
                         {
                             obj = objOnTime;
                             objOnTime.IsBlocked = (bool)e.Attribute("locked");
+                            objOnTime.ZIndex = (int)e.Attribute("zindex");
                         }
                         break;
                 }

@@ -1,0 +1,33 @@
+using VideoEditor.Commands;
+using VideoEditor.Log;
+
+namespace VideoEditor
+{
+    /// <summary>
+    /// The project commands that need the video viewer, the markup, the settings or the newer
+    /// command base; this file joins the build once those are in.
+    /// </summary>
+    public sealed partial class MainWindowModel
+    {
+        /// <summary>
+        /// The folder a project was last saved to.
+        /// </summary>
+        public string LastProjectFolder
+        {
+            get { return SettingsProject.Instance.LastSavePath; }
+        }
+
+        partial void InitializeProjectCommands()
+        {
+            NewProjectCommand = new NewProjectCommand(this);
+            OpenProjectCommand = new OpenProjectCommand(this);
+            OpenProjectHideDialogCommand = new OpenProjectHideDialogCommand(this);
+            SaveProjectCommand = new SaveProjectCommand(this);
+            ExportProjectInfoCommand = new ExportProjectInfoCommand(this);
+
+            // Opens App.StartupProjectPath once the window is shown; without one it only installs
+            // the dialog-based open command.
+            MainWindow.Loaded += (sender, e) => OpenProjectHideDialogCommand.Execute(null);
+        }
+    }
+}
