@@ -1,7 +1,9 @@
 using System.Linq;
 using System.Reflection;
 using System.Windows;
+using VideoEditor.Log;
 using VideoEditor.Model;
+using VideoEditor.Protection;
 
 namespace VideoEditor
 {
@@ -15,6 +17,12 @@ namespace VideoEditor
 
         /// <summary>The portal user; MainWindowModel.User is the same object.</summary>
         public static ActioUser CurrentUser { get; set; }
+
+        /// <summary>The portal's page for buying a licence.</summary>
+        public static string BuyUrl
+        {
+            get { return SettingsProject.Instance.PortalAddress + "/buy"; }
+        }
 
         public static string CurrentVersion
         {
@@ -30,6 +38,7 @@ namespace VideoEditor
             window.DataContext = model;
             MainWindow = window;
             window.Show();
+            VideoEditorData.Instance.CheckSerial(false, window, CurrentUser);
         }
     }
 }

@@ -269,7 +269,7 @@ namespace VideoEditor.Protection
             string email = login;            
             StatusRegisterKeyResult statusRegisterKeyResult =
                 ServerInteractionModule.Instance.BeginInvokeRegisterKeyOnServer(portal,key,email);
-            if (statusRegisterKeyResult == StatusRegisterKeyResult.KeyRegisteredSuccess)
+            if (statusRegisterKeyResult == StatusRegisterKeyResult.RegisterSuccess)
             {
                 return true;
             }
@@ -305,7 +305,7 @@ namespace VideoEditor.Protection
                     return false;
                 }
                 statusRegisterKeyResult = ServerInteractionModule.Instance.BeginInvokeRegisterKeyOnServer(portal, key, email);
-                if(statusRegisterKeyResult == StatusRegisterKeyResult.KeyRegisteredSuccess)
+                if(statusRegisterKeyResult == StatusRegisterKeyResult.RegisterSuccess)
                 {
                     SettingsProject.Instance.LastUserMail = email;
                     SettingsProject.Save();

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
+using ___zalroto;
 using VideoEditor.Log;
 using VideoEditor.Model;
 
@@ -30,7 +31,7 @@ namespace VideoEditor.UI.Dialogs
 
     private void CloseClick(object sender, RoutedEventArgs e)
     {
-      if (this.ShowMode && RegistrationManager.Instance.Status != RegisterKeyStatus.Registred)
+      if (this.ShowMode && RegistrationManager.Instance.RegisterKeyStatus != RegisterKeyStatus.Registred)
         Application.Current.Shutdown();
       this.Close();
     }

@@ -4,6 +4,7 @@ namespace VideoEditor.UI.Dialogs
     using System.Windows.Controls;
     using System.Windows.Input;
 
+    using ___zalroto;
     using VideoEditor.Model;
 
     /// <summary>
@@ -11,7 +12,13 @@ namespace VideoEditor.UI.Dialogs
     /// </summary>
     public sealed partial class RegisterKeyWindow : Window
     {
-
+        /// <summary>
+        /// The dialog VideoEditorData opens, over the main window's model.
+        /// </summary>
+        public RegisterKeyWindow(bool showMode)
+            : this(showMode, ToggleState.Enabled, (MainWindowModel)Application.Current.MainWindow.DataContext)
+        {
+        }
 
         public RegisterKeyWindow(bool showMode, ToggleState mode, MainWindowModel model)
         {

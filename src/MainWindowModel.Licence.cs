@@ -1,0 +1,55 @@
+using System.Windows;
+using System.Windows.Input;
+using ___zalroto;
+using VideoEditor.Commands;
+using VideoEditor.Protection;
+using VideoEditor.UI.Dialogs;
+using VideoEditor.UI.Service;
+
+namespace VideoEditor
+{
+    /// <summary>
+    /// The licence: registering a key, the activation dialog, buying, and the about window that
+    /// shows the product identifier. The start-up check is made by App once the window is shown.
+    /// </summary>
+    public sealed partial class MainWindowModel
+    {
+        private void InitializeLicence()
+        {
+            RegisterKeyCommand = new RelayCommand(p => ShowRegisterKeyWindow());
+            ActivateCommand = new RelayCommand(p => ShowLicenceDialog(new ActivateDialogWindow(false, ToggleState.Enabled, this)));
+            BuyCommand = new BuyCommand(this);
+            OpenBuyPageCommand = new OpenBuyPageCommand(this);
+            ShowAboutCommand = new RelayCommand(p => ShowLicenceDialog(new AboutWindow()));
+        }
+
+        #region Licence commands
+
+        /// <summary>Opens the key registration dialog; it needs a logged-in user.</summary>
+        public ICommand RegisterKeyCommand { get; private set; }
+
+        /// <summary>Opens the activation dialog: enter a key or go to the buy page.</summary>
+        public ICommand ActivateCommand { get; private set; }
+
+        public ICommand BuyCommand { get; private set; }
+
+        public ICommand OpenBuyPageCommand { get; private set; }
+
+        public ICommand ShowAboutCommand { get; private set; }
+
+        #endregion
+
+        private void ShowRegisterKeyWindow()
+        {
+            PauseVideo();
+            VideoEditorData.Instance.ShowRegisterWindow(false, User);
+        }
+
+        private void ShowLicenceDialog(Window window)
+        {
+            PauseVideo();
+            window.Owner = MainWindow;
+            window.ShowDialog();
+        }
+    }
+}
