@@ -20,15 +20,24 @@ namespace Portal
         private readonly Dictionary<string, string> _sessions = new Dictionary<string, string>();
         private readonly Dictionary<string, byte[]> _uploads = new Dictionary<string, byte[]>();
         private readonly Widgets _widgets = new Widgets();
+        private readonly Uploads _projects;
+        private readonly List<string> _received = new List<string>();
         private Thread _thread;
 
         public PortalServer(int port)
         {
             Address = "http://127.0.0.1:" + port;
             _listener.Prefixes.Add(Address + "/");
+            _projects = new Uploads(_passwordHashes);
         }
 
         public string Address { get; private set; }
+
+        /// <summary>The paths of the requests served so far, in the order they arrived.</summary>
+        public string[] Received
+        {
+            get { lock (_received) return _received.ToArray(); }
+        }
 
         public void Start()
         {
@@ -83,6 +92,8 @@ namespace Portal
             }
 
             string path = context.Request.Url.AbsolutePath;
+            lock (_received)
+                _received.Add(path);
             string answer;
             switch (path)
             {
@@ -98,11 +109,9 @@ namespace Portal
                     break;
                 case "/addvideo":
                 case "/addvideo3":
-                    answer = "UPLOAD_SUCCESS|" + Store(body);
-                    break;
                 case "/addvideo_status":
                 case "/addvideo3_status":
-                    answer = "FLV_ABSENT";
+                    answer = _projects.Handle(path, context.Request.ContentType, body);
                     break;
                 case "/services/upload_image.php":
                     answer = "<response><var id=\"url\">" + Address + "/services/images/" + Store(body) + "</var></response>";
