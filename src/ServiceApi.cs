@@ -1,5 +1,10 @@
+using System;
+using System.Diagnostics;
+using VideoEditor.Log;
+using VideoEditor.Model;
 using VideoEditor.Resources;
 using VideoEditor.ServerInteraction;
+using VideoEditor.UI.Dialogs;
 
 /// <summary>
 /// The newer code's entry to the portal: each call hands on to the ServerInteractionModule member
@@ -62,5 +67,31 @@ public sealed class ServiceApi
     public bool DeleteService(string portal, Service service)
     {
         return ServerInteractionModule.Instance.DeleteService(portal, service);
+    }
+
+    /// <summary>
+    /// Starts the newer upload of the upload window's project: the project file, and the video
+    /// unless the portal holds it already (the status query as the window opens sets FlvExist).
+    /// </summary>
+    public void bac(UploadWindowModel model)
+    {
+        ActioUser user = model.MainModel.User;
+        ServerInteractionModule.Instance.UploadProject(user.PortalAddressExt, user.Login, user.Password,
+                                                       model.VideoFile, model.AvsFile, model.MainModel.Project.ID, model);
+    }
+
+    /// <summary>
+    /// Opens the video portal in the browser at the project with the given GUID.
+    /// </summary>
+    public void OpenUserUploadPage(ActioUser user, string projectGuid)
+    {
+        try
+        {
+            Process.Start(user.PortalAddressExt + LocalizedStrings.LnkVideoPortal + projectGuid);
+        }
+        catch (Exception ex)
+        {
+            VideoEditorLog.WriteException(ex);
+        }
     }
 }

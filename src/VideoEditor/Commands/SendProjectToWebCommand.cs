@@ -110,7 +110,7 @@ namespace VideoEditor.Commands
                                                                                           userLogin, userPwd,
             
                                                                                           Model.Project.WebProjectId);
-            if (result == AddProjectResult.Ok)
+            if (result == AddProjectResult.UploadSuccess)
             {
                 // The server-assigned id is kept, so a later upload passes it back as the existing
                 // web project.

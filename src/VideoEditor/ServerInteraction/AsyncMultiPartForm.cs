@@ -9,7 +9,8 @@ namespace VideoEditor.ServerInteraction
 {
     /// <summary>
     /// Collects the fields of a MultiPartForm and sends it on a pool thread; the answer of the
-    /// server is handed to OnResponse. Failures are only logged, as the caller has already returned.
+    /// server is handed to OnResponse. Failures are logged and handed to OnFailed, as the caller
+    /// has already returned.
     /// </summary>
     public abstract class AsyncMultiPartForm : IDisposable
     {
@@ -46,6 +47,10 @@ namespace VideoEditor.ServerInteraction
 
         protected abstract void OnResponse(string response);
 
+        protected virtual void OnFailed()
+        {
+        }
+
         private void Send()
         {
             try
@@ -73,6 +78,7 @@ namespace VideoEditor.ServerInteraction
             catch (Exception ex)
             {
                 VideoEditorLog.WriteException(ex);
+                OnFailed();
             }
         }
     }
