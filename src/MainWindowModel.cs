@@ -23,6 +23,7 @@ namespace VideoEditor
             InitializePortal();
             InitializeProject();
             InitializeLicence();
+            InitializeUpload();
         }
 
         #region Properties
