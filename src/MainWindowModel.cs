@@ -22,6 +22,7 @@ namespace VideoEditor
             RedoCommand = new RedoCommand(this);
             InitializePortal();
             InitializeProject();
+            InitializeMisc();
         }
 
         #region Properties

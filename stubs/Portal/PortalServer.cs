@@ -1,6 +1,7 @@
 // Stand-in for the web portal: sign-in and registration (answers that cannot carry a valid
-// signature), licence endpoints that always refuse, and widget and upload endpoints that keep
-// their data in memory. Requests are served one at a time.
+// signature), licence endpoints that always refuse, widget and upload endpoints that keep
+// their data in memory, the editor's update source and plain help, support and download pages.
+// Requests are served one at a time.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,10 +26,14 @@ namespace Portal
         public PortalServer(int port)
         {
             Address = "http://127.0.0.1:" + port;
+            LatestVersion = "1.0.0.0";
             _listener.Prefixes.Add(Address + "/");
         }
 
         public string Address { get; private set; }
+
+        /// <summary>The newest editor version the update source names.</summary>
+        public string LatestVersion { get; set; }
 
         public void Start()
         {
@@ -86,6 +91,14 @@ namespace Portal
             string answer;
             switch (path)
             {
+                case "/editor_update.php":
+                    answer = LatestVersion + "\n" + Address + "/download";
+                    break;
+                case "/help":
+                case "/support":
+                case "/download":
+                    answer = "Portal stand-in: this page has no content here.";
+                    break;
                 case "/user_control/user_login.php":
                     answer = Login(PortalProtocol.ParseForm(PortalProtocol.Encoding.GetString(body)), context.Response);
                     break;

@@ -121,7 +121,7 @@ namespace VideoEditor.Commands
                     // dataPath already ends with a backslash, so plain concatenation forms a valid
                     // path.
                     File.Copy(videoPath, dataPath + videoFileName, true);
-                    CopyDirectory(Directory.GetCurrentDirectory() + @"\player\AirPlayer", dataPath, true);
+                    CopyDirectory(AppDomain.CurrentDomain.BaseDirectory + @"player\AirPlayer", dataPath, true);
 
                     string airSetupPath = AppDomain.CurrentDomain.BaseDirectory + @"player\AdobeAIRInstaller.exe";
 

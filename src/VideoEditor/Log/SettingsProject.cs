@@ -7,6 +7,7 @@ namespace VideoEditor.Log
     using System.Windows;
 
     using VideoEditor.Components.Markup.Components;
+    using VideoEditor.Model;
     using VideoEditor.ServerInteraction;
     using VideoEditor.Resources;
 

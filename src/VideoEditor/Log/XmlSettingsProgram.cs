@@ -2,6 +2,7 @@ namespace VideoEditor.Log
 {
     using System.IO;
     using System.Linq;
+    using System.Xml;
     using System.Xml.Linq;
 
     using VideoEditor.Resources;
@@ -29,14 +30,14 @@ namespace VideoEditor.Log
             if (!ExistsFile())
                 return null;
             var element = Section(Load(), section, false);
-            element = element == null ? null : element.Element(parameter);
+            element = element == null ? null : element.Element(Name(parameter));
             return element == null ? null : element.Value;
         }
 
         public static void WriteParameters(string section, string parameter, string value)
         {
             var document = Load();
-            Section(document, section, true).SetElementValue(parameter, value ?? string.Empty);
+            Section(document, section, true).SetElementValue(Name(parameter), value ?? string.Empty);
             document.Save(FilePath);
         }
 
@@ -46,7 +47,7 @@ namespace VideoEditor.Log
             var document = Load();
             var element = Section(document, section, true);
             for (int i = 0; i + 1 < parametersAndValues.Length; i += 2)
-                element.SetElementValue(parametersAndValues[i], parametersAndValues[i + 1] ?? string.Empty);
+                element.SetElementValue(Name(parametersAndValues[i]), parametersAndValues[i + 1] ?? string.Empty);
             document.Save(FilePath);
         }
 
@@ -59,14 +60,23 @@ namespace VideoEditor.Log
                 return XDocument.Load(stream);
         }
 
+        /// <summary>
+        /// Names the code hides (ReservedStatics) hold characters an XML name cannot, such as '\'
+        /// and '{': they are stored escaped; plain names stay as they are.
+        /// </summary>
+        private static XName Name(string name)
+        {
+            return XmlConvert.EncodeLocalName(name);
+        }
+
         private static XElement Section(XDocument document, string section, bool create)
         {
             if (string.IsNullOrEmpty(section))
                 return document.Root;
-            var element = document.Root.Element(section);
+            var element = document.Root.Element(Name(section));
             if (element == null && create)
             {
-                element = new XElement(section);
+                element = new XElement(Name(section));
                 document.Root.Add(element);
             }
             return element;
