@@ -1,6 +1,8 @@
 using System.IO;
 using System.Text;
 using VideoEditor.Log;
+using VideoEditor.Model;
+using VideoEditor.Properties;
 using Xunit;
 
 public class SettingsTests
@@ -42,6 +44,32 @@ public class SettingsTests
         finally
         {
             File.Delete(file);
+        }
+    }
+
+    /// <summary>
+    /// The welcome screen's setting is kept under a hidden name that is no valid XML name; an
+    /// update frequency of Never is read back.
+    /// </summary>
+    [Fact]
+    public void OptionsAreReadBackFromTheSettingsFile()
+    {
+        string file = XmlSettingsProgram.FilePath;
+        string saved = File.Exists(file) ? File.ReadAllText(file) : null;
+        try
+        {
+            string key = ReservedStatics.blo("lWPHhZS\\PRZl\\MZZQ");
+            XmlSettingsProgram.WriteParameters(Settings.Default.EditProjectFilePath, new[] { key, false.ToString() });
+            XmlSettingsProgram.WriteParameters("LauncherSettings", "UpdateFrequency", EnumUpdateFrequency.Never.ToString());
+            var read = new SettingsProject();
+            read.ReadFromXmlFile();
+
+            Assert.Equal("False", XmlSettingsProgram.GetValueParameter(Settings.Default.EditProjectFilePath, key));
+            Assert.Equal(EnumUpdateFrequency.Never, read.LauncherFrequency);
+        }
+        finally
+        {
+            if (saved == null) File.Delete(file); else File.WriteAllText(file, saved);
         }
     }
 }
