@@ -32,7 +32,11 @@ namespace VideoEditor
             // Read from where CloseWelcomeScreenCommand writes it; shown unless turned off there.
             bool showWelcomeScreen;
             object value = XmlSettingsProgram.GetValueParameter(Settings.Default.EditProjectFilePath, ReservedStatics.blo("lWPHhZS\\PRZl\\MZZQ"));
-            ShowWelcomeScreen = !(value is string && bool.TryParse((string)value, out showWelcomeScreen)) || showWelcomeScreen;
+            ShowWelcomeScreen = true;
+            if (value != null && bool.TryParse((string)value, out showWelcomeScreen))
+            {
+                ShowWelcomeScreen = showWelcomeScreen;
+            }
             WelcomeScreenVisible = ShowWelcomeScreen;
         }
 
