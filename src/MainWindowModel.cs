@@ -24,6 +24,7 @@ namespace VideoEditor
             InitializeProject();
             InitializeLicence();
             InitializeUpload();
+            InitializeMisc();
         }
 
         #region Properties
