@@ -20,6 +20,7 @@ namespace VideoEditor
 
             UndoCommand = new UndoCommand(this);
             RedoCommand = new RedoCommand(this);
+            InitializeVideo();
             InitializePortal();
             InitializeProject();
         }
@@ -58,6 +59,8 @@ namespace VideoEditor
         /// <summary>Pauses the video before a command changes the project.</summary>
         public void PauseVideo()
         {
+            ___zalroto.EventControllerFactory.GetController(this).RaiseEvent(
+                typeof(Components.MediaPlayer.StopVideoPlayingHandler), this, System.EventArgs.Empty);
         }
     }
 }

@@ -10,7 +10,8 @@ namespace Emgu.CV.CvEnum
   /// <summary>Properties of a video capture.</summary>
   public enum CAP_PROP
   {
-    CV_CAP_PROP_POS_MSEC = 0
+    CV_CAP_PROP_POS_MSEC = 0,
+    CV_CAP_PROP_POS_FRAMES = 1
   }
 
   /// <summary>Template matching methods.</summary>

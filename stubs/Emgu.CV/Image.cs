@@ -1,6 +1,7 @@
 // Stand-in for Emgu CV's Image<TColor, TDepth>: an image held in an OpenCvSharp Mat, with the members the code calls.
 using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
 using OpenCvSharp;
@@ -46,6 +47,20 @@ namespace Emgu.CV
     public Size Size
     {
       get { return new Size(_mat.Width, _mat.Height); }
+    }
+
+    /// <summary>The pixel data, row after row (Bgr: blue, green, red per pixel).</summary>
+    public byte[] Bytes
+    {
+      get
+      {
+        Mat data = _mat.IsContinuous() ? _mat : _mat.Clone();
+        var bytes = new byte[data.Total() * data.ElemSize()];
+        Marshal.Copy(data.Data, bytes, 0, bytes.Length);
+        if (data != _mat)
+          data.Dispose();
+        return bytes;
+      }
     }
 
     public Image<TColor, TDepth> Clone()

@@ -838,7 +838,7 @@ namespace VideoEditor.Common
 						stepDuration = 0.35;
 					}
 
-					var capture = new Capture(path);
+					var capture = new Emgu.CV.Capture(path);
 
 					for (int i = 0; i < 2; i++)
 					{

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using VideoEditor.Media;
 using System.Windows;
 using System.Windows.Media.Animation;
 

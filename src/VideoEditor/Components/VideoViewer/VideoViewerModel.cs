@@ -10,6 +10,7 @@ using VideoEditor.Events;
 using VideoEditor.Model;
 using VideoEditor.Resources;
 using VideoEditor.UI.PropertyDialogs;
+using ___zalroto;
 
 namespace VideoEditor.Components.VideoViewer
 {

@@ -81,19 +81,24 @@ namespace VideoEditor.UI.Dialogs
 
         public void Close()
         {
-            _closedBeforeShown = _dialog == null;
+            // Only a worker's close can come before Show; a repeated close on the window's thread
+            // or one after a cancel leaves nothing for the next Show.
+            _closedBeforeShown = _dialog == null && !IsCanceled && !Application.Current.Dispatcher.CheckAccess();
             Invoke(d => d.Close());
             _dialog = null;
             _isIndeterminate = false;
             _progressValue = 0;
         }
 
+        /// <summary>
+        /// The dialog stays until the caller closes it: the caller may ask whether to cancel and
+        /// go on.
+        /// </summary>
         private void Cancel()
         {
             IsCanceled = true;
             if (OnCancelled != null)
                 OnCancelled(this, EventArgs.Empty);
-            Close();
         }
 
         private void Invoke(Action<ProgressDialog> action)
