@@ -76,7 +76,8 @@ namespace VideoEditor.Models
                 WriteNumber(result, tag + 1, 3, dataSize + delta);
                 WriteNumber(result, tag + 11 + dataSize + delta, 4, 11 + dataSize + delta);
 
-                // The keyframe index gives the place of each keyframe tag in the file.
+                // The places of the keyframe tags in the file move with them.
+                ShiftNumber(result, FindEntry(result, attributes, "lastkeyframelocation"), delta);
                 int keyframes = FindEntry(result, attributes, "keyframes");
                 if (keyframes >= 0 && result[keyframes] == ObjectMarker)
                 {
@@ -87,10 +88,7 @@ namespace VideoEditor.Models
                         int position = positions + 5;
                         for (int i = 0; i < count; i++)
                         {
-                            if (result[position] == NumberMarker)
-                            {
-                                WriteDouble(result, position + 1, ReadDouble(result, position + 1) + delta);
-                            }
+                            ShiftNumber(result, position, delta);
                             position = SkipValue(result, position);
                         }
                     }
@@ -117,6 +115,17 @@ namespace VideoEditor.Models
                 position = SkipValue(data, value);
             }
             return -1;
+        }
+
+        /// <summary>
+        /// Adds delta to the number at position, if there is one.
+        /// </summary>
+        private static void ShiftNumber(byte[] data, int position, int delta)
+        {
+            if (position >= 0 && data[position] == NumberMarker)
+            {
+                WriteDouble(data, position + 1, ReadDouble(data, position + 1) + delta);
+            }
         }
 
         private static bool IsObjectEnd(byte[] data, int position)
