@@ -21,6 +21,7 @@ namespace VideoEditor
             UndoCommand = new UndoCommand(this);
             RedoCommand = new RedoCommand(this);
             InitializePortal();
+            InitializeMarkup();
             InitializeProject();
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using VideoEditor.Components.Markup.Types;
 using VideoEditor.Components.MarkupTimelineObject;
+using ___zalroto;
 
 /// <summary>
 /// Represents a segment of a markup object on the timeline.
@@ -87,4 +88,36 @@ public sealed partial class TimelineSegment : ViewModelBase
     public List<MarkupSection> MarkupSections = new List<MarkupSection>();
 
     private int _duration = 1;
+
+    /// <summary>
+    /// Set while an undo puts old values back, so that they are not captured again.
+    /// </summary>
+    public bool IsUndoing { get; set; }
+
+    /// <summary>
+    /// Raised after the starting frame changed.
+    /// </summary>
+    public event EventHandler StartingFrameChanged
+    {
+        add { _startingFrameChanged += value; }
+        remove { _startingFrameChanged -= value; }
+    }
+
+    private void OnStartingFrameChanged()
+    {
+        // A handler that moves the segment again is not told twice.
+        if (_isNotifying)
+            return;
+        _isNotifying = true;
+        try
+        {
+            var handler = _startingFrameChanged;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
+        }
+        finally
+        {
+            _isNotifying = false;
+        }
+    }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using VideoEditor.Common;
+using VideoEditor.Components.Markup.Components.Interop;
 
 namespace VideoEditor.Model
 {
@@ -9,7 +10,7 @@ namespace VideoEditor.Model
     /// A video of the project: its file, its frame rate and length, and the frames of markup the
     /// project file stores for it.
     /// </summary>
-    public sealed partial class VideoFile : ModelBase
+    public sealed partial class VideoFile : ModelBase, IFrameNumberChanger
     {
         private int _currentVideoFrame;
         private Uri _uri;

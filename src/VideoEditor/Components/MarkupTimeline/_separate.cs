@@ -1,7 +1,3 @@
-using VideoEditor.Model.ActiveObjectModel.Area;
-using VideoEditor.UI.Effects;
-using VideoEditor.UI.SampleProperties;
-using VideoEditor.UI.VolumeAdjustment;
 using VideoEditor.Model.ActiveObjectModel;
 using System;
 using System.Windows.Controls.Primitives;

@@ -1,6 +1,4 @@
 using System.Windows.Media;
-using VideoEditor.Components.Markup.Interfaces;
-using ICommand = GuiLabs.Undo.ICommand;
 
 namespace VideoEditor.Components.Markup.Drawing
 {

@@ -98,6 +98,14 @@ namespace VideoEditor.Components.Markup.Types
             foreach (var section in _sections)
             {
                 section.ID = id;
+                // The outlines of a hotspot carry the id as well.
+                var hotspot = section as MarkupSectionHotSpot;
+                if (hotspot != null && hotspot.MarkupMap != null)
+                {
+                    hotspot.MarkupMap.ID = id;
+                    foreach (var element in hotspot.MarkupElements)
+                        element.ID = id;
+                }
             }
         }
 

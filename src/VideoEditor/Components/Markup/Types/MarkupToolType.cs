@@ -14,6 +14,8 @@ namespace VideoEditor.Components.Markup.Types
     {
         None,
         Rectangle,
-        Polygon
+        Polygon,
+        Normal,
+        Selection
     }
 }

@@ -8,10 +8,21 @@ namespace VideoEditor.Components.Markup.Types
     /// </summary>
     public sealed class TimelineContainer : ICloneable, IDisposable
     {
+        private int _id;
+
         /// <summary>
-        /// The id of the active object.
+        /// The id of the active object; its timeline and sections take it too.
         /// </summary>
-        public int ID { get; set; }
+        public int ID
+        {
+            get { return _id; }
+            set
+            {
+                _id = value;
+                if (Timeline != null)
+                    Timeline.ID = value;
+            }
+        }
 
         public ActiveObject ActiveObject { get; set; }
 

@@ -1,8 +1,9 @@
 namespace VideoEditor.Components.Markup.Components.ViewModel
 {
     using System.Windows;
+    using VideoEditor.Common;
 
-    public sealed class MarkupElementViewModel : UIModel
+    public sealed class MarkupElementViewModel : ModelBase
     {
         private const double OffsetMax = 150;
         private const double OffsetMin = 4;

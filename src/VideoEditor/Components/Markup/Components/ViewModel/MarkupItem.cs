@@ -3,6 +3,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
     using System;
     using System.Windows;
     using System.Windows.Media;
+    using ___zalroto;
     using VideoEditor.Components.Markup.Components.AutoMarkup;
     using VideoEditor.Components.Markup.Drawing;
     using VideoEditor.Components.Markup.Types;
@@ -159,6 +160,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 if (_activeObject == value)
                     return;
                 _activeObject = value;
+                RaisePropertyChanged(() => ActiveObject);
             }
         }
 

@@ -532,9 +532,9 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             }
 
             var requestSender = new
-                RequestPermissionArgs() { receiver = this, eventHandlerType = typeof(MouseButtonEventHandler) };
+                RequestPermissionArgs() { Sender = this, EventType = typeof(MouseButtonEventHandler) };
             EventControllerFactory.GetController(this).RaiseEvent(typeof(RequestPermissionHandler), this, requestSender);
-            if (!requestSender.success) {
+            if (!requestSender.Handled) {
                 return;
             }
 

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using GuiLabs.Undo;
+using ___zalroto;
+using VideoEditor.Components.MarkupTimelineObject;
+using VideoEditor.Common;
+using VideoEditor.Components.Markup.Components.Model;
+using VideoEditor.Model;
+using VideoEditor.Model.ActiveObjectModel;
+
+namespace VideoEditor.Components.MarkupTimeline
+{
+    /// <summary>
+    /// The markup timeline: one row per active object of the project, each with the object's
+    /// sections as bars TimelineFrameWidth pixels per frame wide.
+    /// </summary>
+    public sealed class MarkupTimelineModel : ViewModelBase
+    {
+        private Dictionary<int, MarkupTimelineObjectModel> _objectModels = new Dictionary<int, MarkupTimelineObjectModel>();
+        private ProjectModel _project;
+        private double _timelineFrameWidth = 2;
+
+        public MarkupTimelineModel(MainWindowModel mainWindowModel)
+        {
+            MainWindowModel = mainWindowModel;
+            IsEnabled = true;
+            EventControllerFactory.GetController(this).AddHandler(typeof(MarkupSectionsCollectionChangedHandler), HandleMarkupSectionsChanged);
+        }
+
+        /// <summary>
+        /// Asks the view to bring the row of that index into sight.
+        /// </summary>
+        public event EventHandler<EventArgs<int>> ScrollRequested;
+
+        public MainWindowModel MainWindowModel { get; private set; }
+
+        public ProjectModel Project
+        {
+            get { return MainWindowModel.Project; }
+        }
+
+        public ActionManager ActionManager
+        {
+            get { return MainWindowModel.ActionManager; }
+        }
+
+        /// <summary>
+        /// The timeline model of each active object, by the object's ID.
+        /// </summary>
+        public Dictionary<int, MarkupTimelineObjectModel> ObjectModels
+        {
+            get { return _objectModels; }
+        }
+
+        /// <summary>
+        /// The project's selected active object.
+        /// </summary>
+        public ActiveObject SelectedActiveObject
+        {
+            get { return Project.ActiveObjects.SelectedItem; }
+            set { Project.ActiveObjects.SelectedItem = value; }
+        }
+
+        /// <summary>
+        /// The frame last clicked on the timeline.
+        /// </summary>
+        public int ClickFrame { get; set; }
+
+        public bool IsEnabled { get; set; }
+
+        /// <summary>
+        /// Objects added while set start locked.
+        /// </summary>
+        public bool LockAllObjects { get; set; }
+
+        public double TimelineFrameWidth
+        {
+            get { return _timelineFrameWidth; }
+            set
+            {
+                _timelineFrameWidth = value;
+                RaisePropertyChanged(() => TimelineFrameWidth);
+                RaisePropertyChanged(() => ScaleWidth);
+            }
+        }
+
+        /// <summary>
+        /// The width of the whole video on the timeline; 0 without a video.
+        /// </summary>
+        public double ScaleWidth
+        {
+            get
+            {
+                var video = Project == null ? null : Project.Videos.SelectedItem;
+                return video == null ? 0 : video.DurationFrames * _timelineFrameWidth;
+            }
+        }
+
+        /// <summary>
+        /// Builds the rows again from the project's active objects, and again whenever they change.
+        /// </summary>
+        public void Update()
+        {
+            if (_project != Project)
+            {
+                if (_project != null)
+                    _project.ActiveObjects.CollectionChanged -= ActiveObjectsCollectionChanged;
+                _project = Project;
+                if (_project != null)
+                    _project.ActiveObjects.CollectionChanged += ActiveObjectsCollectionChanged;
+            }
+
+            var objectModels = new Dictionary<int, MarkupTimelineObjectModel>();
+            if (_project != null)
+            {
+                foreach (var activeObject in _project.ActiveObjects)
+                {
+                    if (activeObject.Markup != null)
+                        objectModels[activeObject.ID] = new MarkupTimelineObjectModel(this, activeObject);
+                }
+            }
+            _objectModels = objectModels;
+            RaisePropertyChanged(() => Project);
+            RaisePropertyChanged(() => ObjectModels);
+            RaisePropertyChanged(() => ScaleWidth);
+        }
+
+        private void ActiveObjectsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            Update();
+        }
+
+        /// <summary>
+        /// Markup edited on the video changes the sections of its object's row.
+        /// </summary>
+        private void HandleMarkupSectionsChanged(object sender, EventArgs e)
+        {
+            foreach (var section in ((MarkupSectionsEventArgs)e).Sections)
+            {
+                MarkupTimelineObjectModel objectModel;
+                if (_objectModels.TryGetValue(section.ID, out objectModel))
+                    objectModel.BuildSections();
+            }
+        }
+
+        public void ScrollToIndex(int index)
+        {
+            var handler = ScrollRequested;
+            if (handler != null)
+                handler(this, new EventArgs<int>(index));
+        }
+    }
+}
