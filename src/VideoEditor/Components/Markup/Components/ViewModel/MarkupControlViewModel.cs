@@ -143,7 +143,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         }
 
         /// <summary>
-        /// Shows the markup of another project; its active objects get their markup links back.
+        /// Shows the markup of another project and follows its active objects and its video.
         /// </summary>
         public void Load(ProjectModel project)
         {
@@ -162,10 +162,8 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             _dataModel.Timelines.Clear();
             foreach (var activeObject in project.ActiveObjects)
             {
-                if (activeObject.Markup == null)
-                    continue;
-                activeObject.Markup.ActiveObject = activeObject;
-                _dataModel.Timelines.Add(activeObject.Markup);
+                if (activeObject.Markup != null)
+                    _dataModel.Timelines.Add(activeObject.Markup);
             }
 
             project.ActiveObjects.CollectionChanged += ActiveObjectsCollectionChanged;
