@@ -22,6 +22,7 @@ namespace VideoEditor
             RedoCommand = new RedoCommand(this);
             InitializeVideo();
             InitializePortal();
+            InitializeMarkup();
             InitializeProject();
             InitializeLicence();
             InitializeUpload();
