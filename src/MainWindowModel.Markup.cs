@@ -8,6 +8,7 @@ using VideoEditor.Components.Markup.Components.ViewModel;
 using VideoEditor.Components.MarkupTimeline;
 using VideoEditor.Events;
 using VideoEditor.Model;
+using VideoEditor.UI.Service;
 
 namespace VideoEditor
 {
@@ -33,6 +34,9 @@ namespace VideoEditor
             SelectRectangleToolCommand = new SelectRectangleToolCommand(this);
             SelectPolygonToolCommand = new SelectPolygonToolCommand(this);
             AddSingleActiveObjectCommand = new AddSingleActiveObjectCommand(this);
+            StartAutoTrackingCommand = new RelayCommand(p => MarkupControlViewModel.StartAutoTracking(),
+                p => MarkupControlViewModel.SelectedMarkupItem != null && !MarkupControlViewModel.IsAutoTracking);
+            StopAutoTrackingCommand = new RelayCommand(p => MarkupControlViewModel.StopAutoTracking(), p => MarkupControlViewModel.IsAutoTracking);
 
             var eventController = EventControllerFactory.GetController(this);
             eventController.AddHandler(typeof(ProjectChangedHandler), HandleMarkupProjectChanged);
@@ -51,6 +55,11 @@ namespace VideoEditor
         public ICommand SelectRectangleToolCommand { get; private set; }
 
         public ICommand SelectPolygonToolCommand { get; private set; }
+
+        /// <summary>Tracks the selected markup's object while the video plays.</summary>
+        public ICommand StartAutoTrackingCommand { get; private set; }
+
+        public ICommand StopAutoTrackingCommand { get; private set; }
 
         /// <summary>
         /// Replaced by the command after each run, which stays in the undo history.

@@ -208,6 +208,16 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             RaisePropertyChanged(() => SelectedMarkupItem);
         }
 
+        /// <summary>
+        /// From now on each new frame moves the selected markup to where its object is found.
+        /// </summary>
+        public void StartAutoTracking()
+        {
+            IsAutoTracking = true;
+            _eventController.RaiseEvent(typeof(MarkupControlStatusHandler), this,
+                new TrackingModeEventArgs { IsAutoTracking = IsAutoTracking, IsManualTracking = IsManualTracking });
+        }
+
         public void StopAutoTracking()
         {
             IsAutoTracking = false;
