@@ -16,6 +16,18 @@ namespace ___zalroto {
 	}
 
 	/// <summary>
+	/// пустой аргумент события
+	/// </summary>
+	public sealed class ActionManagerArgs : EventArgs {
+	}
+
+	/// <summary>
+	/// пустой аргумент события
+	/// </summary>
+	public sealed class MainCommandsEventArgs : EventArgs {
+	}
+
+	/// <summary>
 	/// класс, реализующий Messenger в паттерне MVVM
 	/// </summary>
 	public sealed class EventHub {

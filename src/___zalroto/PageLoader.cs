@@ -4,7 +4,6 @@ using System.Net.Cache;
 
 
 using VideoEditor.Model.ActiveObjectModel;
-using VideoEditor.Interfaces;
 using VideoEditor.Components.Markup.Types;
 using ___zalroto;
 using System.Windows;
