@@ -115,6 +115,18 @@ namespace VideoEditor.UI.PropertyDialogs
             }
         }
 
+        private void HyperlinkClick(object sender, RoutedEventArgs e)
+        {
+            Model.Result = false;
+            Close();
+        }
+
+        private void ButtonClick(object sender, RoutedEventArgs e)
+        {
+            Model.Result = true;
+            Close();
+        }
+
         private void HtmlEditorPreviewDragEnter(object sender, System.Windows.DragEventArgs e)
         {
             // This runs for both enter and over, so every drag shows Copy. Handling it in the
