@@ -26,6 +26,7 @@ namespace VideoEditor
             InitializeLicence();
             InitializeUpload();
             InitializeMisc();
+            InitializeDialogs();
         }
 
         #region Properties

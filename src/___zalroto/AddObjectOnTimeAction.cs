@@ -168,10 +168,10 @@ namespace ___zalroto
                         Model.PropertyDialogModel.SetDialog(new PropertyDialogPopup());
                         break;
                     case ActiveObjectType.Sidebar:
-                        Model.PropertyDialogModel.SetDialog(new PropertyDialogSidebar());
+                        Model.PropertyDialogModel.SetDialog(new SidebarPropertyWindow());
                         break;
                     case ActiveObjectType.Image:
-                        Model.PropertyDialogModel.SetDialog(new PropertyDialogImage());
+                        Model.PropertyDialogModel.SetDialog(new ImagePropertyWindow());
                         break;
                     default:
                         return;

@@ -85,13 +85,13 @@ public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindow
                 Model.PropertyDialogModel.SetDialog(new PropertyDialogPopup());
                 break;
             case ActiveObjectType.Sidebar:
-                Model.PropertyDialogModel.SetDialog(new PropertyDialogSidebar());
+                Model.PropertyDialogModel.SetDialog(new SidebarPropertyWindow());
                 break;
             case ActiveObjectType.Image:
-                Model.PropertyDialogModel.SetDialog(new PropertyDialogImage());
+                Model.PropertyDialogModel.SetDialog(new ImagePropertyWindow());
                 break;
             case ActiveObjectType.Link:
-                Model.PropertyDialogModel.SetDialog(new PropertyDialogLink());
+                Model.PropertyDialogModel.SetDialog(new LinkPropertyWindow());
                 break;
             case (ActiveObjectType.Popup | ActiveObjectType.Sidebar):
                 return;

@@ -8,6 +8,7 @@ using VideoEditor.Log;
 using VideoEditor.Model;
 using VideoEditor.UI.Controls;
 using VideoEditor.UI.Service;
+using ___zalroto;
 
 #endregion
 

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using VideoEditor.Common;
 using VideoEditor.Components.Markup.Components.ViewModel;
-using VideoEditor.Config;
 
 namespace VideoEditor.UI.PropertyDialogs
 {

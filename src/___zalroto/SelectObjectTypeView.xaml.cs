@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace ___zalroto
+{
+    /// <summary>
+    /// Asks which kind of object to add; its DataContext is a SelectObjectTypeViewModel.
+    /// </summary>
+    public partial class SelectObjectTypeView : Window
+    {
+        public SelectObjectTypeView()
+        {
+            InitializeComponent();
+        }
+    }
+}
