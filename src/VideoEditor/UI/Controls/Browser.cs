@@ -34,7 +34,20 @@ namespace VideoEditor.UI.Controls
             Content = WebBrowser;
             // The edits in the page raise no WPF events, so the page is read a few times a second.
             _timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(300) };
-            _timer.Tick += (sender, e) => ReadDocument();
+            _timer.Tick += (sender, e) =>
+            {
+                // A page that is still loading may refuse to answer; the next tick reads it again.
+                try
+                {
+                    ReadDocument();
+                }
+                catch (TargetInvocationException)
+                {
+                }
+                catch (COMException)
+                {
+                }
+            };
             Loaded += (sender, e) =>
             {
                 ShowHtml();
