@@ -27,6 +27,7 @@ namespace VideoEditor
             InitializeLicence();
             InitializeUpload();
             InitializeMisc();
+            InitializeDialogs();
         }
 
         #region Properties
