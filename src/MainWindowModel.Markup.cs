@@ -76,7 +76,11 @@ namespace VideoEditor
 
         ShowObjectInteractionCommand IExternalCommands.ShowObjectInteractionCommand { get; set; }
 
-        AbstractAction IExternalCommands.DeleteActiveObjectCommand { get; set; }
+        AbstractAction IExternalCommands.DeleteActiveObjectCommand
+        {
+            get { return (AbstractAction)DeleteActiveObjectCommand; }
+            set { DeleteActiveObjectCommand = (ICommand)value; }
+        }
 
         ICommand IExternalCommands.EditInteractionCommand { get; set; }
 

@@ -23,6 +23,7 @@ namespace VideoEditor
             InitializeVideo();
             InitializePortal();
             InitializeMarkup();
+            InitializeObjects();
             InitializeProject();
             InitializeLicence();
             InitializeUpload();

@@ -1,8 +1,12 @@
 // ReSharper disable InconsistentNaming
 
+using ___zalroto;
+using VideoEditor.Commands;
 using VideoEditor.Commands.Timeline;
 using VideoEditor.Components.MarkupTimeline;
 using VideoEditor.UI.Service;
+// Both command namespaces declare it; the timeline keeps the newer one (the main window the older).
+using AddLastActionScenarioFromCursorCommand = VideoEditor.Commands.Timeline.AddLastActionScenarioFromCursorCommand;
 
 public sealed class MarkupTimelineCommands : ViewModelBase
 {
@@ -32,11 +36,181 @@ public sealed class MarkupTimelineCommands : ViewModelBase
     public MarkupTimelineCommands(MarkupTimelineModel model)
     {
         Model = model;
+
+        _addJumpFromCursorScenarioCommand = new AddJumpFromCursorScenarioCommand(model);
+        _addJumpScenarioCommand = new AddJumpScenarioCommand(model);
+        _addLastActionScenarioCommand = new AddLastActionScenarioCommand(model);
+        _addLastActionScenarioFromCursorCommand = new AddLastActionScenarioFromCursorCommand(model);
+        _addPauseScenarioCommand = new AddPauseScenarioCommand(model);
+        _addPauseScenarioFromCursorCommand = new AddPauseScenarioFromCursorCommand(model);
+        _addStopScenarioCommand = new AddStopScenarioCommand(model);
+        _addStopScenarioFromCursorCommand = new AddStopScenarioFromCursorCommand(model);
+        _copyActiveObjectCommand = new CopyActiveObjectCommand(model);
+        _deleteScenarioCommand = new DeleteScenarioCommand(model);
+        _editObjectCommand = new EditObjectCommand(model);
+        _pasteActiveObjectCommand = new PasteActiveObjectCommand(model);
+        _renameActiveObjectAction = new RenameActiveObjectAction(model);
+        // Move the selected object one place up or down the list, over the object there.
+        _relayCommandA = new RelayCommand(p => model.ChangeZindex(-1), p => model.CanChangeZindex(-1));
+        _relayCommandB = new RelayCommand(p => model.ChangeZindex(1), p => model.CanChangeZindex(1));
     }
 
     #endregion Constructors
 
     #region Properties (2)
+
+    public AddJumpFromCursorScenarioCommand AddJumpFromCursorScenarioCommand
+    {
+        get { return _addJumpFromCursorScenarioCommand; }
+        set
+        {
+            _addJumpFromCursorScenarioCommand = value;
+            RaisePropertyChanged(() => AddJumpFromCursorScenarioCommand);
+        }
+    }
+
+    public AddJumpScenarioCommand AddJumpScenarioCommand
+    {
+        get { return _addJumpScenarioCommand; }
+        set
+        {
+            _addJumpScenarioCommand = value;
+            RaisePropertyChanged(() => AddJumpScenarioCommand);
+        }
+    }
+
+    public AddLastActionScenarioCommand AddLastActionScenarioCommand
+    {
+        get { return _addLastActionScenarioCommand; }
+        set
+        {
+            _addLastActionScenarioCommand = value;
+            RaisePropertyChanged(() => AddLastActionScenarioCommand);
+        }
+    }
+
+    public AddLastActionScenarioFromCursorCommand AddLastActionScenarioFromCursorCommand
+    {
+        get { return _addLastActionScenarioFromCursorCommand; }
+        set
+        {
+            _addLastActionScenarioFromCursorCommand = value;
+            RaisePropertyChanged(() => AddLastActionScenarioFromCursorCommand);
+        }
+    }
+
+    public AddPauseScenarioCommand AddPauseScenarioCommand
+    {
+        get { return _addPauseScenarioCommand; }
+        set
+        {
+            _addPauseScenarioCommand = value;
+            RaisePropertyChanged(() => AddPauseScenarioCommand);
+        }
+    }
+
+    public AddPauseScenarioFromCursorCommand AddPauseScenarioFromCursorCommand
+    {
+        get { return _addPauseScenarioFromCursorCommand; }
+        set
+        {
+            _addPauseScenarioFromCursorCommand = value;
+            RaisePropertyChanged(() => AddPauseScenarioFromCursorCommand);
+        }
+    }
+
+    public AddStopScenarioCommand AddStopScenarioCommand
+    {
+        get { return _addStopScenarioCommand; }
+        set
+        {
+            _addStopScenarioCommand = value;
+            RaisePropertyChanged(() => AddStopScenarioCommand);
+        }
+    }
+
+    public AddStopScenarioFromCursorCommand AddStopScenarioFromCursorCommand
+    {
+        get { return _addStopScenarioFromCursorCommand; }
+        set
+        {
+            _addStopScenarioFromCursorCommand = value;
+            RaisePropertyChanged(() => AddStopScenarioFromCursorCommand);
+        }
+    }
+
+    public CopyActiveObjectCommand CopyActiveObjectCommand
+    {
+        get { return _copyActiveObjectCommand; }
+        set
+        {
+            _copyActiveObjectCommand = value;
+            RaisePropertyChanged(() => CopyActiveObjectCommand);
+        }
+    }
+
+    public DeleteScenarioCommand DeleteScenarioCommand
+    {
+        get { return _deleteScenarioCommand; }
+        set
+        {
+            _deleteScenarioCommand = value;
+            RaisePropertyChanged(() => DeleteScenarioCommand);
+        }
+    }
+
+    public EditObjectCommand EditObjectCommand
+    {
+        get { return _editObjectCommand; }
+        set
+        {
+            _editObjectCommand = value;
+            RaisePropertyChanged(() => EditObjectCommand);
+        }
+    }
+
+    public PasteActiveObjectCommand PasteActiveObjectCommand
+    {
+        get { return _pasteActiveObjectCommand; }
+        set
+        {
+            _pasteActiveObjectCommand = value;
+            RaisePropertyChanged(() => PasteActiveObjectCommand);
+        }
+    }
+
+    /// <summary>
+    /// Renames an object as the timeline's name editor asks; replaced after each run.
+    /// </summary>
+    public RenameActiveObjectAction rW
+    {
+        get { return _renameActiveObjectAction; }
+        set
+        {
+            _renameActiveObjectAction = value;
+            RaisePropertyChanged(() => rW);
+        }
+    }
+
+    public RelayCommand MoveUpCommand
+    {
+        get { return _relayCommandA; }
+    }
+
+    public RelayCommand MoveDownCommand
+    {
+        get { return _relayCommandB; }
+    }
+
+    public RenameActiveObjectCommand RenameActiveObjectCommand
+    {
+        get { return new RenameActiveObjectCommand(Model); }
+    }
+
+    public SwitchActiveObjectLockCommand SwitchActiveObjectLockCommand
+    {
+        get { return new SwitchActiveObjectLockCommand(Model); }
+    }
 
     public DeleteCommand DeleteCommand
     {

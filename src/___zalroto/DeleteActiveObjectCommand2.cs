@@ -1,7 +1,6 @@
 using System.Collections.Specialized;
 using System.Linq;
 using VideoEditor;
-using VideoEditor.Components.MarkupToolbar;
 using VideoEditor.Model;
 using VideoEditor.Model.ActiveObjectModel;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GuiLabs.Undo;
-using VideoEditor.UI.Editor.Markup;
 using VideoEditor.Model;
 using VideoEditor.Model.ScenarioModel;
 using VideoEditor.Components.MarkupTimeline;

@@ -7,7 +7,7 @@ using ___zalroto;
 
 namespace VideoEditor.Commands.Timeline
 {
-    public sealed class AddStopScenarioFromCursorCommand : ScenarioCommandBase
+    public sealed class AddStopScenarioFromCursorCommand : ScenarioBaseCommand
     {
         #region Private Fields
 

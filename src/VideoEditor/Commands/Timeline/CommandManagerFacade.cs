@@ -14,6 +14,7 @@ using VideoEditor.Model.ScenarioModel;
 using VideoEditor.UI;
 using VideoEditor.UI.PropertyDialogs;
 using VideoEditor.UI.Service;
+using ___zalroto;
 
 #region Markup
 
@@ -172,7 +173,7 @@ namespace VideoEditor.Commands.Timeline
     /// <summary>
     /// Создать сценарий перемещения курсора на последнюю активность на таймлайне разметки
     /// </summary>
-    public sealed class AddLastActionScenarioFromCursorCommand : ScenarioCommandBase
+    public sealed class AddLastActionScenarioFromCursorCommand : ScenarioBaseCommand
     {
         private ScenarioCommand _scenarioCommand;
 

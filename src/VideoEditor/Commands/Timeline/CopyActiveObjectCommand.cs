@@ -8,7 +8,7 @@ using VideoEditor.Model.ActiveObjectModel;
 
 namespace VideoEditor.Commands.Timeline
 {
-    public sealed class CopyActiveObjectCommand : ___zalroto.ModelCommandBase<MarkupTimelineModel>
+    public sealed class CopyActiveObjectCommand : ModelCommandBase<MarkupTimelineModel>
     {
         private readonly ___zalroto.EventHub _eventController;
 

@@ -3,7 +3,7 @@ using VideoEditor.Model.ActiveObjectModel;
 
 namespace VideoEditor.Commands.Timeline
 {
-    public sealed class DeleteCommand: ___zalroto.ModelCommandBase<MarkupTimelineModel>
+    public sealed class DeleteCommand: ModelCommandBase<MarkupTimelineModel>
     {
         #region Constructors (1) 
 

@@ -4,10 +4,12 @@ using System.Collections.Specialized;
 using GuiLabs.Undo;
 using ___zalroto;
 using VideoEditor.Components.MarkupTimelineObject;
+using VideoEditor.Commands;
 using VideoEditor.Common;
 using VideoEditor.Components.Markup.Components.Model;
 using VideoEditor.Model;
 using VideoEditor.Model.ActiveObjectModel;
+using VideoEditor.Model.ScenarioModel;
 
 namespace VideoEditor.Components.MarkupTimeline
 {
@@ -19,12 +21,14 @@ namespace VideoEditor.Components.MarkupTimeline
     {
         private Dictionary<int, MarkupTimelineObjectModel> _objectModels = new Dictionary<int, MarkupTimelineObjectModel>();
         private ProjectModel _project;
+        private ScenarioCommand _selectedScenarioCommand;
         private double _timelineFrameWidth = 2;
 
         public MarkupTimelineModel(MainWindowModel mainWindowModel)
         {
             MainWindowModel = mainWindowModel;
             IsEnabled = true;
+            Commands = new MarkupTimelineCommands(this);
             EventControllerFactory.GetController(this).AddHandler(typeof(MarkupSectionsCollectionChangedHandler), HandleMarkupSectionsChanged);
         }
 
@@ -33,7 +37,25 @@ namespace VideoEditor.Components.MarkupTimeline
         /// </summary>
         public event EventHandler<EventArgs<int>> ScrollRequested;
 
+        /// <summary>
+        /// Asks the view to let the user edit the name of the selected object.
+        /// </summary>
+        public event EventHandler RenameRequested;
+
         public MainWindowModel MainWindowModel { get; private set; }
+
+        /// <summary>
+        /// The commands of the timeline's context actions.
+        /// </summary>
+        public MarkupTimelineCommands Commands { get; private set; }
+
+        /// <summary>
+        /// The main window's object commands.
+        /// </summary>
+        public MainWindowCommands MainCommands
+        {
+            get { return MainWindowModel.Commands; }
+        }
 
         public ProjectModel Project
         {
@@ -60,6 +82,19 @@ namespace VideoEditor.Components.MarkupTimeline
         {
             get { return Project.ActiveObjects.SelectedItem; }
             set { Project.ActiveObjects.SelectedItem = value; }
+        }
+
+        /// <summary>
+        /// The scenario command selected on the timeline.
+        /// </summary>
+        public ScenarioCommand SelectedScenarioCommand
+        {
+            get { return _selectedScenarioCommand; }
+            set
+            {
+                _selectedScenarioCommand = value;
+                RaisePropertyChanged(() => SelectedScenarioCommand);
+            }
         }
 
         /// <summary>
@@ -142,6 +177,33 @@ namespace VideoEditor.Components.MarkupTimeline
                 if (_objectModels.TryGetValue(section.ID, out objectModel))
                     objectModel.BuildSections();
             }
+        }
+
+        public void RaiseRenameEvent()
+        {
+            var handler = RenameRequested;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Whether the selected object can change places with the one offset rows away.
+        /// </summary>
+        public bool CanChangeZindex(int offset)
+        {
+            if (Project == null || Project.IsLocked || !IsEnabled || SelectedActiveObject == null || SelectedActiveObject.IsLocked)
+                return false;
+            int index = Project.ActiveObjects.IndexOf(SelectedActiveObject) + offset;
+            return index >= 0 && index < Project.ActiveObjects.Count;
+        }
+
+        /// <summary>
+        /// Moves the selected object to the place of the one offset rows away (undoable).
+        /// </summary>
+        public void ChangeZindex(int offset)
+        {
+            var target = Project.ActiveObjects[Project.ActiveObjects.IndexOf(SelectedActiveObject) + offset];
+            new ChangeZindexCommand { TimelineModel = this }.ProcessMarkup(SelectedActiveObject, target);
         }
 
         public void ScrollToIndex(int index)

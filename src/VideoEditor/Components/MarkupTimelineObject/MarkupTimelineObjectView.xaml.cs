@@ -69,6 +69,8 @@ namespace VideoEditor.Components.MarkupTimelineObject
         private void ControlMouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
             e.Handled = true;
+            // The frame under the pointer, for the timeline's "here" scenario commands.
+            Model.TimelineModel.ClickFrame = (int)(e.GetPosition(this).X / Model.TimelineModel.TimelineFrameWidth);
             var dataGrid = UIHelper.FindVisualParent<DataGrid>((UIElement)sender);
             if (dataGrid == null) return;
             dataGrid.SelectedItem = Model.ActiveObject;

@@ -51,7 +51,7 @@ namespace VideoEditor.Components.Markup.Components.Commands
             using (Transaction.Create(ActionManager, false))
             {
                 ActionManager.RecordAction(this);
-                _model.ExternalCommands.DeleteActiveObjectCommand.Execute();
+                ActionManager.RecordAction(_model.ExternalCommands.DeleteActiveObjectCommand);
             }
             // A fresh instance replaces this one because this instance now lives in the undo
             // history and holds its deleted item.

@@ -27,6 +27,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         private Canvy _canvy;
         private IFrameNumberChanger _frameChanger;
         private MarkupToolType _markupToolType;
+        private DeleteMarkupCommand _deleteMarkupCommand;
         private ProjectModel _project;
 
         public MarkupControlViewModel()
@@ -112,7 +113,18 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             set { _markupMapViewModel.SelectedMarkupItem = value; }
         }
 
-        public DeleteMarkupCommand DeleteMarkupCommand { get; set; }
+        /// <summary>
+        /// Replaced by the command after each run, which stays in the undo history.
+        /// </summary>
+        public DeleteMarkupCommand DeleteMarkupCommand
+        {
+            get { return _deleteMarkupCommand; }
+            set
+            {
+                _deleteMarkupCommand = value;
+                RaisePropertyChanged(() => DeleteMarkupCommand);
+            }
+        }
 
         public bool IsAutoTracking { get; private set; }
 
@@ -203,8 +215,13 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 markupItem.HasActiveObject = hasActiveObject;
         }
 
+        /// <summary>
+        /// The object of the markup item selected on the Canvy becomes the project's selected one.
+        /// </summary>
         public void RaiseSelectedItemChanged(MarkupItem markupItem)
         {
+            if (_project != null && markupItem != null)
+                _project.ActiveObjects.SelectedItem = markupItem.ActiveObject;
             RaisePropertyChanged(() => SelectedMarkupItem);
         }
 

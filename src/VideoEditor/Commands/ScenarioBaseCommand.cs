@@ -1,0 +1,16 @@
+using VideoEditor.Components.MarkupTimeline;
+
+namespace VideoEditor.Commands
+{
+    /// <summary>
+    /// Base of the undoable commands that add or remove scenario commands of the project's selected
+    /// scenario, from the markup timeline. The newer commands name it ScenarioCommandBase.
+    /// </summary>
+    public abstract class ScenarioBaseCommand : EditorCommand<MarkupTimelineModel>
+    {
+        protected ScenarioBaseCommand(MarkupTimelineModel model)
+            : base(model)
+        {
+        }
+    }
+}
