@@ -82,10 +82,6 @@ namespace VideoEditor
             set { DeleteActiveObjectCommand = (ICommand)value; }
         }
 
-        ICommand IExternalCommands.EditInteractionCommand { get; set; }
-
-        ICommand IExternalCommands.ShowAddInteractionObject { get; set; }
-
         #endregion
 
         private void HandleMarkupProjectChanged(object sender, EventArgs e)

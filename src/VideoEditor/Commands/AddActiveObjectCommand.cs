@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using GuiLabs.Undo;
-using VideoEditor.Components.PropertyGrid;
 using VideoEditor.Components.Markup;
 using VideoEditor.Components.Markup.Types;
 using VideoEditor.Model.ActiveObjectModel;
@@ -170,9 +169,12 @@ namespace VideoEditor.Commands
             // Detached at once so a later dialog cannot call this handler again.
             Model.PropertyDialogModel.Dialog.Closed -= WindowClosed;
             Model.PropertyDialogModel.Dialog.DataContext = null;
-            // On cancel nothing is added; the object stays out of the project.
+            // On cancel nothing is added; the object stays out of the project (and out of redo).
             if (!Model.PropertyDialogModel.Result)
+            {
+                _activeObject = null;
                 return;
+            }
             Model.PropertyDialogModel.ActiveObject.CopyTo(Model.PropertyDialogModel.OriginalObject);
             Model.Project.ActiveObjects.Add(_activeObject);
             Model.Project.ActiveObjects.SelectedItem = _activeObject;

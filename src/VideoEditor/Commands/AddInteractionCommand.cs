@@ -4,18 +4,10 @@ using System.Linq;
 using System.Windows;
 using GuiLabs.Undo;
 using VideoEditor.Common;
-using VideoEditor.Components.Markup.Components.View;
 using VideoEditor.Components.Markup.Components.ViewModel;
 using VideoEditor.Model;
 using VideoEditor.Model.ActiveObjectModel;
-using VideoEditor.RichTextbox;
-using VideoEditor.RventDataServices;
-using VideoEditor.UI.Editor.Markup;
 using VideoEditor.UI.PropertyDialogs;
-using VideoEditor.UI.Service.ContentPreview;
-using VideoEditor.UI.Service.StreamContent;
-using VideoEditor.Model.PackageModel;
-using VideoEditor.RichTextbox.PartlyDocument;
 
 namespace VideoEditor.Commands
 {
@@ -23,6 +15,13 @@ namespace VideoEditor.Commands
     {
         private ActiveObject _activeObject;
         private MarkupItem _item;
+        /// <summary>
+        /// What the hotspot had before the dialog's object was copied onto it, for undo.
+        /// </summary>
+        private ActiveContent _originalContent;
+        private ActiveObjectType _originalContentType;
+        private bool _originalHasActiveObject;
+        private bool _isApplied;
 
         public AddInteractionCommand(MainWindowModel model)
             : base(model)
@@ -37,6 +36,8 @@ namespace VideoEditor.Commands
             base.Execute(parameter);
 
             Model.ActionManager.RecordAction(this);
+            // This instance stays in the undo history; the window gets a fresh one.
+            Model.AddInteractionCommand = new AddInteractionCommand(Model);
         }
 
         protected override void ExecuteCore()
@@ -118,6 +119,10 @@ namespace VideoEditor.Commands
             if (!Model.PropertyDialogModel.Result)
                 return;
 
+            _originalContent = _activeObject.Content;
+            _originalContentType = _activeObject.ContentType;
+            _originalHasActiveObject = _item.HasActiveObject;
+            _isApplied = true;
             _item.HasActiveObject = true;
 
             switch (Model.PropertyDialogModel.ActiveObject.ContentType)
@@ -134,6 +139,20 @@ namespace VideoEditor.Commands
             }    
 
             Model.PropertyDialogModel.ActiveObject.CopyTo(Model.PropertyDialogModel.OriginalObject);
+        }
+
+        /// <summary>
+        /// Gives the hotspot back what it had before the interaction was added.
+        /// </summary>
+        protected override void UnExecuteCore()
+        {
+            // Nothing was changed when the dialog was cancelled.
+            if (!_isApplied)
+                return;
+            _isApplied = false;
+            _activeObject.ContentType = _originalContentType;
+            _activeObject.Content = _originalContent;
+            _item.HasActiveObject = _originalHasActiveObject;
         }
     }
 }

@@ -4,14 +4,7 @@ using VideoEditor.Common;
 using VideoEditor.Components.Markup.Components.ViewModel;
 using VideoEditor.Model;
 using VideoEditor.Model.ActiveObjectModel;
-using VideoEditor.RichTextbox;
-using VideoEditor.RventDataServices;
-using VideoEditor.UI.Editor.Markup;
 using VideoEditor.UI.PropertyDialogs;
-using VideoEditor.UI.Service.ContentPreview;
-using VideoEditor.UI.Service.StreamContent;
-using VideoEditor.Model.PackageModel;
-using VideoEditor.RichTextbox.PartlyDocument;
 
 namespace VideoEditor.Commands
 {

@@ -17,6 +17,14 @@ namespace VideoEditor.Commands
     {
         private ActiveObject _activeObject;
         private MarkupItem _item;
+        /// <summary>
+        /// What the object and its on-time element were before the dialog's object was copied
+        /// onto it, for undo.
+        /// </summary>
+        private ActiveContent _originalContent;
+        private ActiveObjectType _originalContentType;
+        private OnTimeElement _originalElement;
+        private bool _isApplied;
 
         public EditInteractionCommand(MainWindowModel model)
             : base(model)
@@ -32,6 +40,8 @@ namespace VideoEditor.Commands
             Model.PauseVideo();
             base.Execute(parameter);
             Model.ActionManager.RecordAction(this);
+            // This instance stays in the undo history; the markup control gets a fresh one.
+            Model.EditInteractionCommand = new EditInteractionCommand(Model);
         }
 
         protected override void ExecuteCore()
@@ -140,6 +150,11 @@ namespace VideoEditor.Commands
                     break;
             }
 
+            _originalContent = _activeObject.Content;
+            _originalContentType = _activeObject.ContentType;
+            _originalElement = _item.IsOnTime ? (OnTimeElement)((MarkupSectionOnTime)_item.MarkupSection).OnTimeElement.Clone() : null;
+            _isApplied = true;
+
             // The edited copy is written into the original object first, so the Update helpers
             // below read the new values through item.ActiveObject.
             Model.PropertyDialogModel.ActiveObject.CopyTo(Model.PropertyDialogModel.OriginalObject);
@@ -159,6 +174,22 @@ namespace VideoEditor.Commands
                         break;
                 }
             }
+        }
+
+        /// <summary>
+        /// Gives the object, and an on-time object's element, back what they had before the edit.
+        /// </summary>
+        protected override void UnExecuteCore()
+        {
+            // Nothing was changed when the dialog was cancelled.
+            if (!_isApplied)
+                return;
+            _isApplied = false;
+            _activeObject.ContentType = _originalContentType;
+            _activeObject.Content = _originalContent;
+            if (_originalElement != null)
+                ((MarkupSectionOnTime)_item.MarkupSection).OnTimeElement = _originalElement;
+            Model.MarkupControlViewModel.UpdateMarkup();
         }
 
         private void UpdateImage(MarkupItem item)

@@ -19,9 +19,20 @@ namespace VideoEditor.Commands
             base.Execute(parameter);
 
             Model.ActionManager.RecordAction(this);
+            // This instance stays in the undo history; the menu gets a fresh one.
+            Model.EditStaticObjectCommand = new EditStaticObjectCommand(Model);
         }
 
         private ActiveObject _activeObject;
+        /// <summary>
+        /// What the object and its on-time element were before the dialog's object was copied
+        /// onto it, for undo.
+        /// </summary>
+        private ActiveContent _originalContent;
+        private ActiveObjectType _originalContentType;
+        private MarkupSectionOnTime _section;
+        private OnTimeElement _originalElement;
+        private bool _isApplied;
 
         protected override void ExecuteCore()
         {
@@ -76,6 +87,11 @@ namespace VideoEditor.Commands
                 return;
             }
 
+            _originalContent = _activeObject.Content;
+            _originalContentType = _activeObject.ContentType;
+            _section = null;
+            _isApplied = true;
+
             Model.PropertyDialogModel.ActiveObject.CopyTo(Model.PropertyDialogModel.OriginalObject);
 
             MarkupSectionOnTime section =
@@ -85,6 +101,9 @@ namespace VideoEditor.Commands
             {
                 return;
             }
+
+            _section = section;
+            _originalElement = (OnTimeElement)section.OnTimeElement.Clone();
 
             section.OnTimeElement.Content =
                 new System.Windows.Controls.Image { Source = Model.PropertyDialogModel.RenderedImage };
@@ -135,6 +154,26 @@ namespace VideoEditor.Commands
             }
 
             Model.MainWindow.Activate();
+            Model.MarkupControlViewModel.UpdateMarkup();
+        }
+
+        /// <summary>
+        /// Gives the object, and its on-time element, back what they had before the edit.
+        /// </summary>
+        protected override void UnExecuteCore()
+        {
+            // Nothing was changed when the dialog was cancelled.
+            if (!_isApplied)
+            {
+                return;
+            }
+            _isApplied = false;
+            _activeObject.ContentType = _originalContentType;
+            _activeObject.Content = _originalContent;
+            if (_section != null)
+            {
+                _section.OnTimeElement = _originalElement;
+            }
             Model.MarkupControlViewModel.UpdateMarkup();
         }
     }

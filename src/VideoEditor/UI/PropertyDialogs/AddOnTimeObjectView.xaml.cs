@@ -136,7 +136,7 @@ namespace VideoEditor.UI.PropertyDialogs
 
         private void ListBoxMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            Model.AddActiveObjectCommand.Execute();
+            Model.AddActiveObjectCommand.Execute(null);
         }
     }
 }
