@@ -46,11 +46,11 @@ namespace VideoEditor.Commands
                 _activeObjectIndex = Model.Project.ActiveObjects.IndexOf(activeObject);
                 Model.Project.ActiveObjects.Remove(activeObject);
                 Model.MarkupControlViewModel.DeleteActiveObject(activeObject.ID);
-
-                // The command instance is now held by the action manager for undo, so a fresh
-                // instance is bound for the next delete.
-                Model.DeleteActiveObjectCommand = new DeleteActiveObjectCommand(Model);
             }
+
+            // The command instance is now held by the action manager for undo, so a fresh
+            // instance is bound for the next delete.
+            Model.DeleteActiveObjectCommand = new DeleteActiveObjectCommand(Model);
         }
 
         protected override void UnExecuteCore()
