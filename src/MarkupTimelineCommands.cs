@@ -57,7 +57,7 @@ public sealed class MarkupTimelineCommands : ViewModelBase
 
     #endregion Constructors
 
-    #region Properties (2)
+    #region Properties (19)
 
     public AddJumpFromCursorScenarioCommand AddJumpFromCursorScenarioCommand
     {
