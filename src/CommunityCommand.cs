@@ -14,6 +14,7 @@ using VideoEditor.UI.Portal;
 using VideoEditor.Model.ActiveObjectModel;
 using VideoEditor.Components.Markup.Components.ViewModel;
 using VideoEditor.Resources;
+using ___zalroto;
 
 /// <summary>
 /// Command for projects list screen. Open share projects platforme page.
@@ -134,13 +135,13 @@ public sealed class ProjectPropertiesCommand : ModelCommandBase<VideoEditor.Main
 /// <summary>
 /// Registration command.
 /// </summary>
-public sealed partial class RegisterUserCommand : ModelCommandBase<AuthenticationViewModel>
+public sealed partial class RegisterUserCommand : ModelCommandBase<VideoEditor.Components.RegistrationControl.LoginWindowModel>
 {
     /// <summary>
     /// Initializes a new instance of the <see cref="RegisterUserCommand"/> class.
     /// </summary>
-    /// <param name="model">The <see cref="AuthenticationViewModel"/> class instance.</param>
-    public RegisterUserCommand(AuthenticationViewModel model) : base(model) { }
+    /// <param name="model">The <see cref="VideoEditor.Components.RegistrationControl.LoginWindowModel"/> class instance.</param>
+    public RegisterUserCommand(VideoEditor.Components.RegistrationControl.LoginWindowModel model) : base(model) { }
 
     /// <summary>
     /// When overridden in a derived class, carries out the single action associated with the derived class.

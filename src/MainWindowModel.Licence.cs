@@ -22,6 +22,19 @@ namespace VideoEditor
             ShowAboutCommand = new RelayCommand(p => ShowLicenceDialog(new AboutWindow()));
         }
 
+        private Visibility _activationLockVisibility = Visibility.Visible;
+
+        /// <summary>The lock over what needs an activated account; a registration lifts it.</summary>
+        public Visibility ActivationLockVisibility
+        {
+            get { return _activationLockVisibility; }
+            set
+            {
+                _activationLockVisibility = value;
+                OnPropertyChanged("ActivationLockVisibility");
+            }
+        }
+
         #region Licence commands
 
         /// <summary>Opens the key registration dialog; it needs a logged-in user.</summary>

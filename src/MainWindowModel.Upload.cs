@@ -17,6 +17,7 @@ namespace VideoEditor
             DownloadProjectCommand = new DownloadProjectCommand(this);
             DeleteProjectCommand = new DeleteProjectCommand(this);
             ShowProjectsCommand = new RelayCommand(p => ShowProjects(), p => User.IsOnline);
+            ShareProjectCommand = new ShareProjectCommand(this);
         }
 
         #region Upload commands
@@ -24,8 +25,7 @@ namespace VideoEditor
         public SendProjectToWebCommand SendProjectToWebCommand { get; private set; }
 
         /// <summary>
-        /// Opens the project's page on the portal, from the upload and the projects windows. Set
-        /// once CommunityCommand.cs, which holds ShareProjectCommand, is in the build.
+        /// Opens the project's page on the portal, from the upload and the projects windows.
         /// </summary>
         public ICommand ShareProjectCommand { get; private set; }
 

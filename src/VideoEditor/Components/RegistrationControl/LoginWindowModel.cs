@@ -309,6 +309,33 @@ namespace VideoEditor.Components.RegistrationControl
         }
 
         /// <summary>
+        /// Whether the user's login and password are kept for the next start.
+        /// </summary>
+        public bool RememberMe
+        {
+            get { return MainWindowModel.User.RememberMe; }
+            set
+            {
+                if (MainWindowModel.User.RememberMe == value) return;
+                MainWindowModel.User.RememberMe = value;
+                OnPropertyChanged("RememberMe");
+            }
+        }
+
+        /// <summary>
+        /// Set once the account has been registered.
+        /// </summary>
+        public bool IsLogin { get; set; }
+
+        /// <summary>
+        /// True while a request to the portal is running.
+        /// </summary>
+        public bool IsBusy
+        {
+            get { return ShowProgress == Visibility.Visible; }
+        }
+
+        /// <summary>
         /// Gets or sets value of the ShowProgress property
         /// </summary>
         public Visibility ShowProgress
