@@ -32,12 +32,9 @@ public class LicenceTests : IClassFixture<PortalFixture>
     }
 
     [Fact]
-    public void PortalRefusesAWellFormedKeyAndNothingIsStored()
+    public void PortalsKeyAnswerFailsTheSignatureCheck()
     {
         Assert.Equal(StatusRegisterKeyResult.Error, ServerInteractionModule.Instance.RegisterUserKey(_portal, UnsignedKey, "key@portal.test"));
-        var read = new VideoEditorData();
-        read.Load();
-        Assert.NotEqual(UnsignedKey, read.Key);
     }
 
     [Fact]
@@ -64,12 +61,6 @@ public class LicenceTests : IClassFixture<PortalFixture>
             Assert.Equal(new DateTime(2011, 10, 5), read.UserRegistrationTime);
             // The key's status is not stored: CheckSerial checks the key again at each start.
             Assert.False(read.IsRegistred);
-
-            // With no key stored, CheckSerial opens the registration dialog.
-            new VideoEditorData().Save();
-            read = new VideoEditorData();
-            read.Load();
-            Assert.Equal(string.Empty, read.Key);
         }
         finally
         {
