@@ -127,7 +127,9 @@ namespace Portal
                     answer = _projects.Handle(path, context.Request.ContentType, body);
                     break;
                 case "/services/upload_image.php":
-                    answer = "<response><var id=\"url\">" + Address + "/services/images/" + Store(body) + "</var></response>";
+                    Dictionary<string, byte[]> image = Uploads.ParseForm(context.Request.ContentType, body);
+                    answer = image == null || !image.ContainsKey("ImageFile") ? string.Empty
+                        : "<response><var id=\"url\">" + Address + "/services/images/" + Store(image["ImageFile"]) + "</var></response>";
                     break;
                 default:
                     if (path.StartsWith("/services/images/"))

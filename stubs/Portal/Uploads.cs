@@ -112,7 +112,7 @@ namespace Portal
         }
 
         /// <summary>The parts of a multipart/form-data body by name; null for any other body.</summary>
-        private static Dictionary<string, byte[]> ParseForm(string contentType, byte[] body)
+        internal static Dictionary<string, byte[]> ParseForm(string contentType, byte[] body)
         {
             const string boundaryKey = "boundary=";
             if (contentType == null || !contentType.StartsWith("multipart/form-data") || contentType.IndexOf(boundaryKey) < 0)
