@@ -58,8 +58,8 @@ namespace VideoEditor.Commands
             // Index stays -1 when nothing was selected at execution, so undo is a no-op then.
             if (_activeObjectIndex < 0) return;
 
-            // Only the project list is restored; the markup view's copy removed by
-            // DeleteActiveObject is not re-added here.
+            // Only the project list is restored here; the markup control takes the object's
+            // markup back when it sees the object return to the list.
             Model.Project.ActiveObjects.Insert(_activeObjectIndex, _activeObject);
             Model.DeleteActiveObjectCommand = new DeleteActiveObjectCommand(Model);
         }

@@ -1,5 +1,6 @@
 namespace VideoEditor.Commands.Timeline
 {
+    using VideoEditor.Components;
     using VideoEditor.Components.MarkupTimeline;
 
     public sealed class SwitchActiveObjectLockCommand : ModelCommandBase<MarkupTimelineModel>
@@ -20,6 +21,8 @@ namespace VideoEditor.Commands.Timeline
             if (Model.SelectedActiveObject == null)
                 return;
             Model.SelectedActiveObject.IsLocked = !Model.SelectedActiveObject.IsLocked;
+            ___zalroto.EventControllerFactory.GetController(this).RaiseEvent(typeof(ActiveObjectLockChangedHandler), this,
+                new ActiveObjectLockArgs { ActiveObject = Model.SelectedActiveObject, IsLocked = Model.SelectedActiveObject.IsLocked });
         }
 
         public override bool CanExecute(object parameter)
