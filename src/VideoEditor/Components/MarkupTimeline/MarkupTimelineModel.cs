@@ -30,6 +30,7 @@ namespace VideoEditor.Components.MarkupTimeline
             IsEnabled = true;
             Commands = new MarkupTimelineCommands(this);
             EventControllerFactory.GetController(this).AddHandler(typeof(MarkupSectionsCollectionChangedHandler), HandleMarkupSectionsChanged);
+            EventControllerFactory.GetController(this).AddHandler(typeof(SelectedActiveObjectChangedHandler), (sender, e) => SelectedActiveObject = ((SelectedActiveObjectChangedArgs)e).ActiveObject);
         }
 
         /// <summary>
