@@ -250,6 +250,8 @@ namespace VideoEditor.Commands
                     break;
             }
             _activeObject.Markup.Timeline.Sections.Add(sectionOnTime);
+            // The object was added before it had markup, so its timeline row is built now.
+            Model.MarkupTimelineModel.Update();
             Model.MainWindow.Activate();
             Model.ShowRegServComment = false;
             Model.MarkupControlViewModel.UpdateMarkup();
