@@ -1,5 +1,4 @@
-using Microsoft.Windows.Controls;
-using VideoEditor.Resources;
+using VideoEditor.UI.Dialogs;
 
 namespace VideoEditor.Commands
 {
@@ -13,12 +12,15 @@ namespace VideoEditor.Commands
 
         public override void Execute(object parameter)
         {
-            // Playback is paused first so the video does not keep running behind the modal message
-            // box.
+            // Playback is paused first so the video does not keep running behind the modal options
+            // window.
             Model.PauseVideo();
-            MessageBox.Show(Model.MainWindow, LocalizedStrings.MsgNotImlemented, "TordeNia Editor",
-                            System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk,
-                            System.Windows.MessageBoxResult.OK);
+            // The window sets the model's View, which the marker image needs as soon as
+            // MainWindowModel reads the live values.
+            var options = new EditorOptionsViewModel();
+            var window = new EditorOptionsWindow(options) { Owner = Model.MainWindow };
+            options.MainWindowModel = Model;
+            window.ShowDialog();
         }
 
         /// <summary>
