@@ -48,6 +48,8 @@ namespace VideoEditor.UI.Controls
                     ReservedStatics.blo("jLZ|JLKPRr^MTZM"), _model.UseCustomMarker ? "1" : "0"
                 });
 
+            // CloseWelcomeScreenCommand writes the main window's value back when the screen closes.
+            _model.MainWindowModel.ShowWelcomeScreen = _model.ShowWelcomeScreen;
             SettingsProject.Instance.LauncherFrequency = _model.UpdateFrequency;
             SettingsProject.Instance.LastSavePath = _model.NewProjectLocation;
             SettingsProject.Save();
