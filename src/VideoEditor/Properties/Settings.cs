@@ -20,14 +20,5 @@ namespace VideoEditor.Properties
       get { return (string)this["EditProjectFilePath"]; }
       set { this["EditProjectFilePath"] = value; }
     }
-
-    /// <summary>Sensitivity of the auto-tracking.</summary>
-    [UserScopedSetting]
-    [DefaultSettingValue("0.5")]
-    public double Sensitivity
-    {
-      get { return (double)this["Sensitivity"]; }
-      set { this["Sensitivity"] = value; }
-    }
   }
 }

@@ -5,7 +5,6 @@ namespace VideoEditor.Components.Markup.Components.AutoMarkup
     using Emgu.CV;
     using Emgu.CV.Structure;
     using VideoEditor.Components.Markup.AutoTracking;
-    using VideoEditor.Properties;
 
     /// <summary>
     /// Follows one object across frames for ObjectDetection; MotionTracking does the work.
@@ -23,7 +22,7 @@ namespace VideoEditor.Components.Markup.Components.AutoMarkup
 
         public ObjectTracker(double sensitivity)
         {
-            Settings.Sensitivity = sensitivity;
+            Settings = new TrackerSettings { Sensitivity = sensitivity };
         }
 
         #endregion Constructors
@@ -34,10 +33,7 @@ namespace VideoEditor.Components.Markup.Components.AutoMarkup
         /// Sensitivity is how much the object's look may change before it counts as lost: the
         /// tracking stops below a correlation of 1 - Sensitivity.
         /// </summary>
-        public Settings Settings
-        {
-            get { return Settings.Default; }
-        }
+        public TrackerSettings Settings { get; private set; }
 
         public bool HasError { get; private set; }
 
@@ -72,5 +68,10 @@ namespace VideoEditor.Components.Markup.Components.AutoMarkup
         }
 
         #endregion Methods
+
+        public sealed class TrackerSettings
+        {
+            public double Sensitivity { get; set; }
+        }
     }
 }

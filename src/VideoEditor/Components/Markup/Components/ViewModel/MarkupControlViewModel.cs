@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Globalization;
 using GuiLabs.Undo;
 using ___zalroto;
 using VideoEditor.Components.Markup.Components.Commands;
@@ -9,9 +10,9 @@ using VideoEditor.Components.Markup.Components.Model;
 using VideoEditor.Components.Markup.Drawing;
 using VideoEditor.Components.Markup.Types;
 using VideoEditor.Components.MediaPlayer.VideoControl;
+using VideoEditor.Log;
 using VideoEditor.Model;
 using VideoEditor.Model.ActiveObjectModel;
-using VideoEditor.Properties;
 
 namespace VideoEditor.Components.Markup.Components.ViewModel
 {
@@ -135,9 +136,19 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         /// </summary>
         public bool TimelineSectionResizing { get; set; }
 
+        /// <summary>
+        /// Ten over the value the editor options keep (66.7 where none is stored).
+        /// </summary>
         public double TrackingSensitivity
         {
-            get { return Settings.Default.Sensitivity; }
+            get
+            {
+                double value;
+                var nfi = new NumberFormatInfo { NumberDecimalSeparator = ReservedStatics.blo("\u0011") };
+                if (!double.TryParse(XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("~JKPkM^\\TVQX"), ReservedStatics.blo("kM^\\TVQX")) as string, NumberStyles.Any, nfi, out value))
+                    value = 66.7;
+                return 10.0 / value;
+            }
         }
 
         #endregion
