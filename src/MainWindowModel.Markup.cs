@@ -35,7 +35,8 @@ namespace VideoEditor
             SelectPolygonToolCommand = new SelectPolygonToolCommand(this);
             AddSingleActiveObjectCommand = new AddSingleActiveObjectCommand(this);
             StartAutoTrackingCommand = new RelayCommand(p => MarkupControlViewModel.StartAutoTracking(),
-                p => MarkupControlViewModel.SelectedMarkupItem != null && !MarkupControlViewModel.IsAutoTracking);
+                p => MarkupControlViewModel.SelectedMarkupItem != null && MarkupControlViewModel.SelectedMarkupItem.ObjectDetection != null
+                    && !MarkupControlViewModel.IsAutoTracking);
             StopAutoTrackingCommand = new RelayCommand(p => MarkupControlViewModel.StopAutoTracking(), p => MarkupControlViewModel.IsAutoTracking);
 
             var eventController = EventControllerFactory.GetController(this);

@@ -237,10 +237,13 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         }
 
         /// <summary>
-        /// From now on each new frame moves the selected markup to where its object is found.
+        /// From now on each new frame moves the selected markup to where its object is found,
+        /// once the tracking has taken the object at the current frame.
         /// </summary>
         public void StartAutoTracking()
         {
+            if (!SelectedMarkupItem.ObjectDetection.Initialize())
+                return;
             IsAutoTracking = true;
             _eventController.RaiseEvent(typeof(MarkupControlStatusHandler), this,
                 new TrackingModeEventArgs { IsAutoTracking = IsAutoTracking, IsManualTracking = IsManualTracking });
