@@ -2,6 +2,8 @@ using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
+using System.Windows;
 using GuiLabs.Undo;
 using ___zalroto;
 using VideoEditor.Components.Markup.Components.Commands;
@@ -10,6 +12,7 @@ using VideoEditor.Components.Markup.Components.Model;
 using VideoEditor.Components.Markup.Drawing;
 using VideoEditor.Components.Markup.Types;
 using VideoEditor.Components.MediaPlayer.VideoControl;
+using VideoEditor.Components.VideoViewer;
 using VideoEditor.Log;
 using VideoEditor.Model;
 using VideoEditor.Model.ActiveObjectModel;
@@ -39,6 +42,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
 
             _eventController = EventControllerFactory.GetController(this);
             _eventController.AddHandler(typeof(CheckFrameForActiveObjectHandler), HandleCheckFrameForActiveObject);
+            _eventController.AddHandler(typeof(RequestActiveObjectsAreaRectHandler), HandleRequestActiveObjectsAreaRect);
         }
 
         #region Properties
@@ -314,6 +318,26 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         {
             var args = (CheckFrameEventArgs)e;
             args.CanRead = _markupMapViewModel.CheckFrameForActiveObject(args.ActiveObject.ID);
+        }
+
+        /// <summary>
+        /// The viewer's "Show all" zoom: the bounds on the Canvy of the project's markup shapes
+        /// at every frame, empty when there are none.
+        /// </summary>
+        private void HandleRequestActiveObjectsAreaRect(object sender, EventArgs e)
+        {
+            var area = Rect.Empty;
+            if (_canvy != null)
+            {
+                var sections = _dataModel.Timelines.SelectMany(p => p.Timeline.Sections.OfType<MarkupSectionHotSpot>());
+                foreach (var element in sections.Where(p => p.MarkupElements != null).SelectMany(p => p.MarkupElements))
+                {
+                    var rect = element.BoundingRectangle;
+                    rect.Scale(_canvy.ActualWidth, _canvy.ActualHeight);
+                    area.Union(rect);
+                }
+            }
+            ((CropRectEventArgs)e).ActiveObjectsAreaRect = area;
         }
 
         #endregion
