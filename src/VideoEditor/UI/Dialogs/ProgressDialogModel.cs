@@ -81,13 +81,23 @@ namespace VideoEditor.UI.Dialogs
 
         public void Close()
         {
-            // Only a worker's close can come before Show; a repeated close on the window's thread
-            // or one after a cancel leaves nothing for the next Show.
-            _closedBeforeShown = _dialog == null && !IsCanceled && !Application.Current.Dispatcher.CheckAccess();
-            Invoke(d => d.Close());
-            _dialog = null;
-            _isIndeterminate = false;
-            _progressValue = 0;
+            // A worker's close is queued on the window's thread, so it comes after a Show begun
+            // there (which only lets it run once the dialog is open).
+            var fromWorker = !Application.Current.Dispatcher.CheckAccess();
+            Action close = () =>
+            {
+                // Only a worker's close can come before Show; a repeated close on the window's
+                // thread or one after a cancel leaves nothing for the next Show.
+                _closedBeforeShown = _dialog == null && !IsCanceled && fromWorker;
+                Invoke(d => d.Close());
+                _dialog = null;
+                _isIndeterminate = false;
+                _progressValue = 0;
+            };
+            if (fromWorker)
+                Application.Current.Dispatcher.BeginInvoke(close);
+            else
+                close();
         }
 
         /// <summary>
