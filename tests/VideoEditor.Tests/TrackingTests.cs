@@ -19,9 +19,12 @@ public class TrackingTests
     [Fact]
     public void TrackedBoxFollowsMovingShapeUntilItIsGone()
     {
-        // As ObjectDetection drives it: sensitivity, Initialize on the selected box, then ProcessNext per frame.
-        var tracker = new ObjectTracker(0.3);
-        tracker.Settings.Sensitivity = 0.3;
+        // As the program starts it (ObjectDetection cannot load under Mono): the tracker is made with
+        // the sensitivity of the options' default (10 / 66.7); Start auto-tracking runs
+        // ObjectDetection.Initialize, which sets the sensitivity and takes the selected box; then
+        // ProcessNext per frame.
+        var tracker = new ObjectTracker(10 / 66.7);
+        tracker.Settings.Sensitivity = 10 / 66.7;
         using (var first = Frame(60, 100))
             tracker.Initialize(first, new Rectangle(40, 80, 40, 40));
 
