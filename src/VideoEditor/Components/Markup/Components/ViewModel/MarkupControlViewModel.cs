@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Windows;
 using GuiLabs.Undo;
 using ___zalroto;
 using VideoEditor.Components.Markup.Components.Commands;
@@ -9,9 +12,10 @@ using VideoEditor.Components.Markup.Components.Model;
 using VideoEditor.Components.Markup.Drawing;
 using VideoEditor.Components.Markup.Types;
 using VideoEditor.Components.MediaPlayer.VideoControl;
+using VideoEditor.Components.VideoViewer;
+using VideoEditor.Log;
 using VideoEditor.Model;
 using VideoEditor.Model.ActiveObjectModel;
-using VideoEditor.Properties;
 
 namespace VideoEditor.Components.Markup.Components.ViewModel
 {
@@ -38,6 +42,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
 
             _eventController = EventControllerFactory.GetController(this);
             _eventController.AddHandler(typeof(CheckFrameForActiveObjectHandler), HandleCheckFrameForActiveObject);
+            _eventController.AddHandler(typeof(RequestActiveObjectsAreaRectHandler), HandleRequestActiveObjectsAreaRect);
         }
 
         #region Properties
@@ -135,9 +140,19 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         /// </summary>
         public bool TimelineSectionResizing { get; set; }
 
+        /// <summary>
+        /// Ten over the value the editor options keep (66.7 where none is stored).
+        /// </summary>
         public double TrackingSensitivity
         {
-            get { return Settings.Default.Sensitivity; }
+            get
+            {
+                double value;
+                var nfi = new NumberFormatInfo { NumberDecimalSeparator = ReservedStatics.blo("\u0011") };
+                if (!double.TryParse(XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("~JKPkM^\\TVQX"), ReservedStatics.blo("kM^\\TVQX")) as string, NumberStyles.Any, nfi, out value))
+                    value = 66.7;
+                return 10.0 / value;
+            }
         }
 
         #endregion
@@ -226,10 +241,13 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         }
 
         /// <summary>
-        /// From now on each new frame moves the selected markup to where its object is found.
+        /// From now on each new frame moves the selected markup to where its object is found,
+        /// once the tracking has taken the object at the current frame.
         /// </summary>
         public void StartAutoTracking()
         {
+            if (!SelectedMarkupItem.ObjectDetection.Initialize())
+                return;
             IsAutoTracking = true;
             _eventController.RaiseEvent(typeof(MarkupControlStatusHandler), this,
                 new TrackingModeEventArgs { IsAutoTracking = IsAutoTracking, IsManualTracking = IsManualTracking });
@@ -300,6 +318,26 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         {
             var args = (CheckFrameEventArgs)e;
             args.CanRead = _markupMapViewModel.CheckFrameForActiveObject(args.ActiveObject.ID);
+        }
+
+        /// <summary>
+        /// The viewer's "Show all" zoom: the bounds on the Canvy of the project's markup shapes
+        /// at every frame, empty when there are none.
+        /// </summary>
+        private void HandleRequestActiveObjectsAreaRect(object sender, EventArgs e)
+        {
+            var area = Rect.Empty;
+            if (_canvy != null)
+            {
+                var sections = _dataModel.Timelines.SelectMany(p => p.Timeline.Sections.OfType<MarkupSectionHotSpot>());
+                foreach (var element in sections.Where(p => p.MarkupElements != null).SelectMany(p => p.MarkupElements))
+                {
+                    var rect = element.BoundingRectangle;
+                    rect.Scale(_canvy.ActualWidth, _canvy.ActualHeight);
+                    area.Union(rect);
+                }
+            }
+            ((CropRectEventArgs)e).ActiveObjectsAreaRect = area;
         }
 
         #endregion
