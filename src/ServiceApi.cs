@@ -35,14 +35,6 @@ public sealed class ServiceApi
         return ServerInteractionModule.GetVolumeSerial(driveLetter);
     }
 
-    /// <summary>
-    /// Encodes a value with the given password, as stored settings keep it.
-    /// </summary>
-    public string ayy(string value, string password)
-    {
-        return ServerInteractionModule.Instance.EncodeRequest(value, password);
-    }
-
     public RegisterUserResult RegisterUser(string portal, string mail, string pwd)
     {
         return ServerInteractionModule.Instance.RegisterUser(portal, mail, pwd);
