@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using VideoEditor.Log;
-using VideoEditor.Model;
 
 namespace VideoEditor.Update
 {
@@ -29,25 +28,17 @@ namespace VideoEditor.Update
         public MainWindowModel MainWindowModel { get; set; }
 
         /// <summary>
-        /// Asks on a worker thread. A check the user asked for shows every answer; any other shows
-        /// only a newer version, and is not made while the update frequency is Never.
+        /// Asks on a worker thread and shows the answer.
         /// </summary>
         public void DoBeginUpdate(bool userRequest)
         {
-            if (!userRequest && SettingsProject.Instance.LauncherFrequency == EnumUpdateFrequency.Never)
-            {
-                return;
-            }
             string portal = SettingsProject.Instance.PortalAddress;
             string version = App.CurrentVersion;
             ThreadPool.QueueUserWorkItem(state =>
                 {
                     string link;
                     UpdatesStatus status = CheckUpdates(portal, version, out link);
-                    if (status == UpdatesStatus.Yes || userRequest)
-                    {
-                        ShowStatus(status, link);
-                    }
+                    ShowStatus(status, link);
                 });
         }
 
