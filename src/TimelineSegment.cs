@@ -90,34 +90,14 @@ public sealed partial class TimelineSegment : ViewModelBase
     private int _duration = 1;
 
     /// <summary>
-    /// Set while an undo puts old values back, so that they are not captured again.
+    /// Set while an undo puts old values back; nothing in this program undoes a segment.
     /// </summary>
-    public bool IsUndoing { get; set; }
+    private bool IsUndoing { get; set; }
 
     /// <summary>
-    /// Raised after the starting frame changed.
+    /// Nothing in this program listens to a segment's start.
     /// </summary>
-    public event EventHandler StartingFrameChanged
-    {
-        add { _startingFrameChanged += value; }
-        remove { _startingFrameChanged -= value; }
-    }
-
     private void OnStartingFrameChanged()
     {
-        // A handler that moves the segment again is not told twice.
-        if (_isNotifying)
-            return;
-        _isNotifying = true;
-        try
-        {
-            var handler = _startingFrameChanged;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
-        }
-        finally
-        {
-            _isNotifying = false;
-        }
     }
 }

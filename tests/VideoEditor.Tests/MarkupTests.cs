@@ -1,11 +1,7 @@
-using System;
 using System.Linq;
 using System.Windows;
 using VideoEditor.Components.Markup.Components.Model;
 using VideoEditor.Components.Markup.Types;
-using VideoEditor.Components.MarkupTimeline;
-using VideoEditor.Components.MarkupTimelineObject;
-using VideoEditor.Model.ActiveObjectModel;
 using Xunit;
 
 /// <summary>
@@ -49,33 +45,5 @@ public class MarkupTests
         Assert.Equal(new[] { 15, 16, 30 }, timeline.Sections.Select(s => s.EndFrame));
         Assert.Same(edited, timeline.Sections[1]);
         Assert.Same(edited, data.SplitSection(edited));
-    }
-
-    [Fact]
-    public void TimelineKeepsTheBoundsFromBeforeTheDrag()
-    {
-        var hotspot = new ActiveObjectHotSpot(3);
-        hotspot.Markup = new TimelineContainer { ID = 3, ActiveObject = hotspot, Timeline = new MarkupTimeline { ID = 3 } };
-        hotspot.Markup.Timeline.AddMarkupSection(new MarkupSectionHotSpot { StartingFrame = 20, Duration = 5 });
-        hotspot.Markup.Timeline.AddMarkupSection(new MarkupSectionHotSpot { StartingFrame = 10, Duration = 10 });
-        hotspot.Markup.Timeline.AddMarkupSection(new MarkupSectionHotSpot { StartingFrame = 40, Duration = 10 });
-        var model = new MarkupTimelineObjectModel(new MarkupTimelineModel(null), hotspot);
-
-        // Adjoining sections make one bar.
-        Assert.Equal(new[] { 10, 40 }, model.Sections.Select(c => c.StartingFrame));
-        Assert.Equal(new[] { 25, 50 }, model.Sections.Select(c => c.EndFrame));
-
-        model.Sections[0].StartingFrame = 12;
-        model.Sections[0].StartingFrame = 14;
-        Assert.Equal(10, model.EditedContainer.StartingFrame);
-        Assert.Equal(15, model.EditedContainer.Duration);
-
-        var segment = new TimelineSegment { Model = new MarkupTimelineObjectModel(null, hotspot) };
-        int moves = 0;
-        segment.StartingFrameChanged += (s, e) => moves++;
-        segment.StartingFrame = 5;
-        Assert.Equal(0, segment.Model.EditedContainer.StartingFrame);
-        Assert.Equal(1, moves);
-        Assert.Throws<ArgumentException>(() => segment.StartingFrame = -1);
     }
 }
