@@ -1,5 +1,5 @@
 // Stand-in for the web portal: sign-in and registration (answers that cannot carry a valid
-// signature), licence endpoints that always refuse, widget and upload endpoints that keep
+// signature), key registration that always refuses, widget and upload endpoints that keep
 // their data in memory, the editor's update source and plain help, support and download pages.
 // Requests are served one at a time.
 using System;
@@ -116,7 +116,6 @@ namespace Portal
                 case "/user_control/user_register.php":
                     answer = Register(PortalProtocol.ParseForm(PortalProtocol.Encoding.GetString(body)));
                     break;
-                case "/user_control/user_access.php":
                 case "/user_control/register_key.php":
                     answer = RefuseLicence(PortalProtocol.ParseForm(PortalProtocol.Encoding.GetString(body)));
                     break;
@@ -187,7 +186,7 @@ namespace Portal
                 result, PortalProtocol.DecodeField(form, "magic_number")), "\n\n");
         }
 
-        /// <summary>The user status and key registration answers are always a refusal.</summary>
+        /// <summary>The key registration answer is always a refusal.</summary>
         private static string RefuseLicence(Dictionary<string, string> form)
         {
             return PortalProtocol.SignedAnswer("UnknownUser" + PortalProtocol.DecodeField(form, "magicnumber"), "\n");
