@@ -9,6 +9,7 @@ using System.Windows.Threading;
 using WPFMediaKit.DirectShow.Controls;
 using WPFMediaKit.DirectShow.MediaPlayers;
 using VideoEditor.Model;
+using VideoEditor.Model.GumModel;
 using System.Windows.Media;
 
 namespace VideoEditor.Components.MediaPlayer.VideoControl
