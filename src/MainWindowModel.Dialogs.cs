@@ -16,11 +16,6 @@ namespace VideoEditor
             InitializeMarkerCommands();
         }
 
-        /// <summary>
-        /// Creates the marker command (MainWindowModel.Markers.cs).
-        /// </summary>
-        partial void InitializeMarkerCommands();
-
         public PropertyDialogModel PropertyDialogModel { get; private set; }
 
         public ICommand ChangeProjectSettingsCommand { get; private set; }

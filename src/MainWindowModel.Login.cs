@@ -11,7 +11,7 @@ namespace VideoEditor
     /// </summary>
     public sealed partial class MainWindowModel
     {
-        partial void InitializeLogin()
+        private void InitializeLogin()
         {
             LoginWindowModel = new LoginWindowModel(this);
             ShowLoginWindowCommand = new RelayCommand(p => ShowLoginWindow(p is LoginWindowMode ? (LoginWindowMode)p : LoginWindowMode.Login));

@@ -4,12 +4,11 @@ namespace VideoEditor
 {
     /// <summary>
     /// The selection of the project's hotspot marker. SelectMarkerWindow is declared in
-    /// CommandManagerFacade.cs, beside commands that need the markup and timeline models; this file
-    /// joins the build with it.
+    /// CommandManagerFacade.cs.
     /// </summary>
     public sealed partial class MainWindowModel
     {
-        partial void InitializeMarkerCommands()
+        private void InitializeMarkerCommands()
         {
             ShowSelectMarkerCommand = new ShowSelectMarkerCommand(this);
         }

@@ -14,11 +14,6 @@ namespace VideoEditor
         private bool _showWelcomeScreen;
         private bool _welcomeScreenVisible;
 
-        /// <summary>
-        /// Creates the preview command (MainWindowModel.Preview.cs).
-        /// </summary>
-        partial void InitializePreview();
-
         private void InitializeMisc()
         {
             InitializePreview();

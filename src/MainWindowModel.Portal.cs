@@ -23,12 +23,6 @@ namespace VideoEditor
         private ServiceData _popupServiceData;
         private Visibility _showServicePopupMessage = Visibility.Collapsed;
 
-        /// <summary>
-        /// Creates the login window's model and the login and logout commands
-        /// (MainWindowModel.Login.cs).
-        /// </summary>
-        partial void InitializeLogin();
-
         private void InitializePortal()
         {
             SettingsProject settings = SettingsProject.Instance;

@@ -3,12 +3,11 @@ using VideoEditor.Commands;
 namespace VideoEditor
 {
     /// <summary>
-    /// The preview command, which reads the licence state (VideoEditorData); this file joins the
-    /// build with it.
+    /// The preview command, which reads the licence state (VideoEditorData).
     /// </summary>
     public sealed partial class MainWindowModel
     {
-        partial void InitializePreview()
+        private void InitializePreview()
         {
             PreviewCommand = new PreviewCommand(this);
         }

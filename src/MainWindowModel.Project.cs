@@ -29,11 +29,6 @@ namespace VideoEditor
             InitializeProjectCommands();
         }
 
-        /// <summary>
-        /// Creates the other project commands (MainWindowModel.ProjectCommands.cs).
-        /// </summary>
-        partial void InitializeProjectCommands();
-
         #region Properties
 
         /// <summary>

@@ -4,8 +4,7 @@ using VideoEditor.Log;
 namespace VideoEditor
 {
     /// <summary>
-    /// The project commands that need the video viewer, the markup, the settings or the newer
-    /// command base; this file joins the build once those are in.
+    /// The new, open, save and export project commands.
     /// </summary>
     public sealed partial class MainWindowModel
     {
@@ -17,7 +16,7 @@ namespace VideoEditor
             get { return SettingsProject.Instance.LastSavePath; }
         }
 
-        partial void InitializeProjectCommands()
+        private void InitializeProjectCommands()
         {
             NewProjectCommand = new NewProjectCommand(this);
             OpenProjectCommand = new OpenProjectCommand(this);

@@ -12,7 +12,7 @@ namespace VideoEditor.Model
     /// </summary>
     public sealed partial class VideoFile
     {
-        partial void ReadMediaInfo()
+        private void ReadMediaInfo()
         {
             InfoParameters.Clear();
             if (_uri == null || !_uri.IsFile || !File.Exists(_uri.LocalPath))

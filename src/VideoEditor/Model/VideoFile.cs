@@ -67,10 +67,5 @@ namespace VideoEditor.Model
         public List<Frame> Frames { get; private set; }
 
         public List<InfoParametersRecord> InfoParameters { get; private set; }
-
-        /// <summary>
-        /// Reads the media information of the file (VideoFile.MediaInfo.cs).
-        /// </summary>
-        partial void ReadMediaInfo();
     }
 }
