@@ -3,6 +3,7 @@ namespace VideoEditor.ServerInteraction {
         RegisterSuccess,
         UnknownUser,
         UnknownKey,
+        ExceededKey,
         ReservedKey,
         ExhaustedKey,
         Error,
