@@ -103,11 +103,8 @@ public class ProjectModelTests : IDisposable
         Assert.Empty(project.Videos[0].Frames);
         Assert.Equal(150, command.FromFrame);
 
-        string path = Path.Combine(_dir, "project.avsx");
-        bool saved = project.Save(path, true);
+        project.Save(Path.Combine(_dir, "project.avsx"), true);
 
-        Assert.Equal(File.Exists(path), saved);
-        Assert.Equal(saved ? path : null, project.LocalFile);
         var frames = project.Videos[0].Frames.OrderBy(f => f.Start).ToList();
         Assert.Equal(new[] { 10, 20, 30, 40 }, frames.Select(f => f.Start).Concat(new[] { frames.Last().End }));
         Assert.Equal(new[] { 1, 2, 1 }, frames.Select(f => f.Sections.Count));

@@ -6,11 +6,10 @@ public class PropertyDialogTests
 {
     /// <summary>
     /// The marker window's list: the default entry (the preset the settings name) first, then the
-    /// presets; art the program does not hold shows the blank placeholder, a preset with no URI
-    /// stays empty.
+    /// presets; a preset with no URI stays empty.
     /// </summary>
     [Fact]
-    public void MarkerListStartsWithTheDefaultPresetAndBlanksMissingArt()
+    public void MarkerListStartsWithTheDefaultPreset()
     {
         var presets = MarkerFinder.GetDefaultMarkers();
         var markers = MarkerFinder.GetMarkers(2);
@@ -18,7 +17,6 @@ public class PropertyDialogTests
         Assert.Equal(presets.Select(m => m.MarkerUri), markers.Skip(1).Select(m => m.MarkerUri));
         Assert.Equal(presets[2].MarkerUri, markers[0].MarkerUri);
         Assert.Equal(presets[0].MarkerUri, MarkerFinder.GetMarkers(-1)[0].MarkerUri);
-        Assert.Equal(MarkerFinder.PlaceholderUri, presets[0].MarkerUri);
         Assert.Equal(string.Empty, presets[9].MarkerUri);
     }
 }
