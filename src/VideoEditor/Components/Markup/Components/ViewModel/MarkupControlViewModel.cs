@@ -175,7 +175,10 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             foreach (var activeObject in project.ActiveObjects)
             {
                 if (activeObject.Markup != null)
+                {
+                    activeObject.Markup.Timeline.TimelineContainer = activeObject.Markup;
                     _dataModel.Timelines.Add(activeObject.Markup);
+                }
             }
 
             project.ActiveObjects.CollectionChanged += ActiveObjectsCollectionChanged;
