@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
@@ -12,7 +13,7 @@ namespace VideoEditor
     /// </summary>
     public partial class App : Application
     {
-        /// <summary>The project file named on the command line, opened at start-up.</summary>
+        /// <summary>The project file named on the command line, made absolute, opened at start-up.</summary>
         public static string StartupProjectPath { get; private set; }
 
         /// <summary>The portal user; MainWindowModel.User is the same object.</summary>
@@ -32,7 +33,7 @@ namespace VideoEditor
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            StartupProjectPath = e.Args.FirstOrDefault();
+            StartupProjectPath = e.Args.Select(Path.GetFullPath).FirstOrDefault();
             var window = new MainWindow();
             var model = new MainWindowModel(window);
             window.DataContext = model;

@@ -25,9 +25,10 @@ namespace VideoEditor
             SaveProjectCommand = new SaveProjectCommand(this);
             ExportProjectInfoCommand = new ExportProjectInfoCommand(this);
 
-            // Opens App.StartupProjectPath once the window is shown; without one it only installs
-            // the dialog-based open command.
-            MainWindow.Loaded += (sender, e) => OpenProjectHideDialogCommand.Execute(null);
+            // Opens App.StartupProjectPath once the window is shown; without one nothing runs, so
+            // the undo history starts empty.
+            if (!string.IsNullOrEmpty(App.StartupProjectPath))
+                MainWindow.Loaded += (sender, e) => OpenProjectHideDialogCommand.Execute(null);
         }
     }
 }
