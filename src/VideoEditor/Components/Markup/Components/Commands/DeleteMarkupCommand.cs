@@ -98,6 +98,8 @@ namespace VideoEditor.Components.Markup.Components.Commands
                 return;
             }
             MapViewModel.AddItem(_deletedItem);
+            // Selected again, as before the delete, so a redo deletes this object once more.
+            _model.RaiseSelectedItemChanged(_deletedItem);
         }
     }
 }

@@ -1178,7 +1178,10 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
 
         public void AddItem(MarkupItem markupItem)
         {
-            DataModel.AddMarkupTimeline(markupItem.MarkupElement.MarkupMap.MarkupSection.MarkupTimeline);
+            // The undo of the object's delete may have put its container back already.
+            if (DataModel[markupItem.ID] == null) {
+                DataModel.AddMarkupTimeline(markupItem.MarkupElement.MarkupMap.MarkupSection.MarkupTimeline);
+            }
             _container.Add(markupItem);
             UpdateHotspotLayout();
         }
