@@ -12,5 +12,13 @@ namespace VideoEditor.Commands
             : base(model)
         {
         }
+
+        /// <summary>
+        /// The scenario commands work on the selected video, so none runs without one.
+        /// </summary>
+        public override bool CanExecute(object parameter)
+        {
+            return Model.Project != null && Model.Project.Videos.SelectedItem != null;
+        }
     }
 }
