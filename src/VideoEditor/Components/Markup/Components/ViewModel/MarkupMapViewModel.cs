@@ -679,7 +679,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                     !_viewModel.IsManualTracking && SelectedMarkupItem != null &&
                     SelectedMarkupItem.Shape != null &&
                     !SelectedMarkupItem.IsHidden &&
-                    !SelectedMarkupItem.ActiveObject.IsLocked) {
+                    (SelectedMarkupItem.ActiveObject == null || !SelectedMarkupItem.ActiveObject.IsLocked)) {
                     var point = e.GetPosition(_canvy);
                     var shape = SelectedMarkupItem.Shape;
                     var pointInVertices = shape.Points.Count(p => (p.HitTest(point) != null)) != 0;
