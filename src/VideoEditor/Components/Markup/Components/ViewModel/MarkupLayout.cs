@@ -264,14 +264,14 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                     elementToUpdate.MarkupMap = element.MarkupMap;
 
                     // Requires the chain from section to timeline to container to be non-null.
-                    // Unlike CreateHotspot, this path does not check ActiveObject for null before
-                    // reading IsLocked.
+                    // As in CreateHotspot, a container without an active object leaves the
+                    // outline unlocked and without an item.
                     MarkupSectionHotSpot section = element.MarkupMap.MarkupSection;
                     var timeline = section.MarkupTimeline;
                     var timelinecontainer = timeline.TimelineContainer;
                     var currentMarkupItem = timelinecontainer.ActiveObject;
-                    poly.IsLocked = currentMarkupItem.IsLocked;
-                    MarkupItem mitem = Container[element.ID];
+                    poly.IsLocked = currentMarkupItem != null && currentMarkupItem.IsLocked;
+                    MarkupItem mitem = currentMarkupItem != null ? Container[element.ID] : null;
                     if (mitem != null)
                     {
                         if (ShowAttachedObjects)
