@@ -710,8 +710,6 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                         mitem.HideItem();
                     if (mitem.IsOnTime && ViewModel.MediaElement.IsPlaying)
                         mitem.Visibility = Visibility.Hidden;
-                    // The item always ends hidden, whatever the checks above set.
-                    mitem.Visibility = Visibility.Hidden;
 
                     // The selected container item is passed back to the view model so the
                     // selection follows the newly created item object.
