@@ -657,6 +657,9 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             {
                 if (Forbidden.Contains(section.ID))
                     continue;
+                // Read before the rebuild: CreateOnTime removes the old item from the container,
+                // which clears the container's selection when that item was selected.
+                MarkupItem selectedItem = Container.SelectedItem;
                 // Every existing overlay ends up removed and created again. A sidebar is rebuilt
                 // straight away; for other overlays a corrective move runs first.
                 if (_createdOnTime.ContainsKey(section.ID))
@@ -713,7 +716,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
 
                     // The selected container item is passed back to the view model so the
                     // selection follows the newly created item object.
-                    if (Container.SelectedItem != null && mitem.ID == Container.SelectedItem.ID)
+                    if (selectedItem != null && mitem.ID == selectedItem.ID)
                     {
                         ViewModel.SelectedMarkupItem = mitem;
                     }
