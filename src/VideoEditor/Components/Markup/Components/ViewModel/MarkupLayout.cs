@@ -31,6 +31,11 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         /// </summary>
         private readonly Dictionary<int, CanvyFigure> _createdOnTime;
         /// <summary>
+        /// The click handler each timed overlay's content holds, keyed by section ID, so that a
+        /// rebuild takes the previous one off before adding its own.
+        /// </summary>
+        private readonly Dictionary<int, MouseButtonEventHandler> _onTimeContentHandlers;
+        /// <summary>
         /// Hotspot state of the last drawn frame: the element as it was drawn, its polygon on the
         /// canvas, and the container item it maps to (null when the container had none). It is
         /// compared against the next frame so unchanged outlines can be moved instead of rebuilt.
@@ -43,6 +48,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         public MarkupLayout()
         {
             _createdOnTime = new Dictionary<int, CanvyFigure>();
+            _onTimeContentHandlers = new Dictionary<int, MouseButtonEventHandler>();
             _prevFrameElements = new List<Tuple<MarkupElement, CanvyPoly, MarkupItem>>();
             _attachedObjects = new Dictionary<int, CanvyFigure>();
 
@@ -825,14 +831,21 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             Container.Add(item);
 
             var contentElement = element.Content;
-            // Clicking the overlay content selects the new item. The handler is added each time a
-            // figure is created, so repeated rebuilds attach more handlers to the same content.
+            // Clicking the overlay content selects the new item. The handler of the previous
+            // build is taken off first, so the content holds one such handler.
             if (contentElement != null)
-                contentElement.PreviewMouseDown +=
+            {
+                MouseButtonEventHandler previous;
+                if (_onTimeContentHandlers.TryGetValue(item.ID, out previous))
+                    contentElement.PreviewMouseDown -= previous;
+                MouseButtonEventHandler handler =
                     (e, a) =>
                     {
                         ViewModel.SelectedMarkupItem = item;
                     };
+                _onTimeContentHandlers[item.ID] = handler;
+                contentElement.PreviewMouseDown += handler;
+            }
 
             foreach (CanvyPoint point in figure.Points)
             {
