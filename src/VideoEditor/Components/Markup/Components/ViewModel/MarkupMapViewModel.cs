@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -968,13 +969,21 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             var center = figure.Center;
             item.Anchor = new Thickness(center.X, center.Y, 0, 0);
 
-            // Register for locking event
+            // Register for locking event, once: a handler added before is taken off first
             if (item.ActiveObject != null) {
-                item.ActiveObject.PropertyChanged += (sender, e) => {
-                    if (e.PropertyName == VideoEditor.Model.ActiveObjectModel.ActiveObject.IsLockedPropertyName) {
-                        item.Shape.IsLocked = item.ActiveObject.IsLocked;
-                    }
-                };
+                item.ActiveObject.PropertyChanged -= ActiveObjectPropertyChanged;
+                item.ActiveObject.PropertyChanged += ActiveObjectPropertyChanged;
+            }
+        }
+
+        void ActiveObjectPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == VideoEditor.Model.ActiveObjectModel.ActiveObject.IsLockedPropertyName) {
+                var activeObject = (ActiveObject)sender;
+                var item = _container == null ? null : _container[activeObject.ID];
+                if (item != null && item.Shape != null) {
+                    item.Shape.IsLocked = activeObject.IsLocked;
+                }
             }
         }
 
