@@ -385,7 +385,8 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                     CheckFixMarkupItem(SelectedMarkupItem);
                 }
             }
-            catch (Exception) {         
+            catch (Exception ex) {
+                VideoEditor.Log.VideoEditorLog.WriteException(ex);
             }
         }
 
