@@ -132,14 +132,15 @@ namespace VideoEditor.Components.Markup.Drawing
 			set
 			{
 				// IsCreating stays set while all four corners are rewritten so each corner move
-				// does not trigger the others to adjust mid-update.
+				// does not trigger the others to adjust mid-update; its value before is restored.
+				var old = IsCreating;
 				IsCreating = true;
 				var rect = new Rect(_rectangle.Rect.X, _rectangle.Rect.Y, value, _rectangle.Rect.Height);
 				_tl.Coordinates = rect.TopLeft;
 				_tr.Coordinates = rect.TopRight;
 				_br.Coordinates = rect.BottomRight;
 				_bl.Coordinates = rect.BottomLeft;
-				IsCreating = false;
+				IsCreating = old;
 				UpdateGeometry();
 			}
 		}
@@ -149,13 +150,14 @@ namespace VideoEditor.Components.Markup.Drawing
 			get { return _rectangle.Rect.Height; }
 			set
 			{
+				var old = IsCreating;
 				IsCreating = true;
 				var rect = new Rect(_rectangle.Rect.X, _rectangle.Rect.Y, _rectangle.Rect.Width, value);
 				_tl.Coordinates = rect.TopLeft;
 				_tr.Coordinates = rect.TopRight;
 				_br.Coordinates = rect.BottomRight;
 				_bl.Coordinates = rect.BottomLeft;
-				IsCreating = false;
+				IsCreating = old;
 				UpdateGeometry();
 			}
 		}
@@ -264,6 +266,7 @@ namespace VideoEditor.Components.Markup.Drawing
 			// Each side is kept at least two vertex sizes long; the rectangle grows right and down
 			// from its top-left corner.
 			var min = 2 * Canvy.DefaultVertexSize;
+			var old = IsCreating;
 			IsCreating = true;
 
 			if(rect.Width < min)
@@ -284,7 +287,7 @@ namespace VideoEditor.Components.Markup.Drawing
 				_bl.Coordinates = rect.BottomLeft;
 			}
 
-			IsCreating = false;
+			IsCreating = old;
 		}
 	}
 }
