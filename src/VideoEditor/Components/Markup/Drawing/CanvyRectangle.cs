@@ -105,7 +105,8 @@ namespace VideoEditor.Components.Markup.Drawing
 			get { return _rectangle.Rect.Location; }
 			set
 			{
-				// Setting the same location is a no-op and raises no ShapeMoved.
+				// Setting the same location is a no-op and raises no ShapeMoved; nor does a set
+				// while IsCreating is on (Move raises the event itself).
 				if(Point.Equals(_rectangle.Rect.Location, value)) return;
 				var rect = _rectangle.Rect;
 				_rectangle.Rect = new Rect(value.X, value.Y, rect.Width, rect.Height);
@@ -117,7 +118,7 @@ namespace VideoEditor.Components.Markup.Drawing
 				_bl.Coordinates = rect.BottomLeft;
 
 				UpdateGeometry();
-				RaiseShapeMoved();
+				if(!IsCreating) RaiseShapeMoved();
 			}
 		}
 
@@ -235,14 +236,13 @@ namespace VideoEditor.Components.Markup.Drawing
 		public override void Move(Point offset, bool raiseEvent = true)
 		{
 			// IsCreating is set so the Coordinates setter's corner moves do not run the resize
-			// handlers.
+			// handlers and the setter does not raise ShapeMoved.
 			IsCreating = true;
 			Coordinates = new Point(Coordinates.X + offset.X, Coordinates.Y + offset.Y);
 			IsCreating = false;
 			UpdateGeometry();
 
-			// When raiseEvent is false, the Coordinates setter still raises ShapeMoved if the
-			// location changed.
+			// ShapeMoved is raised once, here, and only when raiseEvent is true.
 			if(raiseEvent) RaiseShapeMoved();
 		}
 
