@@ -42,6 +42,7 @@ namespace VideoEditor.Components.MarkupTimelineObject
 
                     _startingFrame = value;
                     OnPropertyChanged("StartingFrame");
+                    OnPropertyChanged("EndFrame");
                     OnSectionChanged();
                 }
             }
@@ -66,6 +67,7 @@ namespace VideoEditor.Components.MarkupTimelineObject
 
                     _duration = value;
                     OnPropertyChanged("Duration");
+                    OnPropertyChanged("EndFrame");
                     OnSectionChanged();
                 }
             }
