@@ -105,7 +105,8 @@ namespace VideoEditor.Components.Markup.Drawing
 			get { return _rectangle.Rect.Location; }
 			set
 			{
-				// Setting the same location is a no-op and raises no ShapeMoved.
+				// Setting the same location is a no-op and raises no ShapeMoved; nor does a set
+				// while IsCreating is on (Move raises the event itself).
 				if(Point.Equals(_rectangle.Rect.Location, value)) return;
 				var rect = _rectangle.Rect;
 				_rectangle.Rect = new Rect(value.X, value.Y, rect.Width, rect.Height);
@@ -117,7 +118,7 @@ namespace VideoEditor.Components.Markup.Drawing
 				_bl.Coordinates = rect.BottomLeft;
 
 				UpdateGeometry();
-				RaiseShapeMoved();
+				if(!IsCreating) RaiseShapeMoved();
 			}
 		}
 
@@ -132,14 +133,15 @@ namespace VideoEditor.Components.Markup.Drawing
 			set
 			{
 				// IsCreating stays set while all four corners are rewritten so each corner move
-				// does not trigger the others to adjust mid-update.
+				// does not trigger the others to adjust mid-update; its value before is restored.
+				var old = IsCreating;
 				IsCreating = true;
 				var rect = new Rect(_rectangle.Rect.X, _rectangle.Rect.Y, value, _rectangle.Rect.Height);
 				_tl.Coordinates = rect.TopLeft;
 				_tr.Coordinates = rect.TopRight;
 				_br.Coordinates = rect.BottomRight;
 				_bl.Coordinates = rect.BottomLeft;
-				IsCreating = false;
+				IsCreating = old;
 				UpdateGeometry();
 			}
 		}
@@ -149,13 +151,14 @@ namespace VideoEditor.Components.Markup.Drawing
 			get { return _rectangle.Rect.Height; }
 			set
 			{
+				var old = IsCreating;
 				IsCreating = true;
 				var rect = new Rect(_rectangle.Rect.X, _rectangle.Rect.Y, _rectangle.Rect.Width, value);
 				_tl.Coordinates = rect.TopLeft;
 				_tr.Coordinates = rect.TopRight;
 				_br.Coordinates = rect.BottomRight;
 				_bl.Coordinates = rect.BottomLeft;
-				IsCreating = false;
+				IsCreating = old;
 				UpdateGeometry();
 			}
 		}
@@ -233,14 +236,13 @@ namespace VideoEditor.Components.Markup.Drawing
 		public override void Move(Point offset, bool raiseEvent = true)
 		{
 			// IsCreating is set so the Coordinates setter's corner moves do not run the resize
-			// handlers.
+			// handlers and the setter does not raise ShapeMoved.
 			IsCreating = true;
 			Coordinates = new Point(Coordinates.X + offset.X, Coordinates.Y + offset.Y);
 			IsCreating = false;
 			UpdateGeometry();
 
-			// When raiseEvent is false, the Coordinates setter still raises ShapeMoved if the
-			// location changed.
+			// ShapeMoved is raised once, here, and only when raiseEvent is true.
 			if(raiseEvent) RaiseShapeMoved();
 		}
 
@@ -264,6 +266,7 @@ namespace VideoEditor.Components.Markup.Drawing
 			// Each side is kept at least two vertex sizes long; the rectangle grows right and down
 			// from its top-left corner.
 			var min = 2 * Canvy.DefaultVertexSize;
+			var old = IsCreating;
 			IsCreating = true;
 
 			if(rect.Width < min)
@@ -284,7 +287,7 @@ namespace VideoEditor.Components.Markup.Drawing
 				_bl.Coordinates = rect.BottomLeft;
 			}
 
-			IsCreating = false;
+			IsCreating = old;
 		}
 	}
 }

@@ -31,6 +31,11 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         /// </summary>
         private readonly Dictionary<int, CanvyFigure> _createdOnTime;
         /// <summary>
+        /// The click handler each timed overlay's content holds, keyed by section ID, so that a
+        /// rebuild takes the previous one off before adding its own.
+        /// </summary>
+        private readonly Dictionary<int, MouseButtonEventHandler> _onTimeContentHandlers;
+        /// <summary>
         /// Hotspot state of the last drawn frame: the element as it was drawn, its polygon on the
         /// canvas, and the container item it maps to (null when the container had none). It is
         /// compared against the next frame so unchanged outlines can be moved instead of rebuilt.
@@ -43,6 +48,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         public MarkupLayout()
         {
             _createdOnTime = new Dictionary<int, CanvyFigure>();
+            _onTimeContentHandlers = new Dictionary<int, MouseButtonEventHandler>();
             _prevFrameElements = new List<Tuple<MarkupElement, CanvyPoly, MarkupItem>>();
             _attachedObjects = new Dictionary<int, CanvyFigure>();
 
@@ -264,14 +270,14 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                     elementToUpdate.MarkupMap = element.MarkupMap;
 
                     // Requires the chain from section to timeline to container to be non-null.
-                    // Unlike CreateHotspot, this path does not check ActiveObject for null before
-                    // reading IsLocked.
+                    // As in CreateHotspot, a container without an active object leaves the
+                    // outline unlocked and without an item.
                     MarkupSectionHotSpot section = element.MarkupMap.MarkupSection;
                     var timeline = section.MarkupTimeline;
                     var timelinecontainer = timeline.TimelineContainer;
                     var currentMarkupItem = timelinecontainer.ActiveObject;
-                    poly.IsLocked = currentMarkupItem.IsLocked;
-                    MarkupItem mitem = Container[element.ID];
+                    poly.IsLocked = currentMarkupItem != null && currentMarkupItem.IsLocked;
+                    MarkupItem mitem = currentMarkupItem != null ? Container[element.ID] : null;
                     if (mitem != null)
                     {
                         if (ShowAttachedObjects)
@@ -657,6 +663,9 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             {
                 if (Forbidden.Contains(section.ID))
                     continue;
+                // Read before the rebuild: CreateOnTime removes the old item from the container,
+                // which clears the container's selection when that item was selected.
+                MarkupItem selectedItem = Container.SelectedItem;
                 // Every existing overlay ends up removed and created again. A sidebar is rebuilt
                 // straight away; for other overlays a corrective move runs first.
                 if (_createdOnTime.ContainsKey(section.ID))
@@ -710,12 +719,10 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                         mitem.HideItem();
                     if (mitem.IsOnTime && ViewModel.MediaElement.IsPlaying)
                         mitem.Visibility = Visibility.Hidden;
-                    // The item always ends hidden, whatever the checks above set.
-                    mitem.Visibility = Visibility.Hidden;
 
                     // The selected container item is passed back to the view model so the
                     // selection follows the newly created item object.
-                    if (Container.SelectedItem != null && mitem.ID == Container.SelectedItem.ID)
+                    if (selectedItem != null && mitem.ID == selectedItem.ID)
                     {
                         ViewModel.SelectedMarkupItem = mitem;
                     }
@@ -824,14 +831,21 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             Container.Add(item);
 
             var contentElement = element.Content;
-            // Clicking the overlay content selects the new item. The handler is added each time a
-            // figure is created, so repeated rebuilds attach more handlers to the same content.
+            // Clicking the overlay content selects the new item. The handler of the previous
+            // build is taken off first, so the content holds one such handler.
             if (contentElement != null)
-                contentElement.PreviewMouseDown +=
+            {
+                MouseButtonEventHandler previous;
+                if (_onTimeContentHandlers.TryGetValue(item.ID, out previous))
+                    contentElement.PreviewMouseDown -= previous;
+                MouseButtonEventHandler handler =
                     (e, a) =>
                     {
                         ViewModel.SelectedMarkupItem = item;
                     };
+                _onTimeContentHandlers[item.ID] = handler;
+                contentElement.PreviewMouseDown += handler;
+            }
 
             foreach (CanvyPoint point in figure.Points)
             {
