@@ -1,8 +1,11 @@
+using System;
 using System.IO;
 using System.Text;
 using VideoEditor.Log;
 using VideoEditor.Model;
 using VideoEditor.Properties;
+using VideoEditor.Resources;
+using VideoEditor.ServerInteraction;
 using Xunit;
 
 public class SettingsTests
@@ -22,6 +25,16 @@ public class SettingsTests
             Assert.Equal("user@portal.test", read.LastUserMail);
             Assert.Equal("secret", read.LastUserPwd);
             Assert.DoesNotContain("user@portal.test", File.ReadAllText(file));
+
+            // The remembered password is not stored in the old reversible form, and a file
+            // written in that form still reads back.
+            string stored = (string)XmlSettingsProgram.GetValueParameter("MainSettings", "LastUserPwd");
+            string oldDecoding = null;
+            try { oldDecoding = ServerInteractionModule.Instance.DecodeResponse(stored, LocalizedStrings.ProductFileName); } catch (FormatException) { }
+            Assert.NotEqual("secret", oldDecoding);
+            XmlSettingsProgram.WriteParameters("MainSettings", "LastUserPwd", ServerInteractionModule.Instance.EncodeRequest("old", LocalizedStrings.ProductFileName));
+            read.ReadFromXmlFile();
+            Assert.Equal("old", read.LastUserPwd);
         }
         finally
         {

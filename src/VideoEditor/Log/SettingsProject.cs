@@ -3,6 +3,8 @@ namespace VideoEditor.Log
     using System;
     using System.Globalization;
     using System.IO;
+    using System.Security.Cryptography;
+    using System.Text;
     using System.Threading;
     using System.Windows;
 
@@ -174,7 +176,7 @@ namespace VideoEditor.Log
             {
                 LastUserPwd = string.Empty;
             }
-            XmlSettingsProgram.WriteParameters("MainSettings", "LastUserPwd", ServerInteractionModule.Instance.EncodeRequest(LastUserPwd, LocalizedStrings.ProductFileName));
+            XmlSettingsProgram.WriteParameters("MainSettings", "LastUserPwd", Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(LastUserPwd), null, DataProtectionScope.CurrentUser)));
             XmlSettingsProgram.WriteParameters("MainSettings", "SavePwd", SavePwd.ToString());
 
             XmlSettingsProgram.WriteParameters("OpenedProjectFiles", "LastSavePath", LastSavePath);
@@ -292,7 +294,15 @@ namespace VideoEditor.Log
                 val = (string)obj;
                 try
                 {
-                    val = ServerInteractionModule.Instance.DecodeResponse((string)val, LocalizedStrings.ProductFileName);
+                    try
+                    {
+                        val = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(val), null, DataProtectionScope.CurrentUser));
+                    }
+                    catch
+                    {
+                        // A file written before the password was protected holds the old encoding.
+                        val = ServerInteractionModule.Instance.DecodeResponse((string)val, LocalizedStrings.ProductFileName);
+                    }
                 }
                 catch
                 {
