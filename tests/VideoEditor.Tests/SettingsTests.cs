@@ -11,19 +11,20 @@ using Xunit;
 public class SettingsTests
 {
     [Fact]
-    public void SettingsProjectKeepsAccountAndPortalAddress()
+    public void SettingsProjectKeepsAccountPortalAddressAndPanelWidth()
     {
         string file = XmlSettingsProgram.FilePath;
         string saved = File.Exists(file) ? File.ReadAllText(file) : null;
         try
         {
-            new SettingsProject { PortalAddress = "http://127.0.0.1:1", LastUserMail = "user@portal.test", LastUserPwd = "secret" }.WriteToXmlFile();
+            new SettingsProject { PortalAddress = "http://127.0.0.1:1", LastUserMail = "user@portal.test", LastUserPwd = "secret", LeftPanelSize = 312.5 }.WriteToXmlFile();
             var read = new SettingsProject();
             read.ReadFromXmlFile();
 
             Assert.Equal("http://127.0.0.1:1", read.PortalAddress);
             Assert.Equal("user@portal.test", read.LastUserMail);
             Assert.Equal("secret", read.LastUserPwd);
+            Assert.Equal(312.5, read.LeftPanelSize);
             Assert.DoesNotContain("user@portal.test", File.ReadAllText(file));
 
             // The remembered password is not stored in the old reversible form, and a file

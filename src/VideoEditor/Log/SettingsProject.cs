@@ -242,7 +242,7 @@ namespace VideoEditor.Log
             {
                 try
                 {
-                    _leftPanelSize = Convert.ToInt32(obj);
+                    _leftPanelSize = Convert.ToDouble(obj, CultureInfo.InvariantCulture);
                 }
                 catch
                 {
