@@ -79,14 +79,20 @@ public class TrackingTests
         Assert.Equal(20, center.Y, 1);
     }
 
+    /// <summary>
+    /// Places are checked against the running average of all stored places (here (130, 110), with
+    /// deviations of about 24.5 and 8.2): a place that keeps to the motion is kept, a far one falls
+    /// back to the average.
+    /// </summary>
     [Fact]
     public void VerifierKeepsNearPlacesAndFallsBackOnFarOnes()
     {
         var verifier = new Verifier(new TrackingData());
         verifier.Add(new Point(100, 100));
-        verifier.Add(new Point(110, 104));
+        verifier.Add(new Point(130, 110));
+        verifier.Add(new Point(160, 120));
 
-        Assert.Equal(new Point(130, 120), verifier.Check(new Point(130, 120)));
-        Assert.Equal(new Point(100, 100), verifier.Check(new Point(160, 100)));
+        Assert.Equal(new Point(170, 125), verifier.Check(new Point(170, 125)));
+        Assert.Equal(new Point(130, 110), verifier.Check(new Point(300, 110)));
     }
 }

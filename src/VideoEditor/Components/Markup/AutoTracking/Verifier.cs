@@ -60,7 +60,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
             _movingAverage = new Point(cx, cy);
             _stdev = new Point(stdx, stdy);
 
-            if (_positions.Count > 0)
+            if (_positions.Count == 1)
             {
                 _movingAverage = _positions[0];
                 _stdev = new Point(10, 10);
