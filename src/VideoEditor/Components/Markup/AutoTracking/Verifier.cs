@@ -45,7 +45,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
             var y = new double[_n];
             
             int i, k; 
-            for (i = _positions.Count - 1, k = 1; i > 0 && k <= _n; --i, ++k)
+            for (i = _positions.Count - 1, k = 1; i >= 0 && k <= _n; --i, ++k)
             {
                 x[_n - k] = _positions[i].X;
                 y[_n - k] = _positions[i].Y;
