@@ -242,7 +242,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
         public static List<Image<Bgr, byte>> GetTemplates(this Image<Bgr, byte> image, int minSize, int maxSize)
         {
             var list = new List<Image<Bgr, byte>>() { image };
-            var img = image.Clone();
+            var img = image;
 
             while (true)
             {
@@ -250,13 +250,14 @@ namespace VideoEditor.Components.Markup.AutoTracking
 
                 if (Math.Max(img.Width, img.Height) >= maxSize)
                 {
+                    img.Dispose();
                     break;
                 }
 
                 list.Add(img);
             }
 
-            img = image.Clone();
+            img = image;
 
             while (true)
             {
@@ -264,6 +265,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
 
                 if (Math.Min(img.Width, img.Height) < minSize)
                 {
+                    img.Dispose();
                     break;
                 }
 
