@@ -151,6 +151,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
 
             Image<Bgr, byte> verImg = _data.Frame2.Copy(verRect);
             double corrTest = Calc.Correlation(_data.ObjectImage0, verImg).Correlation;
+            verImg.Dispose();
             if (corrTest < _data.MinCorr)
             {
                 _objectLost = true;
