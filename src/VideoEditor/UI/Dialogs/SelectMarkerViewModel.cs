@@ -434,16 +434,17 @@ namespace VideoEditor.UI.Dialogs
         }
         /// <summary>
         /// FrameChanged is marshalled onto the window's dispatcher before the bitmap is converted,
-        /// because the BitmapSource is bound to the UI. _gif is read when the queued action runs,
-        /// so it may already be a newer instance or null.
+        /// because the BitmapSource is bound to the UI. The queued action reads the gif that raised
+        /// the event; a gif released in the meantime has no bitmap, so nothing is shown.
         /// </summary>
         private void GifFrameChanged(object sender, EventArgs e)
         {
+            var gif = (AnimatedGif)sender;
             SelectMarkerWindow.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (_gif.Bitmap == null)
+                if (gif.Bitmap == null)
                     return;
-                MarkerImageSource = AnimatedGif.ConvertToBitmapSource(_gif.Bitmap);
+                MarkerImageSource = AnimatedGif.ConvertToBitmapSource(gif.Bitmap);
             }));
         }
     }
