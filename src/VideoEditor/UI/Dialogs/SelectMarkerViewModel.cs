@@ -284,12 +284,13 @@ namespace VideoEditor.UI.Dialogs
                 _markerImageUri = value;
                 if (_markerImageUri != null)
                 {
-                    // Remembers the last non-null Uri so GifBadUri can go back to it.
-                    _prevMarkerImageUri = _markerImageUri;
                     _gif = new AnimatedGif();
                     _gif.BadUri += GifBadUri;
                     _gif.FrameChanged += GifFrameChanged;
                     _gif.Source = _markerImageUri;
+                    // Remembers the Uri once its gif is loaded (a bad one has already been put back
+                    // by GifBadUri), so GifBadUri can go back to the last good Uri.
+                    _prevMarkerImageUri = _markerImageUri;
                 }
                 OnPropertyChanged(() => MarkerImageUri);
             }
