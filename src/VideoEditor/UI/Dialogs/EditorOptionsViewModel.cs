@@ -204,11 +204,11 @@ namespace VideoEditor.UI.Dialogs
         this._markerImageUri = value;
         if (this._markerImageUri != (Uri) null)
         {
-          this._prevMarkerImageUri = this._markerImageUri;
           this._gif = new AnimatedGif();
           this._gif.BadUri += new EventHandler(this.GifBadUri);
           this._gif.FrameChanged += new EventHandler(this.GifFrameChanged);
           this._gif.Source = this._markerImageUri;
+          this._prevMarkerImageUri = this._markerImageUri;
         }
         this.OnPropertyChanged<Uri>((System.Linq.Expressions.Expression<Func<Uri>>) (() => this.MarkerImageUri));
       }
