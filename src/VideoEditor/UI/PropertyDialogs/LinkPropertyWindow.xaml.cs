@@ -190,7 +190,8 @@ namespace VideoEditor.UI.PropertyDialogs
                 return;
             }
 
-            if (plContent.LinkValue.IndexOf("http://") == -1 && plContent.LinkValue.IndexOf("www.") == -1)
+            // An address with any scheme (http:, https:, mailto:, ...) or a www. address is kept.
+            if (plContent.LinkValue.IndexOf(":") == -1 && plContent.LinkValue.IndexOf("www.") == -1)
                 plContent.LinkValue = "http://";
         }
 
