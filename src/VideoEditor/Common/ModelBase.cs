@@ -47,8 +47,9 @@ namespace VideoEditor.Common
 
 		public void OnPropertyChanged(string propertyName)
 		{
-			if (_propertyChanged != null)
-				_propertyChanged(this, new PropertyChangedEventArgs(propertyName));
+			PropertyChangedEventHandler handler = _propertyChanged;
+			if (handler != null)
+				handler(this, new PropertyChangedEventArgs(propertyName));
 		}
 		#endregion // Events
 	}
