@@ -284,12 +284,13 @@ namespace VideoEditor.UI.Dialogs
                 _markerImageUri = value;
                 if (_markerImageUri != null)
                 {
-                    // Remembers the last non-null Uri so GifBadUri can go back to it.
-                    _prevMarkerImageUri = _markerImageUri;
                     _gif = new AnimatedGif();
                     _gif.BadUri += GifBadUri;
                     _gif.FrameChanged += GifFrameChanged;
                     _gif.Source = _markerImageUri;
+                    // Remembers the Uri once its gif is loaded (a bad one has already been put back
+                    // by GifBadUri), so GifBadUri can go back to the last good Uri.
+                    _prevMarkerImageUri = _markerImageUri;
                 }
                 OnPropertyChanged(() => MarkerImageUri);
             }
@@ -434,16 +435,17 @@ namespace VideoEditor.UI.Dialogs
         }
         /// <summary>
         /// FrameChanged is marshalled onto the window's dispatcher before the bitmap is converted,
-        /// because the BitmapSource is bound to the UI. _gif is read when the queued action runs,
-        /// so it may already be a newer instance or null.
+        /// because the BitmapSource is bound to the UI. The queued action reads the gif that raised
+        /// the event; a gif released in the meantime has no bitmap, so nothing is shown.
         /// </summary>
         private void GifFrameChanged(object sender, EventArgs e)
         {
+            var gif = (AnimatedGif)sender;
             SelectMarkerWindow.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (_gif.Bitmap == null)
+                if (gif.Bitmap == null)
                     return;
-                MarkerImageSource = AnimatedGif.ConvertToBitmapSource(_gif.Bitmap);
+                MarkerImageSource = AnimatedGif.ConvertToBitmapSource(gif.Bitmap);
             }));
         }
     }

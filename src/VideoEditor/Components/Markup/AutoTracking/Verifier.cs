@@ -45,7 +45,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
             var y = new double[_n];
             
             int i, k; 
-            for (i = _positions.Count - 1, k = 1; i > 0 && k <= _n; --i, ++k)
+            for (i = _positions.Count - 1, k = 1; i >= 0 && k <= _n; --i, ++k)
             {
                 x[_n - k] = _positions[i].X;
                 y[_n - k] = _positions[i].Y;
@@ -60,7 +60,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
             _movingAverage = new Point(cx, cy);
             _stdev = new Point(stdx, stdy);
 
-            if (_positions.Count > 0)
+            if (_positions.Count == 1)
             {
                 _movingAverage = _positions[0];
                 _stdev = new Point(10, 10);
