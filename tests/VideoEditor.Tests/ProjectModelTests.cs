@@ -112,6 +112,17 @@ public class ProjectModelTests : IDisposable
     }
 
     [Fact]
+    public void WriteEndsEachSectionsFramesAtItsBounds()
+    {
+        // A section inside a longer frame, then one that ends inside a frame starting after it.
+        Assert.Equal("10-20:1 20-30:1,2 30-50:1", WrittenFrames(new ActiveObjectHotSpot(1), 10, 50, new ActiveObjectHotSpot(2), 20, 30));
+        Assert.Equal("10-40:2 40-50:1,2 50-60:1", WrittenFrames(new ActiveObjectHotSpot(1), 40, 60, new ActiveObjectHotSpot(2), 10, 50));
+        // The on-time pass splits the hotspot frames the same way.
+        Assert.Equal("10-20:1 20-30:1,2 30-50:1", WrittenFrames(new ActiveObjectHotSpot(1), 10, 50, new ActiveObjectOnTime(2), 20, 30));
+        Assert.Equal("10-40:2 40-50:1,2 50-60:1", WrittenFrames(new ActiveObjectHotSpot(1), 40, 60, new ActiveObjectOnTime(2), 10, 50));
+    }
+
+    [Fact]
     public void LoadRefusesMissingFilesAndOtherFormats()
     {
         string path = Path.Combine(_dir, "project.avsx");
@@ -150,6 +161,29 @@ public class ProjectModelTests : IDisposable
         project.Videos.SelectedItem = video;
         project.Scenarios[0].VideoFile = video;
         return project;
+    }
+
+    /// <summary>
+    /// Writes a project with the two objects, each with one section from its start to its end,
+    /// and gives its frames as "start-end:section IDs".
+    /// </summary>
+    private string WrittenFrames(ActiveObject first, int firstStart, int firstEnd, ActiveObject second, int secondStart, int secondEnd)
+    {
+        var project = NewProject();
+        foreach (var (activeObject, start, end) in new[] { (first, firstStart, firstEnd), (second, secondStart, secondEnd) })
+        {
+            MarkupSection section = activeObject is ActiveObjectHotSpot ? new MarkupSectionHotSpot() : new MarkupSectionOnTime();
+            section.ID = activeObject.ID;
+            section.StartingFrame = start;
+            section.Duration = end - start;
+            AddSection(activeObject, section);
+            project.ActiveObjects.Add(activeObject);
+        }
+
+        // The frames are split before the document is built (which names WPF's Color).
+        AvsWriter.Write(project, Path.Combine(_dir, "project.avsx"));
+        return string.Join(" ", project.Videos[0].Frames.OrderBy(f => f.Start)
+            .Select(f => f.Start + "-" + f.End + ":" + string.Join(",", f.Sections.Select(s => s.ID).OrderBy(id => id))));
     }
 
     private static void AddSection(ActiveObject activeObject, MarkupSection section)

@@ -434,16 +434,28 @@ namespace VideoEditor.IO
                     // The straddling frame is split at the section start. For example, with a
                     // frame at 10 ending at 50 and a section starting at 30: the new frame starts
                     // at 30 with duration 20 and carries the old sections plus this one, and the
-                    // old frame is cut to duration 20 (10 to 30).
+                    // old frame is cut to duration 20 (10 to 30). A section ending inside that
+                    // frame ends the new frame there, and the rest of the old frame becomes a
+                    // frame of its own with the old sections only.
                     if (existingFrame != null)
                     {
                         var newFrame = new VideoEditor.Model.Frame()
                         {
                             Start = runningFrame,
-                            Duration = existingFrame.End - runningFrame
+                            Duration = Math.Min(existingFrame.End, section.EndFrame) - runningFrame
                         };
                         newFrame.Sections.AddRange(existingFrame.Sections);
                         newFrame.Sections.Add(section);
+                        if (existingFrame.End > section.EndFrame)
+                        {
+                            var restFrame = new VideoEditor.Model.Frame()
+                            {
+                                Start = section.EndFrame,
+                                Duration = existingFrame.End - section.EndFrame
+                            };
+                            restFrame.Sections.AddRange(existingFrame.Sections);
+                            newFrames.Add(restFrame);
+                        }
                         existingFrame.Duration = section.StartingFrame - existingFrame.Start;
                         newFrames.Add(newFrame);
                         runningFrame = newFrame.End;
@@ -478,6 +490,19 @@ namespace VideoEditor.IO
                         var existingEndFrame = selectedVideo.Frames.Where(f => f.Start < section.EndFrame && f.End > section.EndFrame).FirstOrDefault();
                         if (existingEndFrame != null)
                         {
+                            // A gap before the cut frame gets a frame holding only this section,
+                            // as the gaps above do.
+                            if (existingEndFrame.Start > runningFrame)
+                            {
+                                var gapFrame = new VideoEditor.Model.Frame()
+                                {
+                                    Start = runningFrame,
+                                    Duration = existingEndFrame.Start - runningFrame
+                                };
+                                gapFrame.Sections.Add(section);
+                                newFrames.Add(gapFrame);
+                                runningFrame = existingEndFrame.Start;
+                            }
                             // Duration must be set before Start, because it is computed from End
                             // as measured from the old Start. For example, a frame at 80 ending at
                             // 120 with EndFrame 100 becomes a frame at 100 with duration 20.
@@ -550,13 +575,25 @@ namespace VideoEditor.IO
                     var existingFrame = selectedVideo.Frames.Where(f => f.Start < section.StartingFrame && f.End > section.StartingFrame).FirstOrDefault();
                     if (existingFrame != null)
                     {
+                        // As in the hotspot pass, a section ending inside the frame ends the new
+                        // frame there, and the rest keeps the old sections only.
                         var newFrame = new VideoEditor.Model.Frame()
                         {
                             Start = runningFrame,
-                            Duration = existingFrame.End - runningFrame
+                            Duration = Math.Min(existingFrame.End, section.EndFrame) - runningFrame
                         };
                         newFrame.Sections.AddRange(existingFrame.Sections);
                         newFrame.Sections.Add(section);
+                        if (existingFrame.End > section.EndFrame)
+                        {
+                            var restFrame = new VideoEditor.Model.Frame()
+                            {
+                                Start = section.EndFrame,
+                                Duration = existingFrame.End - section.EndFrame
+                            };
+                            restFrame.Sections.AddRange(existingFrame.Sections);
+                            newFrames.Add(restFrame);
+                        }
                         existingFrame.Duration = section.StartingFrame - existingFrame.Start;
                         newFrames.Add(newFrame);
                         runningFrame = newFrame.End;
@@ -583,6 +620,19 @@ namespace VideoEditor.IO
                     var existingEndFrame = selectedVideo.Frames.Where(f => f.Start < section.EndFrame && f.End > section.EndFrame).FirstOrDefault();
                     if (existingEndFrame != null)
                     {
+                        // A gap before the cut frame holds only this section, as in the hotspot
+                        // pass.
+                        if (existingEndFrame.Start > runningFrame)
+                        {
+                            var gapFrame = new VideoEditor.Model.Frame()
+                            {
+                                Start = runningFrame,
+                                Duration = existingEndFrame.Start - runningFrame
+                            };
+                            gapFrame.Sections.Add(section);
+                            newFrames.Add(gapFrame);
+                            runningFrame = existingEndFrame.Start;
+                        }
                         // Duration is updated before Start, as in the hotspot pass, because End
                         // depends on the old Start.
                         existingEndFrame.Duration = existingEndFrame.End - section.EndFrame;
