@@ -121,8 +121,9 @@ namespace VideoEditor.Commands
             }
             else
             {
-                // Nothing was built if the first run stopped before creating an object.
-                if (_activeObject == null)
+                // Nothing was added if the dialog was cancelled, or never closed with OK (it was
+                // not shown, or is still open), so the index is still -1.
+                if (_activeObject == null || ActiveObjectIndex < 0)
                     return;
                 // Insert at the recorded index keeps the list order the same as before the undo.
                 Model.Project.ActiveObjects.Insert(ActiveObjectIndex, _activeObject);
