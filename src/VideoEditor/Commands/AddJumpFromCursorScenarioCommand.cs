@@ -65,7 +65,7 @@ namespace VideoEditor.Commands
                 return;
             Scenario scenario = Model.MainWindowModel.Project.Scenarios.SelectedItem;
 
-            if (_command != null)
+            if (_command != null && scenario != null)
             {
                 // Removal uses the scenario selected now, which is not necessarily the one the
                 // command was added to.
