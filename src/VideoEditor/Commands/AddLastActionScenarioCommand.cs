@@ -58,7 +58,7 @@ namespace VideoEditor.Commands
                 return;
             Scenario scenario = Model.MainWindowModel.Project.Scenarios.SelectedItem;
 
-            if (_command != null)
+            if (_command != null && scenario != null)
             {
                 scenario.Commands.Remove(_command);
             }
