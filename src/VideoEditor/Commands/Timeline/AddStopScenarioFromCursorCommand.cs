@@ -61,7 +61,7 @@ namespace VideoEditor.Commands.Timeline
 
         protected override void UnExecuteCore()
         {
-            var scenario = Model.Project.Scenarios.SingleOrDefault();
+            var scenario = Model.Project.Scenarios.SelectedItem;
 
             if (_stopScenarioFromCursor != null && scenario != null)
             {
