@@ -49,8 +49,8 @@ namespace VideoEditor.Commands {
         {
             if (Model.MainWindowModel.Project == null) return;
             
-            // SingleOrDefault throws if the project holds more than one scenario.
-            var scenario = Model.MainWindowModel.Project.Scenarios.SingleOrDefault();
+            // The pause was added to the selected scenario, so it is removed from there.
+            var scenario = Model.MainWindowModel.Project.Scenarios.SelectedItem;
             if (_command != null && scenario != null)
             {
                 scenario.Commands.Remove(_command);
