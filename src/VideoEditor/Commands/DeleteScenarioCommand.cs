@@ -12,6 +12,7 @@ namespace VideoEditor.Commands
         /// </summary>
         private Model.ScenarioModel.ScenarioCommand _command;
         private Model.ScenarioModel.Scenario _scenario;
+        private int _index;
         
         public DeleteScenarioCommand(MarkupTimelineModel model)
             : base(model)
@@ -32,8 +33,8 @@ namespace VideoEditor.Commands
             if (_command != null && Model.MainWindowModel.Project.Scenarios.SelectedItem != null)
             {
                 _scenario = Model.MainWindowModel.Project.Scenarios.SelectedItem;
-                // Undo re-adds the step at the end of the list, so its original position is not
-                // restored.
+                // Undo puts the step back at this position.
+                _index = _scenario.Commands.IndexOf(_command);
                 _scenario.Commands.Remove(_command);
             }
 
@@ -43,7 +44,7 @@ namespace VideoEditor.Commands
 
         protected override void UnExecuteCore()
         {
-            if (_scenario != null && _command != null) _scenario.Commands.Add(_command);
+            if (_scenario != null && _command != null && _index >= 0) _scenario.Commands.Insert(_index, _command);
 
             Model.MainWindowModel.DeleteScenarioCommand = new DeleteScenarioCommand(Model);
         }
