@@ -100,6 +100,15 @@ namespace VideoEditor.Commands
         }
 
         /// <summary>
+        /// Undo is possible only once the open went past the save question; a cancel leaves no
+        /// previous project to go back to.
+        /// </summary>
+        public override bool CanUnExecute()
+        {
+            return _projectLast != null;
+        }
+
+        /// <summary>
         /// Undo restores the project that was open before.
         /// </summary>
         protected override void UnExecuteCore()
