@@ -225,8 +225,10 @@ namespace VideoEditor.Commands
                                 // Resize remaining list of sections
                                 foreach (MarkupSection section in toBeResized)
                                 {
-                                    // Select the section and resize it
-                                    int index = timeline.Sections.IndexOf(section);
+                                    // Select the section and resize it. The removed sections all
+                                    // lay before it, so they are counted back in: undo and redo
+                                    // work on the list with them in place.
+                                    int index = timeline.Sections.IndexOf(section) + toBeRemoved.Count;
                                     _startingValues.Add(index, section.StartingFrame);
                                     _durationValues.Add(index, section.Duration);
                                     // The end frame is kept and the start moves to the container
