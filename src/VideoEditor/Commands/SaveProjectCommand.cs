@@ -26,7 +26,8 @@ namespace VideoEditor.Commands
                                          {
                                              FileName = Model.Project.FileName,
                                              Filter = "Avsx files (*.avsx)|*.avsx",
-                                             Title = "Save project file"
+                                             Title = "Save project file",
+                                             InitialDirectory = SettingsProject.Instance.LastSavePath
                                          };
                 bool? dialogResult = saveFileDialog.ShowDialog();
                 // Cancelling the dialog leaves the project and settings untouched.
