@@ -23,7 +23,7 @@ public sealed class ExportProjectInfoCommand : ModelCommandBase<MainWindowModel>
     {
       return;
     }
-    var quicProjectFile = Model.Project.FileName.Replace(quicProjectFileExt, ReservedStatics.blo("\u0011WKRS"));
+    var quicProjectFile = Path.GetFileNameWithoutExtension(Model.Project.FileName) + ReservedStatics.blo("\u0011WKRS");
     var dlg = new System.Windows.Forms.SaveFileDialog
                 {
                   FileName = quicProjectFile,
