@@ -176,11 +176,14 @@ namespace VideoEditor.Commands
 
             if (Model.ProgressDialogModel.IsCanceled)
             {
-                // These deletes are non-recursive. Any failure is logged, and the cancel is still
-                // reported as false.
+                // The data folder is the export's own and goes whole; of the output folder only
+                // the copied files go, and the folder itself only if that leaves it empty. Any
+                // failure is logged, and the cancel is still reported as false.
                 try
                 {
-                    Directory.Delete(dataPath);
+                    Directory.Delete(dataPath, true);
+                    File.Delete(outputFolder + @"\AdobeAIRInstaller.exe");
+                    File.Delete(bootstrapFileName);
                     Directory.Delete(outputFolder);
                 }
                 catch (Exception ex)
