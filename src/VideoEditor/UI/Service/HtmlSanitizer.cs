@@ -103,7 +103,7 @@ namespace VideoEditor.UI.Service
                     var attribute = iframe.Attributes["src"];
                     if (attribute != null && attribute.Value != string.Empty)
                     {
-                        widget.AppendChild(doc.CreateTextNode(attribute.Value));
+                        widget.AppendChild(doc.CreateTextNode(HtmlDocument.HtmlEncode(attribute.Value)));
                     }
                 }
             }
@@ -196,7 +196,12 @@ namespace VideoEditor.UI.Service
                 if (!Whitelist.ContainsKey(node.Name))
                 {
                     // Unlisted tags are only marked with a name here; StripHtml later removes them
-                    // and keeps their children.
+                    // and keeps their children. The raw text of a script or style is encoded
+                    // first, so it stays text when the unwrapped HTML is parsed again.
+                    if (HtmlNode.IsCDataElement(node.Name))
+                    {
+                        node.InnerHtml = HtmlDocument.HtmlEncode(node.InnerHtml);
+                    }
                     node.Name = "removeableNode";
                     if (!DeletableNodesXpath.Contains(node.Name))
                     {
