@@ -61,7 +61,7 @@ namespace VideoEditor.UI.Service
         /// </summary>
         public static Dictionary<string, string> Replaces = new Dictionary<string, string>
         {
-            { "amp;", ""},
+            { "&amp;", "&"},
             { "&nbsp;", " "},
             { "\"about:","\""},
             { "href=\"www.","href=\"http://www."},
@@ -90,7 +90,7 @@ namespace VideoEditor.UI.Service
             // iframe itself is not dropped later with the other unlisted tags.
             foreach (var widget in doc.DocumentNode.Descendants("widget"))
             {
-                var iframe = widget.Descendants("iframe").SingleOrDefault();
+                var iframe = widget.Descendants("iframe").FirstOrDefault();
                 if (iframe != null)
                 {
                     widget.RemoveAllChildren(); // remove content
