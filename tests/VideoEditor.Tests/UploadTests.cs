@@ -48,4 +48,17 @@ public class UploadTests : IClassFixture<PortalFixture>
         Assert.Equal(new[] { "/user_control/user_register.php" }, _fixture.Server.Received);
         File.Delete(avsx);
     }
+
+    /// <summary>The upload's checksum is read from a video that another reader holds open.</summary>
+    [Fact]
+    public void Md5OfAFileOpenForReading()
+    {
+        string video = Path.GetTempFileName();
+        File.WriteAllText(video, "abc");
+        using (new FileStream(video, FileMode.Open, FileAccess.Read, FileShare.Read))
+        {
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", ServerInteractionModule.GetMD5HashFromFile(video));
+        }
+        File.Delete(video);
+    }
 }

@@ -258,7 +258,7 @@ namespace VideoEditor.ServerInteraction
         {
             try
             {
-                FileStream file = new FileStream(filePath, FileMode.Open);
+                FileStream file = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 System.Security.Cryptography.MD5 md5 = new MD5CryptoServiceProvider();
                 byte[] retVal = md5.ComputeHash(file);
                 file.Close();
