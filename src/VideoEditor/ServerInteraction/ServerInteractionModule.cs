@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Text;
 using System.IO;
+using System.Security;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 using System.Xml;
@@ -1746,7 +1747,7 @@ namespace VideoEditor.ServerInteraction
                                    "<?xml version=\"1.0\" ?><request><version>1.0</version><language>en</language>" +
                                     "<struct id=\"create_service\">" +
                                         "<var id=\"type\">" + servfData.ServiceData.ServiceType + "</var>" +
-                                        "<var id=\"name\">" + servfData.Name + "</var>" +
+                                        "<var id=\"name\">" + SecurityElement.Escape(servfData.Name) + "</var>" +
                                         "<var id=\"directory\">0</var>");
 
             string innerVar;
@@ -1760,11 +1761,11 @@ namespace VideoEditor.ServerInteraction
                 {
                     if (varItem.Id.IndexOf("editor") != -1)
                     {
-                        innerVar = string.Format("<var id=\"{0}\"><![CDATA[{1}]]></var>", varItem.Id, varItem.VaribleValue);
+                        innerVar = string.Format("<var id=\"{0}\"><![CDATA[{1}]]></var>", varItem.Id, (varItem.VaribleValue ?? string.Empty).Replace("]]>", "]]]]><![CDATA[>"));
                     }
                     else
                     {
-                        innerVar = string.Format("<var id=\"{0}\">{1}</var>", varItem.Id, varItem.VaribleValue);
+                        innerVar = string.Format("<var id=\"{0}\">{1}</var>", varItem.Id, SecurityElement.Escape(varItem.VaribleValue));
                     }
                     request.Append(innerVar);
                     continue;
@@ -1780,11 +1781,11 @@ namespace VideoEditor.ServerInteraction
                         {
                             if (varItem.Id.IndexOf("editor") != -1)
                             {
-                                innerVar += string.Format("<struct><var id=\"{0}\"><![CDATA[{1}]]></var></struct>", varItem.Id, varItem.VaribleValue);
+                                innerVar += string.Format("<struct><var id=\"{0}\"><![CDATA[{1}]]></var></struct>", varItem.Id, (varItem.VaribleValue ?? string.Empty).Replace("]]>", "]]]]><![CDATA[>"));
                             }
                             else
                             {
-                                innerVar += string.Format("<struct><var id=\"{0}\">{1}</var></struct>", varItem.Id, varItem.VaribleValue);
+                                innerVar += string.Format("<struct><var id=\"{0}\">{1}</var></struct>", varItem.Id, SecurityElement.Escape(varItem.VaribleValue));
                             }
                         }
                     }
@@ -1862,7 +1863,7 @@ namespace VideoEditor.ServerInteraction
                                     "<struct id=\"edit_service\">" +
                                         "<var id=\"id\">" + servfData.CurrentService.Id + "</var>" +
                                         "<var id=\"type\">" + servfData.CurrentService.ServiceType.ServiceType + "</var>" +
-                                        "<var id=\"name\">" + servfData.Name + "</var>" +
+                                        "<var id=\"name\">" + SecurityElement.Escape(servfData.Name) + "</var>" +
                                         "<var id=\"directory\">0</var>");
 
             string innerVar;
@@ -1876,11 +1877,11 @@ namespace VideoEditor.ServerInteraction
                 {
                     if (varItem.Id.IndexOf("editor") != -1)
                     {
-                        innerVar = string.Format("<var id=\"{0}\"><![CDATA[{1}]]></var>", varItem.Id, varItem.VaribleValue);
+                        innerVar = string.Format("<var id=\"{0}\"><![CDATA[{1}]]></var>", varItem.Id, (varItem.VaribleValue ?? string.Empty).Replace("]]>", "]]]]><![CDATA[>"));
                     }
                     else
                     {
-                        innerVar = string.Format("<var id=\"{0}\">{1}</var>", varItem.Id, varItem.VaribleValue);
+                        innerVar = string.Format("<var id=\"{0}\">{1}</var>", varItem.Id, SecurityElement.Escape(varItem.VaribleValue));
                     }
                     request.Append(innerVar);
                     continue;
@@ -1896,11 +1897,11 @@ namespace VideoEditor.ServerInteraction
                         {
                             if (varItem.Id.IndexOf("editor") != -1)
                             {
-                                innerVar += string.Format("<struct><var id=\"{0}\"><![CDATA[{1}]]></var></struct>", varItem.Id, varItem.VaribleValue);
+                                innerVar += string.Format("<struct><var id=\"{0}\"><![CDATA[{1}]]></var></struct>", varItem.Id, (varItem.VaribleValue ?? string.Empty).Replace("]]>", "]]]]><![CDATA[>"));
                             }
                             else
                             {
-                                innerVar += string.Format("<struct><var id=\"{0}\">{1}</var></struct>", varItem.Id, varItem.VaribleValue);
+                                innerVar += string.Format("<struct><var id=\"{0}\">{1}</var></struct>", varItem.Id, SecurityElement.Escape(varItem.VaribleValue));
                             }
                         }
                     }
