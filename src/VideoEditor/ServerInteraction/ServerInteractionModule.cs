@@ -1033,8 +1033,11 @@ namespace VideoEditor.ServerInteraction
                     sendStream.Close();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.LastErrorCode = 5;
+                user.ActiveStatus = StatusUserResult.Error;
+                VideoEditorLog.WriteException(ex);
                 return user;
             }
 
