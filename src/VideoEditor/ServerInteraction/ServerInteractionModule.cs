@@ -1717,7 +1717,7 @@ namespace VideoEditor.ServerInteraction
                     using (StreamReader sr = new StreamReader(wr.GetResponseStream()))
                     {
                         webString = sr.ReadToEnd();
-                        if (string.IsNullOrEmpty(webString))
+                        if (webString.IndexOf(">OK<") == -1)
                         {
                             Microsoft.Windows.Controls.MessageBox.Show(Application.Current.MainWindow, "Delete widget error. Invalid server response.", "Delete widget",
                                 MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
