@@ -72,7 +72,7 @@ public sealed partial class AuthenticationViewModel : ViewModelBase
     }
     set
     {
-      if (MainWindowModel.User.RememberMe == value)
+      if (MainWindowModel.User == null || MainWindowModel.User.RememberMe == value)
         return;
 
       MainWindowModel.User.RememberMe = value;
