@@ -195,11 +195,12 @@ namespace VideoEditor.Components.RegistrationControl
                 RegisterResult = false;
                 _mode = value;
                 // Every property derived from Mode is raised here; a new Mode-dependent property
-                // must be added to this list. ModeLoginEnable and ModeRegisterEnable are not
-                // raised.
+                // must be added to this list.
                 OnPropertyChanged("Mode");
                 OnPropertyChanged("ModeRegisterVisibility");
                 OnPropertyChanged("ModeLoginVisibility");
+                OnPropertyChanged("ModeLoginEnable");
+                OnPropertyChanged("ModeRegisterEnable");
                 OnPropertyChanged("ButtonLoginText");
                 OnPropertyChanged("LinkHeader");
                 OnPropertyChanged("CurrentCommand");
