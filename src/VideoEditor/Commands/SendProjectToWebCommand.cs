@@ -97,7 +97,8 @@ namespace VideoEditor.Commands
                 url = Environment.ExpandEnvironmentVariables(url);
             }
             var file = new FileInfo(url);
-            long size = file.Length;
+            // A video missing on disk, which Execute allows, counts as empty; the form leaves it out.
+            long size = file.Exists ? file.Length : 0;
             // 220,000,000 bytes; larger videos are rejected before any server call.
             if (size > 220000000)
             {
