@@ -130,7 +130,7 @@ namespace VideoEditor.UI.Portal
                 double dY;
                 double.TryParse(pY.SizeMb, out dY);
 
-                if (_direction == ListSortDirection.Ascending)
+                if (_direction == ListSortDirection.Descending)
                 {
                     if (dY > dX)
                     {
