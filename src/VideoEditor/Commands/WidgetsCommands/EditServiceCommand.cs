@@ -24,7 +24,7 @@ namespace VideoEditor.Commands.WidgetsCommands {
 			}
 
 			Service service = this.Model.Services[this.Model.ServiceIndex];
-            service.Name = HtmlSanitizer.DecodeText(service.Name, false);
+            string name = HtmlSanitizer.DecodeText(service.Name, false);
 
 			ServiceFormData data = ServiceApi.Instance.azu(this.Model.User.PortalAddressExt, service);
 			if (data == null) {
@@ -52,7 +52,7 @@ namespace VideoEditor.Commands.WidgetsCommands {
 
 			EditServiceWindow window = new EditServiceWindow();
 			window.Owner = this.Model.MainWindow;
-			data.Name = service.Name;
+			data.Name = name;
 			data.CurrentWindow = window;
 			data.CurrentService = service;
 			data.MainModel = this.Model;
