@@ -75,6 +75,7 @@ namespace VideoEditor.Commands
                     catch (Exception ex)
                     {
                         VideoEditorLog.WriteException(ex);
+                        Model.ResultMessage = string.Format(LocalizedStrings.MsgLoginError, (ServerInteractionModule.Instance.LastErrorCode));
                     }
                     finally
                     {
