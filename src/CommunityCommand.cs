@@ -274,8 +274,8 @@ public sealed partial class RegisterUserCommand : ModelCommandBase<VideoEditor.C
         if (Model == null) return;
         VideoEditor.Model.ActioUser autorization = Model.MainWindowModel.User;
 
-        // Credentials come from the main window's user object, not from the fields checked by
-        // CanExecute.
+        // The fields checked by CanExecute write through to the main window's user object, so its
+        // credentials are the ones entered.
         RegisterUserResult res = WorkWithServer(autorization.PortalAddressExt, autorization.Login, autorization.Password, Model);
 
         // Orange is the default for every failure; only success switches to white.
