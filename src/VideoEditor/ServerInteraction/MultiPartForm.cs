@@ -101,68 +101,66 @@ namespace VideoEditor.ServerInteraction
       _request.ContentLength = _length;
       _request.AllowWriteStreamBuffering = false;
 
-      using (Stream requestStream = _request.GetRequestStream())
+      Stream requestStream = _request.GetRequestStream();
+      foreach (MultiPartFormPair pair in _formData)
       {
-        foreach (MultiPartFormPair pair in _formData)
+        switch (pair.Type)
         {
-          switch (pair.Type)
-          {
-            case MultiPartFormValueType.Data:
-              byte[] buffer2 = Encoding.UTF8.GetBytes(string.Format(ReservedStatics.blo(""), _boundary, pair.Name, pair.Value));
-              requestStream.Write(buffer2, 0, buffer2.Length);
-              _position += buffer2.Length;
-              if (PositionChanged != null)
+          case MultiPartFormValueType.Data:
+            byte[] buffer2 = Encoding.UTF8.GetBytes(string.Format(ReservedStatics.blo(""), _boundary, pair.Name, pair.Value));
+            requestStream.Write(buffer2, 0, buffer2.Length);
+            _position += buffer2.Length;
+            if (PositionChanged != null)
+            {
+              PositionChanged(this, new EventArgs<long>(_position));
+            }
+            break;
+
+          case MultiPartFormValueType.File:
+            using (var file = new FileStream(pair.Value, FileMode.Open, FileAccess.Read))
+            {
+              file.Seek(0, SeekOrigin.Begin);
+
+              byte[] header = Encoding.UTF8.GetBytes(string.Format(ReservedStatics.blo(""),
+                                                                    _boundary,
+                                                                    pair.Name,
+                                                                    Path.GetFileName(pair.Value),
+                                                                    GetMimeType(pair.Value)));
+              requestStream.Write(header, 0, header.Length);
+
+              _position += header.Length;
+
+              var buffer = new byte[65536];
+              int num4;
+              while ((num4 = file.Read(buffer, 0, 65536)) > 0)
               {
-                PositionChanged(this, new EventArgs<long>(_position));
-              }
-              break;
-
-            case MultiPartFormValueType.File:
-              using (var file = new FileStream(pair.Value, FileMode.Open, FileAccess.Read))
-              {
-                file.Seek(0, SeekOrigin.Begin);
-
-                byte[] header = Encoding.UTF8.GetBytes(string.Format(ReservedStatics.blo(""),
-                                                                      _boundary,
-                                                                      pair.Name,
-                                                                      Path.GetFileName(pair.Value),
-                                                                      GetMimeType(pair.Value)));
-                requestStream.Write(header, 0, header.Length);
-
-                _position += header.Length;
-
-                var buffer = new byte[65536];
-                int num4;
-                while ((num4 = file.Read(buffer, 0, 65536)) > 0)
+                requestStream.Write(buffer, 0, num4);
+                requestStream.Flush();
+                _position += num4;
+                if (PositionChanged != null)
                 {
-                  requestStream.Write(buffer, 0, num4);
-                  requestStream.Flush();
-                  _position += num4;
-                  if (PositionChanged != null)
-                  {
-                    PositionChanged(this, new EventArgs<long>(_position));
-                  }
+                  PositionChanged(this, new EventArgs<long>(_position));
                 }
-                var newLine = Encoding.UTF8.GetBytes(ReservedStatics.blo("25"));
-                requestStream.Write(newLine, 0, newLine.Length);
-                _position += newLine.Length;
               }
-              break;
-          }
+              var newLine = Encoding.UTF8.GetBytes(ReservedStatics.blo("25"));
+              requestStream.Write(newLine, 0, newLine.Length);
+              _position += newLine.Length;
+            }
+            break;
         }
+      }
+      {
+        byte[] buffer3 = Encoding.UTF8.GetBytes(string.Format(ReservedStatics.blo(""), _boundary));
+        requestStream.Write(buffer3, 0, buffer3.Length);
+        _position += buffer3.Length;
+        requestStream.Flush();
+        if (PositionChanged != null)
         {
-          byte[] buffer3 = Encoding.UTF8.GetBytes(string.Format(ReservedStatics.blo(""), _boundary));
-          requestStream.Write(buffer3, 0, buffer3.Length);
-          _position += buffer3.Length;
-          requestStream.Flush();
-          if (PositionChanged != null)
-          {
-            PositionChanged(this, new EventArgs<long>(_position));
-          }
-          if (DataSended != null)
-          {
-            DataSended(this, EventArgs.Empty);
-          }
+          PositionChanged(this, new EventArgs<long>(_position));
+        }
+        if (DataSended != null)
+        {
+          DataSended(this, EventArgs.Empty);
         }
       }
     }
