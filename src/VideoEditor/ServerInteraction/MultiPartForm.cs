@@ -101,7 +101,7 @@ namespace VideoEditor.ServerInteraction
       _request.ContentLength = _length;
       _request.AllowWriteStreamBuffering = false;
 
-      Stream requestStream = _request.GetRequestStream();
+      using Stream requestStream = _request.GetRequestStream();
       foreach (MultiPartFormPair pair in _formData)
       {
         switch (pair.Type)
