@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Text;
 using System.IO;
+using System.Security;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 using System.Xml;
@@ -258,7 +259,7 @@ namespace VideoEditor.ServerInteraction
         {
             try
             {
-                FileStream file = new FileStream(filePath, FileMode.Open);
+                FileStream file = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 System.Security.Cryptography.MD5 md5 = new MD5CryptoServiceProvider();
                 byte[] retVal = md5.ComputeHash(file);
                 file.Close();
@@ -1032,8 +1033,11 @@ namespace VideoEditor.ServerInteraction
                     sendStream.Close();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.LastErrorCode = 5;
+                user.ActiveStatus = StatusUserResult.Error;
+                VideoEditorLog.WriteException(ex);
                 return user;
             }
 
@@ -1713,7 +1717,7 @@ namespace VideoEditor.ServerInteraction
                     using (StreamReader sr = new StreamReader(wr.GetResponseStream()))
                     {
                         webString = sr.ReadToEnd();
-                        if (string.IsNullOrEmpty(webString))
+                        if (webString.IndexOf(">OK<") == -1)
                         {
                             Microsoft.Windows.Controls.MessageBox.Show(Application.Current.MainWindow, "Delete widget error. Invalid server response.", "Delete widget",
                                 MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
@@ -1746,7 +1750,7 @@ namespace VideoEditor.ServerInteraction
                                    "<?xml version=\"1.0\" ?><request><version>1.0</version><language>en</language>" +
                                     "<struct id=\"create_service\">" +
                                         "<var id=\"type\">" + servfData.ServiceData.ServiceType + "</var>" +
-                                        "<var id=\"name\">" + servfData.Name + "</var>" +
+                                        "<var id=\"name\">" + SecurityElement.Escape(servfData.Name) + "</var>" +
                                         "<var id=\"directory\">0</var>");
 
             string innerVar;
@@ -1760,11 +1764,11 @@ namespace VideoEditor.ServerInteraction
                 {
                     if (varItem.Id.IndexOf("editor") != -1)
                     {
-                        innerVar = string.Format("<var id=\"{0}\"><![CDATA[{1}]]></var>", varItem.Id, varItem.VaribleValue);
+                        innerVar = string.Format("<var id=\"{0}\"><![CDATA[{1}]]></var>", varItem.Id, (varItem.VaribleValue ?? string.Empty).Replace("]]>", "]]]]><![CDATA[>"));
                     }
                     else
                     {
-                        innerVar = string.Format("<var id=\"{0}\">{1}</var>", varItem.Id, varItem.VaribleValue);
+                        innerVar = string.Format("<var id=\"{0}\">{1}</var>", varItem.Id, SecurityElement.Escape(varItem.VaribleValue));
                     }
                     request.Append(innerVar);
                     continue;
@@ -1780,11 +1784,11 @@ namespace VideoEditor.ServerInteraction
                         {
                             if (varItem.Id.IndexOf("editor") != -1)
                             {
-                                innerVar += string.Format("<struct><var id=\"{0}\"><![CDATA[{1}]]></var></struct>", varItem.Id, varItem.VaribleValue);
+                                innerVar += string.Format("<struct><var id=\"{0}\"><![CDATA[{1}]]></var></struct>", varItem.Id, (varItem.VaribleValue ?? string.Empty).Replace("]]>", "]]]]><![CDATA[>"));
                             }
                             else
                             {
-                                innerVar += string.Format("<struct><var id=\"{0}\">{1}</var></struct>", varItem.Id, varItem.VaribleValue);
+                                innerVar += string.Format("<struct><var id=\"{0}\">{1}</var></struct>", varItem.Id, SecurityElement.Escape(varItem.VaribleValue));
                             }
                         }
                     }
@@ -1862,7 +1866,7 @@ namespace VideoEditor.ServerInteraction
                                     "<struct id=\"edit_service\">" +
                                         "<var id=\"id\">" + servfData.CurrentService.Id + "</var>" +
                                         "<var id=\"type\">" + servfData.CurrentService.ServiceType.ServiceType + "</var>" +
-                                        "<var id=\"name\">" + servfData.Name + "</var>" +
+                                        "<var id=\"name\">" + SecurityElement.Escape(servfData.Name) + "</var>" +
                                         "<var id=\"directory\">0</var>");
 
             string innerVar;
@@ -1876,11 +1880,11 @@ namespace VideoEditor.ServerInteraction
                 {
                     if (varItem.Id.IndexOf("editor") != -1)
                     {
-                        innerVar = string.Format("<var id=\"{0}\"><![CDATA[{1}]]></var>", varItem.Id, varItem.VaribleValue);
+                        innerVar = string.Format("<var id=\"{0}\"><![CDATA[{1}]]></var>", varItem.Id, (varItem.VaribleValue ?? string.Empty).Replace("]]>", "]]]]><![CDATA[>"));
                     }
                     else
                     {
-                        innerVar = string.Format("<var id=\"{0}\">{1}</var>", varItem.Id, varItem.VaribleValue);
+                        innerVar = string.Format("<var id=\"{0}\">{1}</var>", varItem.Id, SecurityElement.Escape(varItem.VaribleValue));
                     }
                     request.Append(innerVar);
                     continue;
@@ -1896,11 +1900,11 @@ namespace VideoEditor.ServerInteraction
                         {
                             if (varItem.Id.IndexOf("editor") != -1)
                             {
-                                innerVar += string.Format("<struct><var id=\"{0}\"><![CDATA[{1}]]></var></struct>", varItem.Id, varItem.VaribleValue);
+                                innerVar += string.Format("<struct><var id=\"{0}\"><![CDATA[{1}]]></var></struct>", varItem.Id, (varItem.VaribleValue ?? string.Empty).Replace("]]>", "]]]]><![CDATA[>"));
                             }
                             else
                             {
-                                innerVar += string.Format("<struct><var id=\"{0}\">{1}</var></struct>", varItem.Id, varItem.VaribleValue);
+                                innerVar += string.Format("<struct><var id=\"{0}\">{1}</var></struct>", varItem.Id, SecurityElement.Escape(varItem.VaribleValue));
                             }
                         }
                     }

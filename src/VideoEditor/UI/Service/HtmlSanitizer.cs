@@ -61,7 +61,7 @@ namespace VideoEditor.UI.Service
         /// </summary>
         public static Dictionary<string, string> Replaces = new Dictionary<string, string>
         {
-            { "amp;", ""},
+            { "&amp;", "&"},
             { "&nbsp;", " "},
             { "\"about:","\""},
             { "href=\"www.","href=\"http://www."},
@@ -90,7 +90,7 @@ namespace VideoEditor.UI.Service
             // iframe itself is not dropped later with the other unlisted tags.
             foreach (var widget in doc.DocumentNode.Descendants("widget"))
             {
-                var iframe = widget.Descendants("iframe").SingleOrDefault();
+                var iframe = widget.Descendants("iframe").FirstOrDefault();
                 if (iframe != null)
                 {
                     widget.RemoveAllChildren(); // remove content
@@ -103,7 +103,7 @@ namespace VideoEditor.UI.Service
                     var attribute = iframe.Attributes["src"];
                     if (attribute != null && attribute.Value != string.Empty)
                     {
-                        widget.AppendChild(doc.CreateTextNode(attribute.Value));
+                        widget.AppendChild(doc.CreateTextNode(HtmlDocument.HtmlEncode(attribute.Value)));
                     }
                 }
             }
@@ -196,7 +196,12 @@ namespace VideoEditor.UI.Service
                 if (!Whitelist.ContainsKey(node.Name))
                 {
                     // Unlisted tags are only marked with a name here; StripHtml later removes them
-                    // and keeps their children.
+                    // and keeps their children. The raw text of a script or style is encoded
+                    // first, so it stays text when the unwrapped HTML is parsed again.
+                    if (HtmlNode.IsCDataElement(node.Name))
+                    {
+                        node.InnerHtml = HtmlDocument.HtmlEncode(node.InnerHtml);
+                    }
                     node.Name = "removeableNode";
                     if (!DeletableNodesXpath.Contains(node.Name))
                     {
