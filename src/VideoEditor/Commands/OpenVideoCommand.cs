@@ -163,7 +163,7 @@ namespace VideoEditor.Commands
                   mediaInfo.Close();
                 }
                 // Blocks until conversion ends. _convertionResult is set inside it and cleared
-                // again by a confirmed cancel.
+                // again by a failed step or a confirmed cancel.
                 string convertationResult = ConvertToFlv(_fileName1, sfd.FileName, videoBitrate, keyFrame, audioBitrate, Application.Current.MainWindow.Dispatcher);
                 if (!_convertionResult)
                 {
@@ -350,6 +350,7 @@ namespace VideoEditor.Commands
         }
         catch (Exception ex)
         {
+          _convertionResult = false;
           Log.VideoEditorLog.WriteException(ex);
           // This runs on the worker thread, so the message box is marshalled to the UI dispatcher.
           Model.MainWindow.Dispatcher.BeginInvoke(new Action(() => 
