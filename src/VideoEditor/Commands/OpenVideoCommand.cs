@@ -202,6 +202,11 @@ namespace VideoEditor.Commands
 
     protected override void UnExecuteCore()
     {
+      // A cancelled open loaded nothing, so its undo leaves the video shown now.
+      if (_runOnce)
+      {
+        return;
+      }
       Process(_fileName0);
     }
 
