@@ -388,7 +388,7 @@ namespace VideoEditor.Commands
         return;
       }
       var mathes = _durationRegex.Match(e.Data);
-      if (mathes.Groups.Count == 2)
+      if (mathes.Success)
       {
         var duration = mathes.Groups[1].ToString();
         TimeSpan time;
@@ -397,7 +397,7 @@ namespace VideoEditor.Commands
         _videoDuration = time.TotalMilliseconds * 0.001;
       }
       mathes = _progressRegex.Match(e.Data);
-      if (mathes.Groups.Count == 2)
+      if (mathes.Success)
       {
         double progress;
         double.TryParse(mathes.Groups[1].ToString(), NumberStyles.Float, culture, out progress);

@@ -967,7 +967,7 @@ namespace VideoEditor.Common
 			}
 
 			Match match = _progressRegex.Match(e.Data);
-			if (match.Groups.Count == 2)
+			if (match.Success)
 			{
 				double progress;
 				double.TryParse(match.Groups[1].ToString(), NumberStyles.Float, Culture, out progress);
