@@ -140,12 +140,21 @@ namespace VideoEditor.Commands
                   mediaInfo.Option("Inform", "Video;%BitRate%");
                   var inform = mediaInfo.Inform();
                   int.TryParse(inform, NumberStyles.Integer, culture, out videoBitrate);
-                  // MediaInfo reports bits per second: 1500000 * 0.001 gives 1500 kbit/s.
+                  // MediaInfo reports bits per second: 1500000 * 0.001 gives 1500 kbit/s. An
+                  // unreported bitrate (or no audio stream) parses as 0 and keeps the default.
                   videoBitrate = (int) (videoBitrate*0.001);
+                  if (videoBitrate <= 0)
+                  {
+                    videoBitrate = 1000;
+                  }
                   mediaInfo.Option("Inform", "Audio;%BitRate%");
                   inform = mediaInfo.Inform();
                   int.TryParse(inform, NumberStyles.Integer, culture, out audioBitrate);
                   audioBitrate = (int) (audioBitrate*0.001);
+                  if (audioBitrate <= 0)
+                  {
+                    audioBitrate = 128;
+                  }
                   mediaInfo.Option("Inform", "Video;%Format_Settings_GOP%");
                   inform = mediaInfo.Inform();
                   if (!string.IsNullOrEmpty(inform))
