@@ -301,13 +301,14 @@ namespace VideoEditor.Commands
       // calling thread. EndInvoke waits for it, and destinationFile is returned even on failure.
       var action = new Action(() =>
       {
+        DispatcherTimer timer = null;
         try
         {
           ProgressStep = 0;
           _videoDuration = 0;
           // Polls for cancel every 500 ms on the UI dispatcher, because the worker is blocked in
           // WaitForExit.
-          var timer = new DispatcherTimer(TimeSpan.FromMilliseconds(500), DispatcherPriority.Normal, TimerStop, disp);
+          timer = new DispatcherTimer(TimeSpan.FromMilliseconds(500), DispatcherPriority.Normal, TimerStop, disp);
           timer.Start();
           Model.ProgressDialogModel.IsCanceled = false;
           // Two passes: ffmpeg writes "dest.converted.flv", then yamdi adds metadata into
@@ -360,7 +361,6 @@ namespace VideoEditor.Commands
           _processConvert1 = null;
           _processConvert2.Dispose();
           _processConvert2 = null;
-          timer.Stop();
         }
         catch (Exception ex)
         {
@@ -375,7 +375,11 @@ namespace VideoEditor.Commands
         }
         finally
         {
-          // Closes the dialog on success, failure and cancel alike.
+          // Stops the polling and closes the dialog on success, failure and cancel alike.
+          if (timer != null)
+          {
+            timer.Stop();
+          }
           Model.ProgressDialogModel.Close();
           Model.MainWindow.Dispatcher.BeginInvoke(new Action(() => Model.MainWindow.Focus()));
         }
