@@ -107,15 +107,16 @@ namespace VideoEditor.Commands
                   {
                     // "_v" adds two characters, so the two before ".flv" are dropped to stay
                     // within 254, e.g. "abcdef.flv" becomes "abcd.flv" and then "abcd_v.flv".
-                    if (_fileName1.Length + 2 > 254)
+                    defaultFileName = _fileName1;
+                    if (defaultFileName.Length + 2 > 254)
                     {
-                      _fileName1 = _fileName1.Remove(_fileName1.Length - 6, 2);
+                      defaultFileName = defaultFileName.Remove(defaultFileName.Length - 6, 2);
                     }
-                    defaultFileName = _fileName1.Replace(extension, "_v.flv");
+                    defaultFileName = Path.ChangeExtension(defaultFileName, null) + "_v.flv";
                   }
                   else
                   {
-                    defaultFileName = _fileName1.Replace(extension, ".flv");
+                    defaultFileName = Path.ChangeExtension(_fileName1, ".flv");
                   }
                   sfd.DefaultExt = ".flv";
                   sfd.Filter = "Flv (.flv)|*.flv";
