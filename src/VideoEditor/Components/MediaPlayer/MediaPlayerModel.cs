@@ -133,7 +133,7 @@ public sealed class MediaPlayerModel : INotifyPropertyChanged
                 case PlaybackCommand.Stop:
                     if (this.MediaElement.IsPlaying)
                     {
-                        this.MediaElement.Play();
+                        this.MediaElement.Stop();
                     }
 
                     break;
