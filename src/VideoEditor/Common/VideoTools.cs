@@ -183,6 +183,11 @@ namespace VideoEditor.Common
 				string resultString = mediaInfo.Inform();
 				int.TryParse(resultString, NumberStyles.Integer, Culture, out videoBitrate);
 				videoBitrate = (int) (videoBitrate*0.001);
+				// Пустое или нечитаемое значение даёт 0, и тогда остаётся значение по умолчанию.
+				if (videoBitrate <= 0)
+				{
+					videoBitrate = 1000;
+				}
 
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo("~J[VP\u0004\u001AyPMR^K\u001A"));
 				audioFormat = mediaInfo.Inform();
@@ -191,10 +196,18 @@ namespace VideoEditor.Common
 				resultString = mediaInfo.Inform();
 				int.TryParse(resultString, NumberStyles.Integer, Culture, out audioBitrate);
 				audioBitrate = (int) (audioBitrate*0.001);
+				if (audioBitrate <= 0)
+				{
+					audioBitrate = 128;
+				}
 
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo(""));
 				resultString = mediaInfo.Inform();
 				int.TryParse(resultString, NumberStyles.Integer, Culture, out audioChannels);
+				if (audioChannels <= 0)
+				{
+					audioChannels = 2;
+				}
 
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo("iV[ZP\u0004\u001AhV[KW\u001A"));
 				resultString = mediaInfo.Inform();
