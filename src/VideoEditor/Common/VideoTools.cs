@@ -229,6 +229,10 @@ namespace VideoEditor.Common
 					mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo(""));
 					resultString = mediaInfo.Inform();
 					double.TryParse(resultString, NumberStyles.Float, Culture, out frameRate);
+					if (frameRate <= 0)
+					{
+						frameRate = 25;
+					}
 				}
 
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo("iV[ZP\u0004\u001A{JM^KVPQ\u001A"));
@@ -511,6 +515,10 @@ namespace VideoEditor.Common
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo(""));
 				string resultString = mediaInfo.Inform();
 				double.TryParse(resultString, NumberStyles.Float, Culture, out frameRate);
+				if (frameRate <= 0)
+				{
+					frameRate = 25;
+				}
 
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo("iV[ZP\u0004\u001A{JM^KVPQ\u001A"));
 				resultString = mediaInfo.Inform();
