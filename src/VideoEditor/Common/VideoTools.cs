@@ -281,7 +281,7 @@ namespace VideoEditor.Common
 			}
 			else if (videoBitrate > 300)
 			{
-				videoBitrate = 0;
+				videoBitrate = 300;
 			}
 
 			if (audioChannels == 2)
