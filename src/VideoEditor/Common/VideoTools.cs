@@ -126,11 +126,14 @@ namespace VideoEditor.Common
 
 		public void Dispose()
 		{
-			if ((_processConvert1 != null) && !_processConvert1.HasExited)
+			if (_processConvert1 != null)
 			{
 				try
 				{
-					_processConvert1.Kill();
+					if (!_processConvert1.HasExited)
+					{
+						_processConvert1.Kill();
+					}
 					_processConvert1.Dispose();
 				}
 				finally
@@ -139,11 +142,14 @@ namespace VideoEditor.Common
 				}
 			}
 
-			if ((_processConvert2 != null) && !_processConvert2.HasExited)
+			if (_processConvert2 != null)
 			{
 				try
 				{
-					_processConvert2.Kill();
+					if (!_processConvert2.HasExited)
+					{
+						_processConvert2.Kill();
+					}
 					_processConvert2.Dispose();
 				}
 				finally
