@@ -373,6 +373,11 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
 
             Elements = elements;
 
+            // A VideoFile set before the player existed is loaded now.
+            if (VideoFile != null)
+            {
+                InitializeCapture();
+            }
         }
 
         /// <summary>
