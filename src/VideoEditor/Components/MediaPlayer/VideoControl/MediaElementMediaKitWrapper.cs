@@ -252,7 +252,7 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
 
         private void CurrentFrameChanged()
         {
-            if (CurrentFrame != VideoFile.CurrentVideoFrame)
+            if (_player != null && CurrentFrame != VideoFile.CurrentVideoFrame)
             {
                 // Converts a frame to 100-ns ticks. Example: frame 50 at 25 fps gives 50 × 1e7 /
                 // 25 = 20,000,000.
