@@ -140,7 +140,7 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
             {
                 // A change is ignored once, right after CurrentFrameChanged seeks the player, so
                 // the position the player reports for that seek does not write a frame back into
-                // VideoFile.
+                // VideoFile; the position itself is still kept for the next comparison.
                 if (_currentMediaPosition != value && !_skipChange)
                 {
                     // MediaPosition is in 100-nanosecond units. Example: 20,000,000 ticks (2 s) at
@@ -166,6 +166,7 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
                     if (_skipChange)
                     {
                         _skipChange = false;
+                        _currentMediaPosition = value;
                     }
                 }
             }
