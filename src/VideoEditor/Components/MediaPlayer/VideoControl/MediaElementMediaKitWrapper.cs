@@ -121,7 +121,11 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
                 {
                     if (value)
                     {
-                        _prevVolume = _player.Volume;
+                        // Muting twice keeps the volume saved by the first.
+                        if (!IsMuted)
+                        {
+                            _prevVolume = _player.Volume;
+                        }
                         _player.Volume = 0;
                     }
                     else
