@@ -209,6 +209,19 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
             {
                 _timer.Stop();
             }
+
+            // Unhooks what the VideoFile setter and CreatePlayer hooked.
+            if (_videoFile != null)
+            {
+                _videoFile.PropertyChanged -= VideoFilePropertyChanged;
+            }
+
+            if (_player != null)
+            {
+                _player.MediaOpened -= PlayerMediaOpened;
+                _player.MediaFailed -= PlayerMediaFailed;
+                _player.MediaEnded -= PlayerMediaEnded;
+            }
         }
 
         /// <summary>
