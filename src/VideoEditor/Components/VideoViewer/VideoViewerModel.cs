@@ -411,7 +411,7 @@ namespace VideoEditor.Components.VideoViewer
 		private void HandleProjectChanged(object sender, EventArgs eventArgs)
 		{
 			if (MediaPlayerModel != null)
-				MediaPlayerModel.MediaElement.SpeedRatio = 1.0;
+				SelectedSpeed = (int) PlayerSpeed.X1;
 			SelectedZoom = ZoomValues[0];
 		}
 
