@@ -9,7 +9,7 @@ namespace VideoEditor.Converters
 			var uri = value as System.Uri;
 			if (uri != null)
 			{
-				return uri.LocalPath.Substring(uri.LocalPath.LastIndexOf('/') + 1);
+				return uri.LocalPath.Substring(uri.LocalPath.LastIndexOfAny(new[] { '/', '\\' }) + 1);
 			}
 			return string.Empty;
 		}
