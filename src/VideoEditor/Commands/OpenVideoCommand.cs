@@ -107,15 +107,16 @@ namespace VideoEditor.Commands
                   {
                     // "_v" adds two characters, so the two before ".flv" are dropped to stay
                     // within 254, e.g. "abcdef.flv" becomes "abcd.flv" and then "abcd_v.flv".
-                    if (_fileName1.Length + 2 > 254)
+                    defaultFileName = _fileName1;
+                    if (defaultFileName.Length + 2 > 254)
                     {
-                      _fileName1 = _fileName1.Remove(_fileName1.Length - 6, 2);
+                      defaultFileName = defaultFileName.Remove(defaultFileName.Length - 6, 2);
                     }
-                    defaultFileName = _fileName1.Replace(extension, "_v.flv");
+                    defaultFileName = Path.ChangeExtension(defaultFileName, null) + "_v.flv";
                   }
                   else
                   {
-                    defaultFileName = _fileName1.Replace(extension, ".flv");
+                    defaultFileName = Path.ChangeExtension(_fileName1, ".flv");
                   }
                   sfd.DefaultExt = ".flv";
                   sfd.Filter = "Flv (.flv)|*.flv";
@@ -140,12 +141,21 @@ namespace VideoEditor.Commands
                   mediaInfo.Option("Inform", "Video;%BitRate%");
                   var inform = mediaInfo.Inform();
                   int.TryParse(inform, NumberStyles.Integer, culture, out videoBitrate);
-                  // MediaInfo reports bits per second: 1500000 * 0.001 gives 1500 kbit/s.
+                  // MediaInfo reports bits per second: 1500000 * 0.001 gives 1500 kbit/s. An
+                  // unreported bitrate (or no audio stream) parses as 0 and keeps the default.
                   videoBitrate = (int) (videoBitrate*0.001);
+                  if (videoBitrate <= 0)
+                  {
+                    videoBitrate = 1000;
+                  }
                   mediaInfo.Option("Inform", "Audio;%BitRate%");
                   inform = mediaInfo.Inform();
                   int.TryParse(inform, NumberStyles.Integer, culture, out audioBitrate);
                   audioBitrate = (int) (audioBitrate*0.001);
+                  if (audioBitrate <= 0)
+                  {
+                    audioBitrate = 128;
+                  }
                   mediaInfo.Option("Inform", "Video;%Format_Settings_GOP%");
                   inform = mediaInfo.Inform();
                   if (!string.IsNullOrEmpty(inform))
@@ -163,7 +173,7 @@ namespace VideoEditor.Commands
                   mediaInfo.Close();
                 }
                 // Blocks until conversion ends. _convertionResult is set inside it and cleared
-                // again by a confirmed cancel.
+                // again by a failed step or a confirmed cancel.
                 string convertationResult = ConvertToFlv(_fileName1, sfd.FileName, videoBitrate, keyFrame, audioBitrate, Application.Current.MainWindow.Dispatcher);
                 if (!_convertionResult)
                 {
@@ -202,6 +212,11 @@ namespace VideoEditor.Commands
 
     protected override void UnExecuteCore()
     {
+      // A cancelled open loaded nothing, so its undo leaves the video shown now.
+      if (_runOnce)
+      {
+        return;
+      }
       Process(_fileName0);
     }
 
@@ -287,13 +302,14 @@ namespace VideoEditor.Commands
       // calling thread. EndInvoke waits for it, and destinationFile is returned even on failure.
       var action = new Action(() =>
       {
+        DispatcherTimer timer = null;
         try
         {
           ProgressStep = 0;
           _videoDuration = 0;
           // Polls for cancel every 500 ms on the UI dispatcher, because the worker is blocked in
           // WaitForExit.
-          var timer = new DispatcherTimer(TimeSpan.FromMilliseconds(500), DispatcherPriority.Normal, TimerStop, disp);
+          timer = new DispatcherTimer(TimeSpan.FromMilliseconds(500), DispatcherPriority.Normal, TimerStop, disp);
           timer.Start();
           Model.ProgressDialogModel.IsCanceled = false;
           // Two passes: ffmpeg writes "dest.converted.flv", then yamdi adds metadata into
@@ -346,10 +362,10 @@ namespace VideoEditor.Commands
           _processConvert1 = null;
           _processConvert2.Dispose();
           _processConvert2 = null;
-          timer.Stop();
         }
         catch (Exception ex)
         {
+          _convertionResult = false;
           Log.VideoEditorLog.WriteException(ex);
           // This runs on the worker thread, so the message box is marshalled to the UI dispatcher.
           Model.MainWindow.Dispatcher.BeginInvoke(new Action(() => 
@@ -360,7 +376,11 @@ namespace VideoEditor.Commands
         }
         finally
         {
-          // Closes the dialog on success, failure and cancel alike.
+          // Stops the polling and closes the dialog on success, failure and cancel alike.
+          if (timer != null)
+          {
+            timer.Stop();
+          }
           Model.ProgressDialogModel.Close();
           Model.MainWindow.Dispatcher.BeginInvoke(new Action(() => Model.MainWindow.Focus()));
         }
@@ -382,7 +402,7 @@ namespace VideoEditor.Commands
         return;
       }
       var mathes = _durationRegex.Match(e.Data);
-      if (mathes.Groups.Count == 2)
+      if (mathes.Success)
       {
         var duration = mathes.Groups[1].ToString();
         TimeSpan time;
@@ -391,7 +411,7 @@ namespace VideoEditor.Commands
         _videoDuration = time.TotalMilliseconds * 0.001;
       }
       mathes = _progressRegex.Match(e.Data);
-      if (mathes.Groups.Count == 2)
+      if (mathes.Success)
       {
         double progress;
         double.TryParse(mathes.Groups[1].ToString(), NumberStyles.Float, culture, out progress);

@@ -126,11 +126,14 @@ namespace VideoEditor.Common
 
 		public void Dispose()
 		{
-			if ((_processConvert1 != null) && !_processConvert1.HasExited)
+			if (_processConvert1 != null)
 			{
 				try
 				{
-					_processConvert1.Kill();
+					if (!_processConvert1.HasExited)
+					{
+						_processConvert1.Kill();
+					}
 					_processConvert1.Dispose();
 				}
 				finally
@@ -139,11 +142,14 @@ namespace VideoEditor.Common
 				}
 			}
 
-			if ((_processConvert2 != null) && !_processConvert2.HasExited)
+			if (_processConvert2 != null)
 			{
 				try
 				{
-					_processConvert2.Kill();
+					if (!_processConvert2.HasExited)
+					{
+						_processConvert2.Kill();
+					}
 					_processConvert2.Dispose();
 				}
 				finally
@@ -183,6 +189,11 @@ namespace VideoEditor.Common
 				string resultString = mediaInfo.Inform();
 				int.TryParse(resultString, NumberStyles.Integer, Culture, out videoBitrate);
 				videoBitrate = (int) (videoBitrate*0.001);
+				// Пустое или нечитаемое значение даёт 0, и тогда остаётся значение по умолчанию.
+				if (videoBitrate <= 0)
+				{
+					videoBitrate = 1000;
+				}
 
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo("~J[VP\u0004\u001AyPMR^K\u001A"));
 				audioFormat = mediaInfo.Inform();
@@ -191,10 +202,18 @@ namespace VideoEditor.Common
 				resultString = mediaInfo.Inform();
 				int.TryParse(resultString, NumberStyles.Integer, Culture, out audioBitrate);
 				audioBitrate = (int) (audioBitrate*0.001);
+				if (audioBitrate <= 0)
+				{
+					audioBitrate = 128;
+				}
 
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo(""));
 				resultString = mediaInfo.Inform();
 				int.TryParse(resultString, NumberStyles.Integer, Culture, out audioChannels);
+				if (audioChannels <= 0)
+				{
+					audioChannels = 2;
+				}
 
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo("iV[ZP\u0004\u001AhV[KW\u001A"));
 				resultString = mediaInfo.Inform();
@@ -216,6 +235,10 @@ namespace VideoEditor.Common
 					mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo(""));
 					resultString = mediaInfo.Inform();
 					double.TryParse(resultString, NumberStyles.Float, Culture, out frameRate);
+					if (frameRate <= 0)
+					{
+						frameRate = 25;
+					}
 				}
 
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo("iV[ZP\u0004\u001A{JM^KVPQ\u001A"));
@@ -264,7 +287,7 @@ namespace VideoEditor.Common
 			}
 			else if (videoBitrate > 300)
 			{
-				videoBitrate = 0;
+				videoBitrate = 300;
 			}
 
 			if (audioChannels == 2)
@@ -498,6 +521,10 @@ namespace VideoEditor.Common
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo(""));
 				string resultString = mediaInfo.Inform();
 				double.TryParse(resultString, NumberStyles.Float, Culture, out frameRate);
+				if (frameRate <= 0)
+				{
+					frameRate = 25;
+				}
 
 				mediaInfo.Option(ReservedStatics.blo("vQYPMR"), ReservedStatics.blo("iV[ZP\u0004\u001A{JM^KVPQ\u001A"));
 				resultString = mediaInfo.Inform();
@@ -967,7 +994,7 @@ namespace VideoEditor.Common
 			}
 
 			Match match = _progressRegex.Match(e.Data);
-			if (match.Groups.Count == 2)
+			if (match.Success)
 			{
 				double progress;
 				double.TryParse(match.Groups[1].ToString(), NumberStyles.Float, Culture, out progress);

@@ -121,7 +121,11 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
                 {
                     if (value)
                     {
-                        _prevVolume = _player.Volume;
+                        // Muting twice keeps the volume saved by the first.
+                        if (!IsMuted)
+                        {
+                            _prevVolume = _player.Volume;
+                        }
                         _player.Volume = 0;
                     }
                     else
@@ -140,7 +144,7 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
             {
                 // A change is ignored once, right after CurrentFrameChanged seeks the player, so
                 // the position the player reports for that seek does not write a frame back into
-                // VideoFile.
+                // VideoFile; the position itself is still kept for the next comparison.
                 if (_currentMediaPosition != value && !_skipChange)
                 {
                     // MediaPosition is in 100-nanosecond units. Example: 20,000,000 ticks (2 s) at
@@ -166,6 +170,7 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
                     if (_skipChange)
                     {
                         _skipChange = false;
+                        _currentMediaPosition = value;
                     }
                 }
             }
@@ -203,6 +208,19 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
             if (_timer.IsEnabled)
             {
                 _timer.Stop();
+            }
+
+            // Unhooks what the VideoFile setter and CreatePlayer hooked.
+            if (_videoFile != null)
+            {
+                _videoFile.PropertyChanged -= VideoFilePropertyChanged;
+            }
+
+            if (_player != null)
+            {
+                _player.MediaOpened -= PlayerMediaOpened;
+                _player.MediaFailed -= PlayerMediaFailed;
+                _player.MediaEnded -= PlayerMediaEnded;
             }
         }
 
@@ -252,7 +270,7 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
 
         private void CurrentFrameChanged()
         {
-            if (CurrentFrame != VideoFile.CurrentVideoFrame)
+            if (_player != null && CurrentFrame != VideoFile.CurrentVideoFrame)
             {
                 // Converts a frame to 100-ns ticks. Example: frame 50 at 25 fps gives 50 × 1e7 /
                 // 25 = 20,000,000.
@@ -373,6 +391,11 @@ namespace VideoEditor.Components.MediaPlayer.VideoControl
 
             Elements = elements;
 
+            // A VideoFile set before the player existed is loaded now.
+            if (VideoFile != null)
+            {
+                InitializeCapture();
+            }
         }
 
         /// <summary>
