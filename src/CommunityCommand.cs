@@ -14,7 +14,7 @@ using VideoEditor.UI.Portal;
 using VideoEditor.Model.ActiveObjectModel;
 using VideoEditor.Components.Markup.Components.ViewModel;
 using VideoEditor.Resources;
-using ___zalroto;
+using VideoEditor;
 
 /// <summary>
 /// Base class for undoable commands that work with a model.

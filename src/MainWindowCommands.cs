@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using ___zalroto;
 
 namespace VideoEditor
 {

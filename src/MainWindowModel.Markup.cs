@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using GuiLabs.Undo;
-using ___zalroto;
 using VideoEditor.Commands;
 using VideoEditor.Components.Markup.Components.Interop;
 using VideoEditor.Components.Markup.Components.ViewModel;

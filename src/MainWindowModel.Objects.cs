@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using ___zalroto;
 using VideoEditor.Commands;
 using VideoEditor.Components.Markup.Components.ViewModel;
 using VideoEditor.Model.ActiveObjectModel;
@@ -35,7 +34,7 @@ namespace VideoEditor
         private void InitializeObjects()
         {
             Commands = new MainWindowCommands();
-            Commands.DeleteActiveObjectCommand = new ___zalroto.DeleteActiveObjectCommand2(this);
+            Commands.DeleteActiveObjectCommand = new DeleteActiveObjectCommand2(this);
             // Its type window takes the main window as owner, which it can only once that is shown.
             MainWindow.Loaded += MainWindowLoaded;
 

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Windows.Input;
-using ___zalroto;
 using VideoEditor.Commands;
 using VideoEditor.Model;
 

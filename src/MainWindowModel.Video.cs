@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using ___zalroto;
 using VideoEditor.Commands;
 using VideoEditor.Components.VideoViewer;
 using VideoEditor.Events;

@@ -65,7 +65,7 @@ namespace VideoEditor
         /// <summary>Pauses the video before a command changes the project.</summary>
         public void PauseVideo()
         {
-            ___zalroto.EventControllerFactory.GetController(this).RaiseEvent(
+            EventControllerFactory.GetController(this).RaiseEvent(
                 typeof(Components.MediaPlayer.StopVideoPlayingHandler), this, System.EventArgs.Empty);
         }
     }

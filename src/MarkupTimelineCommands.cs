@@ -1,6 +1,6 @@
 // ReSharper disable InconsistentNaming
 
-using ___zalroto;
+using VideoEditor;
 using VideoEditor.Commands;
 using VideoEditor.Commands.Timeline;
 using VideoEditor.Components.MarkupTimeline;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using VideoEditor.Components.Markup.Types;
 using VideoEditor.Components.MarkupTimelineObject;
-using ___zalroto;
+using VideoEditor;
 
 /// <summary>
 /// Represents a segment of a markup object on the timeline.

@@ -1,7 +1,6 @@
 using VideoEditor.Log;
 using VideoEditor.Properties;
 
-using ___zalroto;
 
 namespace VideoEditor.Commands
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 
-using ___zalroto;
 
 namespace VideoEditor.Converters
 {

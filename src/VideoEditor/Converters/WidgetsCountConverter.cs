@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 
-using ___zalroto;
 
 namespace VideoEditor.Converters
 {

@@ -1,6 +1,5 @@
 using System;
 using VideoEditor.Model.ActiveObjectModel;
-using ___zalroto;
 
 namespace VideoEditor.Model
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using VideoEditor.Components.MarkupTimeline;
 using VideoEditor.Model.ScenarioModel;
 
-using ___zalroto;
 
 namespace VideoEditor.Commands.Timeline
 {

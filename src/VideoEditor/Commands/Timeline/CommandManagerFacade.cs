@@ -14,7 +14,6 @@ using VideoEditor.Model.ScenarioModel;
 using VideoEditor.UI;
 using VideoEditor.UI.PropertyDialogs;
 using VideoEditor.UI.Service;
-using ___zalroto;
 
 #region Markup
 

@@ -10,13 +10,13 @@ namespace VideoEditor.Commands.Timeline
 {
     public sealed class CopyActiveObjectCommand : ModelCommandBase<MarkupTimelineModel>
     {
-        private readonly ___zalroto.EventHub _eventController;
+        private readonly EventHub _eventController;
 
         public CopyActiveObjectCommand(MarkupTimelineModel model)
             : base(model)
         {
             CopiedActiveObject = null;
-            _eventController = ___zalroto.EventControllerFactory.GetController(this);
+            _eventController = EventControllerFactory.GetController(this);
         }
 
         public ActiveObject CopiedActiveObject

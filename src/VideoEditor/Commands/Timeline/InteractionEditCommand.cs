@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using ___zalroto;
+using VideoEditor;
 using VideoEditor.Components.Markup.Types;
 using VideoEditor.Model.ActiveObjectModel;
 using VideoEditor.UI.PropertyDialogs;

@@ -14,13 +14,13 @@ namespace VideoEditor.Commands.Timeline
     /// </summary>
     public sealed class PasteActiveObjectCommand : ModelCommandBase<MarkupTimelineModel>
     {
-        private readonly ___zalroto.EventHub _eventController;
+        private readonly EventHub _eventController;
         private ActiveObject _activeObject;
 
         public PasteActiveObjectCommand(MarkupTimelineModel model)
             : base(model)
         {
-            _eventController = ___zalroto.EventControllerFactory.GetController(this);
+            _eventController = EventControllerFactory.GetController(this);
         }
 
         private ActiveObject CopiedActiveObject

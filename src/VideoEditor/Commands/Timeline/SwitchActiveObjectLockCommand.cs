@@ -21,7 +21,7 @@ namespace VideoEditor.Commands.Timeline
             if (Model.SelectedActiveObject == null)
                 return;
             Model.SelectedActiveObject.IsLocked = !Model.SelectedActiveObject.IsLocked;
-            ___zalroto.EventControllerFactory.GetController(this).RaiseEvent(typeof(ActiveObjectLockChangedHandler), this,
+            EventControllerFactory.GetController(this).RaiseEvent(typeof(ActiveObjectLockChangedHandler), this,
                 new ActiveObjectLockArgs { ActiveObject = Model.SelectedActiveObject, IsLocked = Model.SelectedActiveObject.IsLocked });
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ___zalroto;
 using VideoEditor.Common;
 using VideoEditor.ServerInteraction;
 using VideoEditor.UI.Service;

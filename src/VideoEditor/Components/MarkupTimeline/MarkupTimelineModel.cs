@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using GuiLabs.Undo;
-using ___zalroto;
 using VideoEditor.Components.MarkupTimelineObject;
 using VideoEditor.Commands;
 using VideoEditor.Common;

@@ -1,6 +1,5 @@
 using System;
 using VideoEditor.Components.VideoViewer;
-using ___zalroto;
 
 namespace VideoEditor.Components.MarkupTimeline
 {

@@ -1,7 +1,6 @@
 using VideoEditor.Model.ActiveObjectModel;
 using System;
 using System.Windows.Controls.Primitives;
-using ___zalroto;
 
 namespace VideoEditor.Components.MarkupTimeline
 {

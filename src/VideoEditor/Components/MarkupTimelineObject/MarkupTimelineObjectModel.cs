@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using ___zalroto;
 using VideoEditor.Commands;
 using VideoEditor.Components.MarkupTimeline;
 using VideoEditor.Model.ActiveObjectModel;

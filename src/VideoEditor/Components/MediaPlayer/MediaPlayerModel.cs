@@ -2,7 +2,6 @@ namespace VideoEditor.Components.MediaPlayer;
 
 using System;
 using System.ComponentModel;
-using ___zalroto;
 using global::VideoEditor.Components.MediaPlayer.VideoControl;
 using global::VideoEditor.Components.VideoViewer;
 using global::VideoEditor.Model;

@@ -2,7 +2,6 @@ using VideoEditor.Components.MediaPlayer.VideoControl;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using ___zalroto;
 
 namespace VideoEditor.Components.MediaPlayer
 {

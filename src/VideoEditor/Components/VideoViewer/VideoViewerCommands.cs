@@ -4,7 +4,6 @@ using VideoEditor.Components.MediaPlayer;
 using VideoEditor.Components.MediaPlayer.VideoControl;
 using VideoEditor.Model;
 using VideoEditor.UI.Service;
-using ___zalroto;
 
 namespace VideoEditor.Components.VideoViewer
 {

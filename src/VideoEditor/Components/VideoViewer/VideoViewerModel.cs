@@ -10,7 +10,6 @@ using VideoEditor.Events;
 using VideoEditor.Model;
 using VideoEditor.Resources;
 using VideoEditor.UI.PropertyDialogs;
-using ___zalroto;
 
 namespace VideoEditor.Components.VideoViewer
 {

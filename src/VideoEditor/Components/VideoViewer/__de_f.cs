@@ -1,7 +1,6 @@
 using System;
 using VideoEditor.Components.Markup.Components.ViewModel;
 using VideoEditor.Model.ActiveObjectModel;
-using ___zalroto;
 
 namespace VideoEditor.Components.VideoViewer
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using ___zalroto;
 
 namespace VideoEditor.Model.ActiveObjectModel
 {

@@ -5,7 +5,6 @@ namespace VideoEditor.Model.ActiveObjectModel
     using System.Windows.Controls;
     using System.Windows.Media.Imaging;
 
-    using ___zalroto;
 
     using VideoEditor.Components.VideoViewer;
     using VideoEditor.Log;

@@ -4,7 +4,6 @@ using System.Windows.Media;
 using VideoEditor.Components;
 using VideoEditor.Components.VideoViewer;
 using VideoEditor.Resources;
-using ___zalroto;
 
 namespace VideoEditor.Model.ActiveObjectModel {
     /// <summary>

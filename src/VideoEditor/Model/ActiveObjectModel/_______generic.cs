@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using System.Xml.Serialization;
-using ___zalroto;
 
 namespace VideoEditor.Model.ActiveObjectModel
 {

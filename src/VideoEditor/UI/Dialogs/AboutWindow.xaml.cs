@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ___zalroto;
 using VideoEditor.Model;
 
 namespace VideoEditor.UI.Dialogs {

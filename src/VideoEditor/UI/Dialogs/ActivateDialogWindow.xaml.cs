@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
-using ___zalroto;
 using VideoEditor.Log;
 using VideoEditor.Model;
 

@@ -10,7 +10,6 @@ using VideoEditor.Components.Markup.Drawing;
 using VideoEditor.Log;
 using VideoEditor.Model;
 using VideoEditor.UI.Controls;
-using ___zalroto;
 
 namespace VideoEditor.UI.Dialogs
 {

@@ -4,7 +4,6 @@ namespace VideoEditor.UI.Dialogs
     using System.Windows.Controls;
     using System.Windows.Input;
 
-    using ___zalroto;
     using VideoEditor.Model;
 
     /// <summary>

@@ -8,7 +8,6 @@ using VideoEditor.Log;
 using VideoEditor.Model;
 using VideoEditor.UI.Controls;
 using VideoEditor.UI.Service;
-using ___zalroto;
 
 #endregion
 

@@ -2,7 +2,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using ___zalroto;
 using VideoEditor.Common;
 using VideoEditor.ServerInteraction;
 

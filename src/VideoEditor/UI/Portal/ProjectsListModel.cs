@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
-using ___zalroto;
 using VideoEditor.Common;
 
 namespace VideoEditor.UI.Portal

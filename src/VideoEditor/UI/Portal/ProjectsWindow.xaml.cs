@@ -11,7 +11,6 @@ using System.Windows.Interop;
 
 using VideoEditor.ServerInteraction;
 
-using ___zalroto;
 
 namespace VideoEditor.UI.Portal
 {

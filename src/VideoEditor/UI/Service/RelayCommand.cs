@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 
-using ___zalroto;
 
 namespace VideoEditor.UI.Service
 {

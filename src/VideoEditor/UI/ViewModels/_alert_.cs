@@ -1,6 +1,5 @@
 using VideoEditor.UI.ViewModels;
 using System;
-using ___zalroto;
 
 namespace VideoEditor.UI.ViewModels
 {

@@ -1,5 +1,4 @@
 using System;
-using ___zalroto;
 
 namespace VideoEditor.Components.Markup.Components.Model
 {

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using GuiLabs.Undo;
-using ___zalroto;
 using VideoEditor.Components.Markup.Components.Commands;
 using VideoEditor.Components.Markup.Components.Interop;
 using VideoEditor.Components.Markup.Components.Model;

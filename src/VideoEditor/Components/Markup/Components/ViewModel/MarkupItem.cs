@@ -3,7 +3,6 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
     using System;
     using System.Windows;
     using System.Windows.Media;
-    using ___zalroto;
     using VideoEditor.Components.Markup.Components.AutoMarkup;
     using VideoEditor.Components.Markup.Drawing;
     using VideoEditor.Components.Markup.Types;

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using ___zalroto;
 using VideoEditor.Components.Markup.Drawing;
 using VideoEditor.Components.Markup.Components.AutoMarkup;
 using VideoEditor.Components.Markup.Components.Commands;

@@ -1,6 +1,5 @@
 using System;
 using VideoEditor.Components.Markup.Components.Model;
-using ___zalroto;
 
 namespace VideoEditor.Components.Markup.Components.ViewModel
 {

@@ -6,7 +6,6 @@ using VideoEditor.Model.ActiveObjectModel;
 using VideoEditor.UI;
 using GuiLabs.Undo;
 using VideoEditor.Services;
-using ___zalroto;
 
 namespace VideoEditor.Components.Markup.Components.ViewModel
 {

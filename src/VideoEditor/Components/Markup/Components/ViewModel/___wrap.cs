@@ -1,7 +1,6 @@
 using VideoEditor.Components.MediaPlayer;
 using VideoEditor.Components.VideoViewer;
 using System;
-using ___zalroto;
 
 namespace VideoEditor.Components.Markup.Components.ViewModel
 {

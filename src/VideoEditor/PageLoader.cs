@@ -5,11 +5,10 @@ using System.Net.Cache;
 
 using VideoEditor.Model.ActiveObjectModel;
 using VideoEditor.Components.Markup.Types;
-using ___zalroto;
 using System.Windows;
 using VideoEditor.Model;
 
-namespace ___zalroto {
+namespace VideoEditor {
 	public static class PageLoader {
 		private static string LoadPage(string url) {
 			WebClient client = new WebClient();

@@ -1,4 +1,4 @@
-namespace ___zalroto
+namespace VideoEditor
 {
     /// <summary>
     /// SoftPause is a separate command from Pause, so switches over this enum must handle four

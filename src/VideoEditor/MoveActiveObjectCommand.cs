@@ -2,7 +2,7 @@ using System.Collections.Specialized;
 
 using VideoEditor.Model.ActiveObjectModel;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     public sealed class MoveActiveObjectCommand : ModelCommandBase<VideoEditor.Components.MarkupTimeline.MarkupTimelineModel> 
     {

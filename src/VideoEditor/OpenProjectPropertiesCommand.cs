@@ -1,7 +1,7 @@
 using System.Windows;
 using VideoEditor.UI.Portal;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     public sealed class OpenProjectPropertiesCommand : ModelCommandBase<ProjectsListModel>
     {

@@ -3,7 +3,7 @@ using System.Windows.Media;
 
 using VideoEditor.UI.Dialogs;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     public sealed class StartUploadCommand : ModelCommandBase<UploadWindowModel>
     {

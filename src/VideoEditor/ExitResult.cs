@@ -1,4 +1,4 @@
-namespace ___zalroto
+namespace VideoEditor
 {
     /// <summary>
     /// Error is a third outcome beside No and Yes, so callers cannot treat the result as a bool.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 
-namespace ___zalroto {
+namespace VideoEditor {
 	/// <summary>
 	/// пустой аргумент события
 	/// </summary>

@@ -1,4 +1,4 @@
-namespace ___zalroto
+namespace VideoEditor
 {
     /// <summary>
     /// Pending is member zero, so an unassigned ProjectChange reads as Pending.

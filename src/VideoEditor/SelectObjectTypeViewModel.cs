@@ -1,7 +1,7 @@
 using VideoEditor.Model.ActiveObjectModel;
 using VideoEditor.UI.Service;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     /// <summary>
     /// The choice of the kind of object to add; the command that shows the view sets OkCommand and

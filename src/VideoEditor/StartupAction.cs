@@ -1,4 +1,4 @@
-namespace ___zalroto
+namespace VideoEditor
 {
     /// <summary>
     /// Login is member zero, so the default startup action is Login, not Guest.

@@ -16,7 +16,7 @@ using VideoEditor.Resources;
 using VideoEditor.UI.PropertyDialogs;
 using VideoEditor.UI.Service;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     public sealed class AddObjectOnTimeAction : ModelCommandBase<VideoEditor.MainWindowModel>
     {

@@ -1,4 +1,4 @@
-namespace ___zalroto;
+namespace VideoEditor;
 
 using System;
 using System.ComponentModel;

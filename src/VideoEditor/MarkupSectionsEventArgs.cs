@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using VideoEditor.Components;
 using VideoEditor.Components.Markup.Types;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     /// <summary>
     /// Event data sent when a set of markup sections changes; both properties are settable and

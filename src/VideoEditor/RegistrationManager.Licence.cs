@@ -3,7 +3,7 @@ using VideoEditor.Log;
 using VideoEditor.Model;
 using VideoEditor.Protection;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     /// <summary>
     /// The rest of RegistrationManager: the licence state the newer windows read. It is the state

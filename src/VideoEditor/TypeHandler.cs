@@ -1,4 +1,4 @@
-namespace ___zalroto
+namespace VideoEditor
 {
     /// <summary>
     /// Base of the handlers that act on one type of object (ActionBase).

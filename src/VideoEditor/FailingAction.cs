@@ -2,7 +2,7 @@ using System;
 
 using GuiLabs.Undo;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     public sealed class FailingAction : AbstractAction
     {

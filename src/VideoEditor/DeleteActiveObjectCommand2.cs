@@ -4,7 +4,7 @@ using VideoEditor;
 using VideoEditor.Model;
 using VideoEditor.Model.ActiveObjectModel;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     public sealed class DeleteActiveObjectCommand2 : ModelCommandBase<MainWindowModel>
     { 

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using VideoEditor;
 using VideoEditor.Log;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     public sealed class OpenBuyPageCommand : ModelCommandBase<MainWindowModel>
     {

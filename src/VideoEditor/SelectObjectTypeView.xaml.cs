@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     /// <summary>
     /// Asks which kind of object to add; its DataContext is a SelectObjectTypeViewModel.

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-namespace ___zalroto {
+namespace VideoEditor {
 	/// <summary>
 	/// сообщение посылаемое при изменении размера окна
 	/// </summary>

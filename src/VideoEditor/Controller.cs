@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     public abstract class ActionBase : TypeHandler
     {

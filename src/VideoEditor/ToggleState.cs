@@ -1,4 +1,4 @@
-namespace ___zalroto
+namespace VideoEditor
 {
     public enum ToggleState
     {

@@ -8,7 +8,7 @@ using VideoEditor.Model;
 using VideoEditor.UI.Dialogs;
 using VideoEditor.Properties;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     internal sealed partial class RegistrationManager : ViewModelBase
     {

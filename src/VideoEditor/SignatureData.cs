@@ -1,6 +1,6 @@
 using System.Security.Cryptography;
 
-namespace ___zalroto
+namespace VideoEditor
 {
     internal sealed class SignatureData
     {
