@@ -39,21 +39,21 @@ namespace VideoEditor.Common
         {
             // Copying to a local keeps the null check and the call on the same delegate even if a
             // handler unsubscribes in between.
-            NotifyCollectionChangedEventHandler hh1 = _collectionChangedEventHandler;
+            NotifyCollectionChangedEventHandler handler = _collectionChangedEventHandler;
 
-            if (hh1 != null)
+            if (handler != null)
             {
-                hh1(this, e);
+                handler(this, e);
             }
         }
 
         protected override void OnPropertyChanged(PropertyChangedEventArgs e)
         {
-            PropertyChangedEventHandler hh1 = _propertyChangedEventHandler;
+            PropertyChangedEventHandler handler = _propertyChangedEventHandler;
 
-            if (hh1 != null)
+            if (handler != null)
             {
-                hh1(this, e);
+                handler(this, e);
             }
         }
         #endregion
