@@ -65,8 +65,8 @@ namespace VideoEditor.Common
         /// </summary>
         event PropertyChangedEventHandler INotifyPropertyChanged.PropertyChanged
         {
-            add { this._propertyChangedEventHandler += value as PropertyChangedEventHandler; }
-            remove { this._propertyChangedEventHandler -= value as PropertyChangedEventHandler; }
+            add { this._propertyChangedEventHandler += value; }
+            remove { this._propertyChangedEventHandler -= value; }
         }
         #endregion
 
