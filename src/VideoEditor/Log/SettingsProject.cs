@@ -264,7 +264,7 @@ namespace VideoEditor.Log
                 {
                     if (val.IndexOf("@") == -1)
                     {
-                        val = ServerInteractionModule.Instance.DecodeResponse((string)val, LocalizedStrings.ProductFileName);
+                        val = ServerInteractionModule.Instance.DecodeResponse(val, LocalizedStrings.ProductFileName);
                     }
                 }
                 catch
@@ -301,7 +301,7 @@ namespace VideoEditor.Log
                     catch
                     {
                         // A file written before the password was protected holds the old encoding.
-                        val = ServerInteractionModule.Instance.DecodeResponse((string)val, LocalizedStrings.ProductFileName);
+                        val = ServerInteractionModule.Instance.DecodeResponse(val, LocalizedStrings.ProductFileName);
                     }
                 }
                 catch
