@@ -421,9 +421,8 @@ namespace VideoEditor.IO
             var newFrames = new List<VideoEditor.Model.Frame>();
             foreach (var timeline in allHotspotTimelines)
             {
-                foreach (MarkupSectionHotSpot item in timeline.Sections)
+                foreach (MarkupSectionHotSpot section in timeline.Sections)
                 {
-                    var section = item;
                     // New frames for the current section are only collected here, not added yet,
                     // so the lookups below for the same section see only the frames that existed
                     // before it.
