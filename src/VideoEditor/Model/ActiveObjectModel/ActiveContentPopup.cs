@@ -139,9 +139,9 @@ namespace VideoEditor.Model.ActiveObjectModel {
 
         private Size VideoArea {
             get { 
-                var rootviewmodel = EventControllerFactory.GetController(this);
+                var controller = EventControllerFactory.GetController(this);
                 var size = new SizeEventArgs ();
-                rootviewmodel.RaiseEvent (typeof (VideoAreaSizeHandler), this, size);
+                controller.RaiseEvent (typeof (VideoAreaSizeHandler), this, size);
                 return size.Size;
             }
         }
