@@ -18,11 +18,11 @@ namespace VideoEditor.Log
         /// </summary>
         public static void ShowDialog(System.Windows.Threading.Dispatcher disp, string msg, string lnk)
         {
-            Func<string, string, bool> displayMessageWindow = (string x, string y) =>
+            Func<string, string, bool> displayMessageWindow = (string message, string link) =>
             {
                 MessageWindow wndMessage = new MessageWindow();
-                wndMessage.txtMessage.Text = x;
-                wndMessage.lnkGo.Text = y;
+                wndMessage.txtMessage.Text = message;
+                wndMessage.lnkGo.Text = link;
                 wndMessage.ShowDialog();
                 return true;
             };
