@@ -70,7 +70,7 @@ namespace VideoEditor.Components.MarkupTimelineObject
             }
         }
 
-        public void CapureContainer(TimelineSectionContainer container)
+        public void CaptureContainer(TimelineSectionContainer container)
         {
             Capture(_sections.IndexOf(container), container.StartingFrame, container.Duration);
         }

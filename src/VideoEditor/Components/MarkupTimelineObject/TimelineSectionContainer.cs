@@ -37,7 +37,7 @@ namespace VideoEditor.Components.MarkupTimelineObject
                         // The snapshot is taken before the field changes, so it holds the old
                         // value for undo. Callers set IsChanging to batch edits without a capture
                         // per property.
-                        Model.CapureContainer(this);
+                        Model.CaptureContainer(this);
                     }
 
                     _startingFrame = value;
@@ -62,7 +62,7 @@ namespace VideoEditor.Components.MarkupTimelineObject
                 {
                     if (!IsChanging)
                     {
-                        Model.CapureContainer(this);
+                        Model.CaptureContainer(this);
                     }
 
                     _duration = value;
