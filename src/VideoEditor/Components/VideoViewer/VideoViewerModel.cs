@@ -210,10 +210,9 @@ namespace VideoEditor.Components.VideoViewer
 				// once one appears.
 				if (MediaPlayerModel.MediaElement != null)
 				{
-					var value1 = (PlayerSpeed) value;
 					double speed;
 
-					switch (value1)
+					switch ((PlayerSpeed) value)
 					{
 						case PlayerSpeed.X01:
 							speed = 0.1;
@@ -384,7 +383,7 @@ namespace VideoEditor.Components.VideoViewer
 			}
 		}
 
-		private void HandleMediaChanged(object arg1, EventArgs arg2)
+		private void HandleMediaChanged(object sender, EventArgs eventArgs)
 		{
 			// A new media file always starts at the first preset, FitToWindow.
 			SelectedZoom = ZoomValues[0];
