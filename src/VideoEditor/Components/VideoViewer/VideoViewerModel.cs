@@ -44,7 +44,7 @@ namespace VideoEditor.Components.VideoViewer
 		/// Index into PlayerSpeed; 3 is the X1 entry in the SelectedSpeed switch, so playback
 		/// starts at normal speed.
 		/// </summary>
-		private int _selectedSpeed = 3;
+		private int _selectedSpeed = (int) PlayerSpeed.X1;
 		private KeyValue<ZoomLevel, string> _selectedZoom;
 		/// <summary>
 		/// Zoom preset still to be applied by ZoomArea; cleared after a one-off preset is applied
@@ -203,7 +203,7 @@ namespace VideoEditor.Components.VideoViewer
 			set
 			{
 				// Values outside the seven PlayerSpeed entries are ignored rather than clamped.
-				if (value < 0 || value > 6) return;
+				if (value < 0 || value > (int) PlayerSpeed.X8) return;
 				_selectedSpeed = value;
 
 				// Without a media element only the index is stored, and the speed is not reapplied
