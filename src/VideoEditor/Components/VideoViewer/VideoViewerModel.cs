@@ -443,14 +443,13 @@ namespace VideoEditor.Components.VideoViewer
 			}
 			if (width > ActualSize.Width)
 			{
-				// MinVideoHeight equals 100 here and is used as the percent factor: a 400 px panel
-				// and an 800 px video give 50%.
-				scale = (ActualSize.Width*MinVideoHeight)/videoFile.Size.Width;
+				// A 400 px panel and an 800 px video give 50%.
+				scale = (ActualSize.Width*100)/videoFile.Size.Width;
 				height = (videoFile.Size.Height*scale*0.01);
 			}
 			if (height > ActualSize.Height)
 			{
-				scale = (ActualSize.Height*MinVideoHeight)/videoFile.Size.Height;
+				scale = (ActualSize.Height*100)/videoFile.Size.Height;
 			}
 
 			return (int) Math.Round(scale);
@@ -610,7 +609,7 @@ namespace VideoEditor.Components.VideoViewer
 			// Assigning Scale clears the preset fields, so the preset is saved first and restored
 			// afterwards.
 			var selected = _selectedZoomValue;
-			Scale = (int) Math.Round(width*MinVideoHeight/(videoFile.Size.Width));
+			Scale = (int) Math.Round(width*100/(videoFile.Size.Width));
 			_selectedZoomValue = (selected.Key == ZoomLevel.FitToWindow) ? selected : null;
 			SetSelectedZoom(selected.Key);
 			IsZoomSelected = true;
@@ -643,7 +642,7 @@ namespace VideoEditor.Components.VideoViewer
 				width = height*ratio;
 			}
 
-			int scale = (int) Math.Round(width*MinVideoHeight/(videoFile.Size.Width));
+			int scale = (int) Math.Round(width*100/(videoFile.Size.Width));
 			_scale = scale;
 			OnScaleChanged(scale);
 
@@ -667,7 +666,7 @@ namespace VideoEditor.Components.VideoViewer
 				return;
 
 			double width = RequiredWidth;
-			double scale = Math.Round(width*MinVideoHeight/(videoFile.Size.Width));
+			double scale = Math.Round(width*100/(videoFile.Size.Width));
 			double res = scale%5;
 			if (zoomIn)
 			{
