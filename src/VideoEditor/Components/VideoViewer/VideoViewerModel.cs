@@ -44,7 +44,7 @@ namespace VideoEditor.Components.VideoViewer
 		/// Index into PlayerSpeed; 3 is the X1 entry in the SelectedSpeed switch, so playback
 		/// starts at normal speed.
 		/// </summary>
-		private int _selectedSpeed = 3;
+		private int _selectedSpeed = (int) PlayerSpeed.X1;
 		private KeyValue<ZoomLevel, string> _selectedZoom;
 		/// <summary>
 		/// Zoom preset still to be applied by ZoomArea; cleared after a one-off preset is applied
@@ -203,17 +203,16 @@ namespace VideoEditor.Components.VideoViewer
 			set
 			{
 				// Values outside the seven PlayerSpeed entries are ignored rather than clamped.
-				if (value < 0 || value > 6) return;
+				if (value < 0 || value > (int) PlayerSpeed.X8) return;
 				_selectedSpeed = value;
 
 				// Without a media element only the index is stored, and the speed is not reapplied
 				// once one appears.
 				if (MediaPlayerModel.MediaElement != null)
 				{
-					var value1 = (PlayerSpeed) value;
 					double speed;
 
-					switch (value1)
+					switch ((PlayerSpeed) value)
 					{
 						case PlayerSpeed.X01:
 							speed = 0.1;
@@ -384,7 +383,7 @@ namespace VideoEditor.Components.VideoViewer
 			}
 		}
 
-		private void HandleMediaChanged(object arg1, EventArgs arg2)
+		private void HandleMediaChanged(object sender, EventArgs eventArgs)
 		{
 			// A new media file always starts at the first preset, FitToWindow.
 			SelectedZoom = ZoomValues[0];
@@ -444,14 +443,13 @@ namespace VideoEditor.Components.VideoViewer
 			}
 			if (width > ActualSize.Width)
 			{
-				// MinVideoHeight equals 100 here and is used as the percent factor: a 400 px panel
-				// and an 800 px video give 50%.
-				scale = (ActualSize.Width*MinVideoHeight)/videoFile.Size.Width;
+				// A 400 px panel and an 800 px video give 50%.
+				scale = (ActualSize.Width*100)/videoFile.Size.Width;
 				height = (videoFile.Size.Height*scale*0.01);
 			}
 			if (height > ActualSize.Height)
 			{
-				scale = (ActualSize.Height*MinVideoHeight)/videoFile.Size.Height;
+				scale = (ActualSize.Height*100)/videoFile.Size.Height;
 			}
 
 			return (int) Math.Round(scale);
@@ -611,7 +609,7 @@ namespace VideoEditor.Components.VideoViewer
 			// Assigning Scale clears the preset fields, so the preset is saved first and restored
 			// afterwards.
 			var selected = _selectedZoomValue;
-			Scale = (int) Math.Round(width*MinVideoHeight/(videoFile.Size.Width));
+			Scale = (int) Math.Round(width*100/(videoFile.Size.Width));
 			_selectedZoomValue = (selected.Key == ZoomLevel.FitToWindow) ? selected : null;
 			SetSelectedZoom(selected.Key);
 			IsZoomSelected = true;
@@ -644,7 +642,7 @@ namespace VideoEditor.Components.VideoViewer
 				width = height*ratio;
 			}
 
-			int scale = (int) Math.Round(width*MinVideoHeight/(videoFile.Size.Width));
+			int scale = (int) Math.Round(width*100/(videoFile.Size.Width));
 			_scale = scale;
 			OnScaleChanged(scale);
 
@@ -668,7 +666,7 @@ namespace VideoEditor.Components.VideoViewer
 				return;
 
 			double width = RequiredWidth;
-			double scale = Math.Round(width*MinVideoHeight/(videoFile.Size.Width));
+			double scale = Math.Round(width*100/(videoFile.Size.Width));
 			double res = scale%5;
 			if (zoomIn)
 			{
