@@ -275,9 +275,9 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                     MarkupSectionHotSpot section = element.MarkupMap.MarkupSection;
                     var timeline = section.MarkupTimeline;
                     var timelinecontainer = timeline.TimelineContainer;
-                    var currentMarkupItem = timelinecontainer.ActiveObject;
-                    poly.IsLocked = currentMarkupItem != null && currentMarkupItem.IsLocked;
-                    MarkupItem mitem = currentMarkupItem != null ? Container[element.ID] : null;
+                    var activeObject = timelinecontainer.ActiveObject;
+                    poly.IsLocked = activeObject != null && activeObject.IsLocked;
+                    MarkupItem mitem = activeObject != null ? Container[element.ID] : null;
                     if (mitem != null)
                     {
                         if (ShowAttachedObjects)
@@ -360,7 +360,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             MarkupSectionHotSpot section = element.MarkupMap.MarkupSection;
             var timeline = section.MarkupTimeline;
             var timelinecontainer = timeline.TimelineContainer;
-            var currentMarkupItem = timelinecontainer.ActiveObject;
+            var activeObject = timelinecontainer.ActiveObject;
 
             var poly = new CanvyPoly
             {
@@ -385,9 +385,9 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             poly.ClosePoly();
             {
                 MarkupItem mitem = null;
-                if (currentMarkupItem != null)
+                if (activeObject != null)
                 {
-                    bool isLocked = currentMarkupItem.IsLocked;
+                    bool isLocked = activeObject.IsLocked;
                     mitem = Container[element.ID];
                     if (mitem != null)
                     {
@@ -429,7 +429,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                     }
 
 
-                    poly.IsLocked = currentMarkupItem.IsLocked;
+                    poly.IsLocked = activeObject.IsLocked;
                 }
                 Canvy.CreateShape(poly);
                 // mitem stays null when there is no active object or no container item.
@@ -444,13 +444,13 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         /// </summary>
         private void UpdateHotspotAttachedObjects(MarkupItem item)
         {
-            var currentMarkupItem = item.ActiveObject;
+            var activeObject = item.ActiveObject;
 
-            switch (currentMarkupItem.ContentType)
+            switch (activeObject.ContentType)
             {
                 case ActiveObjectType.Popup:
                     {
-                        var content = (ActiveContentPopup)currentMarkupItem.Content;
+                        var content = (ActiveContentPopup)activeObject.Content;
                         var rectangle = new CanvyRectangle
                         {
                             Coordinates = new Point(content.PositionX * Canvy.ActualWidth, content.PositionY * Canvy.ActualHeight),
@@ -500,7 +500,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                     break;
                 case ActiveObjectType.Sidebar:
                     {
-                        var content = (ActiveContentSidebar)currentMarkupItem.Content;
+                        var content = (ActiveContentSidebar)activeObject.Content;
                         var sidebar = new CanvySidebar
                         {
                             Fill = new SolidColorBrush(content.Background),
@@ -583,7 +583,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                     break;
                 case ActiveObjectType.Image:
                     {
-                        var content = (ActiveContentImage)currentMarkupItem.Content;
+                        var content = (ActiveContentImage)activeObject.Content;
                         var rectangle = new CanvyRectangle
                         {
                             Coordinates = new Point(content.PositionX * Canvy.ActualWidth, content.PositionY * Canvy.ActualHeight),
@@ -741,15 +741,15 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             OnTimeElement element = section.OnTimeElement;
             Rect rect = element.Rectangle;
 
-            var currentMarkupItem = element.ActiveObject;
-            var isLocked = currentMarkupItem.IsLocked;
+            var activeObject = element.ActiveObject;
+            var isLocked = activeObject.IsLocked;
             var color = element.Background;
 
             CanvyFigure figure;
             
-            if (currentMarkupItem.ContentType == ActiveObjectType.Sidebar)
+            if (activeObject.ContentType == ActiveObjectType.Sidebar)
             {
-                var activeSidebar = (ActiveContentSidebar)currentMarkupItem.Content;
+                var activeSidebar = (ActiveContentSidebar)activeObject.Content;
                 var sidebar = new CanvySidebar
                 {
                     Fill = new SolidColorBrush(color),
@@ -797,11 +797,11 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             // The overlay starts visible only if its active object is the one being edited and it
             // is not locked.
             var isSelectedForEditing = ViewModel.SelectedMarkupItem != null && ViewModel.SelectedMarkupItem.ActiveObject != null
-                && currentMarkupItem.ID == ViewModel.SelectedMarkupItem.ActiveObject.ID;
+                && activeObject.ID == ViewModel.SelectedMarkupItem.ActiveObject.ID;
             var figureCenterPoint = figure.Center;
             var item = new MarkupItem
             {
-                ActiveObject = currentMarkupItem,
+                ActiveObject = activeObject,
                 HasActiveObject = true,
                 Shape = figure,
                 MarkupControlViewModel = ViewModel,
@@ -855,7 +855,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 point.ZIndex = isLocked ? 0 : 2;
             }
 
-            if (currentMarkupItem.ContentType == ActiveObjectType.Image)
+            if (activeObject.ContentType == ActiveObjectType.Image)
                 figure.SetContent(element.Content);
 
             figure.IsLocked = isLocked;
