@@ -211,9 +211,9 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         private void ClearHotspotTrash()
         {
             int[] prevElementIds = _prevFrameElements.Select(p => p.Item1.ID).ToArray();
-            int[] id1 = _hotspotMarkup.MarkupElements.Select(p => p.ID).ToArray();
-            int[] idExc = prevElementIds.Where(p => !id1.Contains(p)).ToArray();
-            var elements = _prevFrameElements.Where(prevFrameElement => idExc.Contains(prevFrameElement.Item1.ID)).ToArray();
+            int[] currentIds = _hotspotMarkup.MarkupElements.Select(p => p.ID).ToArray();
+            int[] removedIds = prevElementIds.Where(p => !currentIds.Contains(p)).ToArray();
+            var elements = _prevFrameElements.Where(prevFrameElement => removedIds.Contains(prevFrameElement.Item1.ID)).ToArray();
             foreach (Tuple<MarkupElement, CanvyPoly, MarkupItem> element in elements)
             {
                 if (Forbidden.Contains(element.Item1.ID))
@@ -641,10 +641,10 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
         /// </summary>
         private void ClearOnTimeTrash()
         {
-            int[] id = _createdOnTime.Keys.ToArray();
-            int[] id1 = _onTimeMarkup.Elements.Select(p => p.ID).ToArray();
-            int[] idExc = id.Where(p => !id1.Contains(p)).ToArray();
-            var elements = _createdOnTime.Where(p => idExc.Contains(p.Key)).ToArray();
+            int[] createdIds = _createdOnTime.Keys.ToArray();
+            int[] currentIds = _onTimeMarkup.Elements.Select(p => p.ID).ToArray();
+            int[] removedIds = createdIds.Where(p => !currentIds.Contains(p)).ToArray();
+            var elements = _createdOnTime.Where(p => removedIds.Contains(p.Key)).ToArray();
             foreach (KeyValuePair<int, CanvyFigure> element in elements)
             {
                 if (Forbidden.Contains(element.Key))
