@@ -24,9 +24,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
         {
             var avg = Avg(array);
             double sum = array.Sum(p => Math.Pow(p - avg, 2));
-            double result = Math.Sqrt(sum / array.Length);
-
-            return result;
+            return Math.Sqrt(sum / array.Length);
         }
 
         /// <summary>
@@ -38,9 +36,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
             var avg = Avg(array);
             arrayAvg = avg;
             double sum = array.Sum(p => Math.Pow(p - avg, 2));
-            double result = Math.Sqrt(sum / array.Length);
-
-            return result;
+            return Math.Sqrt(sum / array.Length);
         }
 
         public static double Abs(this double value)
@@ -65,9 +61,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
         {
             var avg = Avg(array);
             double sum = array.Sum(p => Math.Pow(p - avg, 2));
-            var result = (float)Math.Sqrt(sum / array.Length);
-
-            return result;
+            return (float)Math.Sqrt(sum / array.Length);
         }
 
         public static float Stdev(this float[] array, out float arrayAvg)
@@ -75,9 +69,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
             var avg = Avg(array);
             arrayAvg = avg;
             double sum = array.Sum(p => Math.Pow(p - avg, 2));
-            var result = (float)Math.Sqrt(sum / array.Length);
-
-            return result;
+            return (float)Math.Sqrt(sum / array.Length);
         }
 
         public static double Avg(this double[] array)
@@ -124,9 +116,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
                 return 1;
             }
 
-            var sinc = Math.Sin(Math.PI*value)/(Math.PI*value);
-
-            return sinc;
+            return Math.Sin(Math.PI*value)/(Math.PI*value);
         }
 
         /// <summary>
@@ -274,9 +264,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
             
             // Sorted by the image's longer dimension, so the list runs from smallest to largest
             // scale.
-            list = image.Width > image.Height ? list.OrderBy(p => p.Width).ToList() : list.OrderBy(p => p.Height).ToList() ;
-
-            return list;
+            return image.Width > image.Height ? list.OrderBy(p => p.Width).ToList() : list.OrderBy(p => p.Height).ToList() ;
         }
     }
 }
