@@ -53,8 +53,7 @@ namespace VideoEditor.Components.Markup.AutoTracking
         {
             get
             {
-                Rect r = _data.Target;
-                return new Rect(r.X * _data.Mx, _data.Target.Y * _data.My, _data.Target.Width * _data.Mx, _data.Target.Height * _data.My);
+                return new Rect(_data.Target.X * _data.Mx, _data.Target.Y * _data.My, _data.Target.Width * _data.Mx, _data.Target.Height * _data.My);
             }
         }
 

@@ -72,8 +72,7 @@ namespace VideoEditor.Components.Markup.Drawing
 
             OnBeginProcessingShape();
 
-            var clickPoint = e.GetPosition(Canvy);
-            _point0 = clickPoint;
+            _point0 = e.GetPosition(Canvy);
 
             if (_point0.X < 0)
             {

@@ -139,10 +139,8 @@ namespace VideoEditor.Components.Markup.Components.Model
                 .SelectMany(p => p.Sections)
                 .ToArray();
 
-            var result = sections.SingleOrDefault(p => p.ContainsFrame(FrameNumber)) ??
-                         sections.SingleOrDefault(p => p.ContainsFrame(FrameNumber - 1));
-
-            return result;
+            return sections.SingleOrDefault(p => p.ContainsFrame(FrameNumber)) ??
+                   sections.SingleOrDefault(p => p.ContainsFrame(FrameNumber - 1));
         }
 
         public MarkupSection SplitSection(MarkupSection section)

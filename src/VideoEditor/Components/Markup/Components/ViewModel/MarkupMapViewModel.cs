@@ -341,8 +341,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 _markupLayout = null;
             });
                         
-            var observable = EventControllerFactory.GetController(this);
-            observable.RemoveHandler(typeof(ActiveObjectLockChangedHandler));
+            EventControllerFactory.GetController(this).RemoveHandler(typeof(ActiveObjectLockChangedHandler));
         }
 
         void HandleActiveObjectLockChanged(object sender, EventArgs eventArgs)
