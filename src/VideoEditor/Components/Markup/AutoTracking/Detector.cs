@@ -39,9 +39,9 @@ namespace VideoEditor.Components.Markup.AutoTracking
 			ConcurrentDictionary<double, Rect> rectangles = new ConcurrentDictionary<double, Rect>();
 			Parallel.ForEach(_data.Templates, (template) =>
 			{
-				MatchResult temp = Calc.Correlation(_data.Frame2, template);
-				Rect rect = new Rect(temp.Location.X, temp.Location.Y, template.Width, template.Height);
-				rectangles.TryAdd(temp.Correlation, rect);
+				MatchResult match = Calc.Correlation(_data.Frame2, template);
+				Rect rect = new Rect(match.Location.X, match.Location.Y, template.Width, template.Height);
+				rectangles.TryAdd(match.Correlation, rect);
 			});
 			// Throws if Templates is empty.
 			double correlation = rectangles.Max(p => p.Key);

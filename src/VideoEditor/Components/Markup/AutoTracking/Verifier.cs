@@ -69,10 +69,10 @@ namespace VideoEditor.Components.Markup.AutoTracking
 
         public Point Check(Point point)
         {
-            double b = Calc.Abs(point.X - _movingAverage.X);
-            double h = Calc.Abs(point.Y - _movingAverage.Y);
+            double deviationX = Calc.Abs(point.X - _movingAverage.X);
+            double deviationY = Calc.Abs(point.Y - _movingAverage.Y);
 
-            if (b < _k * _stdev.X && h < _k * _stdev.Y)
+            if (deviationX < _k * _stdev.X && deviationY < _k * _stdev.Y)
             {
                 return point;
             }
