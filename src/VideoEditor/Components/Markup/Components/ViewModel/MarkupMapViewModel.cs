@@ -531,10 +531,10 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 return;
             }
 
-            var requestSender = new
+            var permissionArgs = new
                 RequestPermissionArgs() { Sender = this, EventType = typeof(MouseButtonEventHandler) };
-            EventControllerFactory.GetController(this).RaiseEvent(typeof(RequestPermissionHandler), this, requestSender);
-            if (!requestSender.Handled) {
+            EventControllerFactory.GetController(this).RaiseEvent(typeof(RequestPermissionHandler), this, permissionArgs);
+            if (!permissionArgs.Handled) {
                 return;
             }
 
@@ -826,10 +826,10 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                                     ((CanvyPoly)figure).ClosePoly();
                                 }
 
-                                foreach (var points in figure.Points) {
-                                    points.Fill = figure.Stroke;
-                                    points.Stroke = figure.Stroke;
-                                    points.ZIndex = 2;
+                                foreach (var point in figure.Points) {
+                                    point.Fill = figure.Stroke;
+                                    point.Stroke = figure.Stroke;
+                                    point.ZIndex = 2;
                                 }
 
                                 _canvy.CreateShape(figure);
