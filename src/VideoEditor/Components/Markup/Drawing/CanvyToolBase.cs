@@ -16,21 +16,21 @@ namespace VideoEditor.Components.Markup.Drawing {
         public event EventHandler BeginProcessingShape {
             add {
                 var eventHandler = _beginProcessingShape;
-                EventHandler eventHandler1;
+                EventHandler expected;
                 do {
-                    eventHandler1 = eventHandler;
-                    var value1 = (EventHandler)Delegate.Combine(eventHandler1, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange(ref _beginProcessingShape, value1, eventHandler1);
-                } while (eventHandler != eventHandler1);
+                    expected = eventHandler;
+                    var updated = (EventHandler)Delegate.Combine(expected, value);
+                    eventHandler = System.Threading.Interlocked.CompareExchange(ref _beginProcessingShape, updated, expected);
+                } while (eventHandler != expected);
             }
             remove {
                 var eventHandler = _beginProcessingShape;
-                EventHandler eventHandler1;
+                EventHandler expected;
                 do {
-                    eventHandler1 = eventHandler;
-                    var value1 = (EventHandler)Delegate.Remove(eventHandler1, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange(ref _beginProcessingShape, value1, eventHandler1);
-                } while (eventHandler != eventHandler1);
+                    expected = eventHandler;
+                    var updated = (EventHandler)Delegate.Remove(expected, value);
+                    eventHandler = System.Threading.Interlocked.CompareExchange(ref _beginProcessingShape, updated, expected);
+                } while (eventHandler != expected);
             }
         }
 
