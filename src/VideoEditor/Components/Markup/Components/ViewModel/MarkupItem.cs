@@ -111,10 +111,9 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 if (_anchor == value)
                     return;
 
-                const double width = 185;
                 const double height1 = 52.5;
                 const double height2 = 35;
-                var left = value.Left - width/2;
+                var left = value.Left - ButtonsWidth/2;
                 var top = value.Top;
 
                 if (_isOnTime) top -= height2;
