@@ -69,7 +69,7 @@ namespace VideoEditor.Components.Markup.Components.AutoMarkup
             get { return _objectBoundingBox; }
         }
 
-        public ObjectTracker MotionTracking
+        public ObjectTracker ObjectTracker
         {
             get { return _tracking; }
         }
