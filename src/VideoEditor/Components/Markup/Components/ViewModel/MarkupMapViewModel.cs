@@ -1124,10 +1124,10 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             var id = -1;
             var map = _dataModel.GetCompositeHotspot();
             if (map != null) {
-                var markupElement =
+                var hitElements =
                     map.MarkupElements.Where(p => p.Contains(point)).ToList();
-                if (markupElement.Count != 0) {
-                    var element = markupElement[markupElement.Count - 1];
+                if (hitElements.Count != 0) {
+                    var element = hitElements[hitElements.Count - 1];
                     id = element.ID;
                 }
             }
