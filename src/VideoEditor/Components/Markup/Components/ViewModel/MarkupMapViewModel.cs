@@ -341,8 +341,7 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 _markupLayout = null;
             });
                         
-            var observable = EventControllerFactory.GetController(this);
-            observable.RemoveHandler(typeof(ActiveObjectLockChangedHandler));
+            EventControllerFactory.GetController(this).RemoveHandler(typeof(ActiveObjectLockChangedHandler));
         }
 
         void HandleActiveObjectLockChanged(object sender, EventArgs eventArgs)
@@ -532,10 +531,10 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                 return;
             }
 
-            var requestSender = new
+            var permissionArgs = new
                 RequestPermissionArgs() { Sender = this, EventType = typeof(MouseButtonEventHandler) };
-            EventControllerFactory.GetController(this).RaiseEvent(typeof(RequestPermissionHandler), this, requestSender);
-            if (!requestSender.Handled) {
+            EventControllerFactory.GetController(this).RaiseEvent(typeof(RequestPermissionHandler), this, permissionArgs);
+            if (!permissionArgs.Handled) {
                 return;
             }
 
@@ -827,10 +826,10 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
                                     ((CanvyPoly)figure).ClosePoly();
                                 }
 
-                                foreach (var points in figure.Points) {
-                                    points.Fill = figure.Stroke;
-                                    points.Stroke = figure.Stroke;
-                                    points.ZIndex = 2;
+                                foreach (var point in figure.Points) {
+                                    point.Fill = figure.Stroke;
+                                    point.Stroke = figure.Stroke;
+                                    point.ZIndex = 2;
                                 }
 
                                 _canvy.CreateShape(figure);
@@ -1125,10 +1124,10 @@ namespace VideoEditor.Components.Markup.Components.ViewModel
             var id = -1;
             var map = _dataModel.GetCompositeHotspot();
             if (map != null) {
-                var markupElement =
+                var hitElements =
                     map.MarkupElements.Where(p => p.Contains(point)).ToList();
-                if (markupElement.Count != 0) {
-                    var element = markupElement[markupElement.Count - 1];
+                if (hitElements.Count != 0) {
+                    var element = hitElements[hitElements.Count - 1];
                     id = element.ID;
                 }
             }
