@@ -6,7 +6,7 @@ using VideoEditor.Model.ActiveObjectModel;
 using VideoEditor.UI.PropertyDialogs;
 
 /// <summary>
-/// The rest of InteractionEditCommand (CommandManagerFacade.cs): what the property dialog gives
+/// The rest of InteractionEditCommand (InteractionEditCommand.cs): what the property dialog gives
 /// back when it closes.
 /// </summary>
 public sealed partial class InteractionEditCommand
