@@ -3,8 +3,7 @@ using System.Windows.Input;
 namespace VideoEditor
 {
     /// <summary>
-    /// The selection of the project's hotspot marker. SelectMarkerWindow is declared in
-    /// CommandManagerFacade.cs.
+    /// The selection of the project's hotspot marker.
     /// </summary>
     public sealed partial class MainWindowModel
     {

@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
 using GuiLabs.Undo;
 using VideoEditor;
 using VideoEditor.Components.Markup.Components.ViewModel;
 using VideoEditor.Components.Markup.Types;
-using VideoEditor.Components.MarkupTimeline;
 using VideoEditor.Model.ActiveObjectModel;
-using VideoEditor.Model.ScenarioModel;
 using VideoEditor.UI;
 using VideoEditor.UI.PropertyDialogs;
 using VideoEditor.UI.Service;
@@ -164,107 +160,3 @@ public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindow
 }
 
 #endregion
-
-namespace VideoEditor.Commands.Timeline
-{
-    #region Scenario
-
-    /// <summary>
-    /// Создать сценарий перемещения курсора на последнюю активность на таймлайне разметки
-    /// </summary>
-    public sealed class AddLastActionScenarioFromCursorCommand : ScenarioBaseCommand
-    {
-        private ScenarioCommand _scenarioCommand;
-
-        public AddLastActionScenarioFromCursorCommand(MarkupTimelineModel model)
-            : base(model)
-        {
-        }
-
-        public override void Execute(object parameter)
-        {
-            base.Execute(parameter);
-
-            this.Model.ActionManager.RecordAction(this);
-        }
-
-        protected override void ExecuteCore()
-        {
-            var project = Model.Project;
-            var scenario = project.Scenarios.SelectedItem;
-
-            if (this._scenarioCommand == null)
-            {
-                var currentFrame = project.Videos.SelectedItem.CurrentVideoFrame;
-                _scenarioCommand = new ScenarioCommand(scenario) { Type = ScenarioCommandType.GotoLastAction, FromFrame = currentFrame, FromVideoFile = project.Videos.SelectedItem, ToVideoFile = project.Videos.SelectedItem };
-
-                this.Model.Commands.AddLastActionScenarioFromCursorCommand = new AddLastActionScenarioFromCursorCommand(Model);
-            }
-
-            scenario.Commands.Add(_scenarioCommand);
-        }
-
-        protected override void UnExecuteCore()
-        {
-            var scenario = this.Model.Project.Scenarios.SelectedItem;
-
-            if (this._scenarioCommand != null)
-            {
-                scenario.Commands.Remove(this._scenarioCommand);
-            }
-        }
-    }
-
-    #endregion
-}
-namespace VideoEditor.UI.Dialogs
-{
-    /// <summary>
-    /// Dialog for choosing markers. Uses separate dialog model.
-    /// </summary>
-    public sealed partial class SelectMarkerWindow : Window
-    {
-        public SelectMarkerWindow()
-        {
-            this.InitializeComponent();
-
-            ViewModel.SelectMarkerWindow = this;
-            SourceInitialized += SelectMarkerWindowSourceInitialized;
-        }
-
-        #region Public properties
-
-
-        public bool IsProjectProperties { get; set; }
-
-        public MainWindowModel MainWindowModel
-        {
-            get { return ViewModel.MainWindowModel; }
-            set
-            {
-                ViewModel.MainWindowModel = value;
-            }
-        }
-
-        private SelectMarkerViewModel ViewModel
-        {
-            get { return (SelectMarkerViewModel) DataContext; }
-        }
-        #endregion
-
-        private void SelectMarkerWindowSourceInitialized(object sender, EventArgs e)
-        {
-            var listView = UIHelper.FindChild<ListView>(this, elem => true);
-            if (listView == null)
-                return;
-
-            listView.ScrollIntoView(listView.SelectedItem);
-        }
-
-        private void TitleMouseDown(object sender, MouseButtonEventArgs e)
-        {
-            DragMove();
-        }
-
-    }
-}
