@@ -29,7 +29,7 @@ public sealed partial class InteractionEditCommand
             return;
         }
 
-        _aco_original = _activeObject.Content;
+        _originalContent = _activeObject.Content;
         Model.PropertyDialogModel.ActiveObject.CopyTo(Model.PropertyDialogModel.OriginalObject);
 
         var sectionOnTime = _section as MarkupSectionOnTime;

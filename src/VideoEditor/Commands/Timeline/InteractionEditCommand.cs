@@ -19,7 +19,7 @@ using VideoEditor.UI.Service;
 public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindowModel>
 {
     private ActiveObject _activeObject;
-    private ActiveContent _aco_original;
+    private ActiveContent _originalContent;
     private MarkupSection _section;
 
     public InteractionEditCommand(MainWindowModel model)
@@ -104,29 +104,29 @@ public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindow
 
     protected override void UnExecuteCore()
     {
-        if (_aco_original == null)
+        if (_originalContent == null)
         {
             return;
         }
 
-        if (_aco_original is ActiveContentImage)
+        if (_originalContent is ActiveContentImage)
         {
             _activeObject.ContentType = ActiveObjectType.Image;
         }
-        else if (_aco_original is ActiveContentPopup)
+        else if (_originalContent is ActiveContentPopup)
         {
             _activeObject.ContentType = ActiveObjectType.Popup;
         }
-        else if (_aco_original is ActiveContentSidebar)
+        else if (_originalContent is ActiveContentSidebar)
         {
             _activeObject.ContentType = ActiveObjectType.Sidebar;
         }
-        else if (_aco_original is ActiveContentLink)
+        else if (_originalContent is ActiveContentLink)
         {
             _activeObject.ContentType = ActiveObjectType.Link;
         }
         
-        _activeObject.Content = _aco_original;
+        _activeObject.Content = _originalContent;
 
         Model.MarkupControlViewModel.SetActiveObjectContentProperty(_activeObject.ID, true);
         Model.MarkupControlViewModel.UpdateMarkup();
@@ -146,10 +146,10 @@ public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindow
 
         if (activeObject.Kind == ActiveObjectKind.OnTime)
         {
-            var hl = EventControllerFactory.GetController(this);
+            var eventController = EventControllerFactory.GetController(this);
             var result = new CheckFrameEventArgs();
             result.ActiveObject = activeObject;
-            hl.RaiseEvent(typeof(CheckFrameForActiveObjectHandler), this, result);
+            eventController.RaiseEvent(typeof(CheckFrameForActiveObjectHandler), this, result);
 
             if (result.CanRead == false)
                 return false;
