@@ -27,8 +27,8 @@ namespace VideoEditor.Commands
       PlayableMedia
     }
     private bool _convertionResult;
-    private string _fileName0;
-    private string _fileName1;
+    private string _previousFileName;
+    private string _fileName;
     private Process _processConvert1;
     private Process _processConvert2;
     private double _videoDuration;
@@ -43,7 +43,7 @@ namespace VideoEditor.Commands
     private readonly Regex _progressRegex = new Regex(@"kB\s+time=([0-9]+\.[0-9]+)\s+bitrate",
                                                       RegexOptions.Compiled | RegexOptions.Singleline);
     /// <summary>
-    /// Stays true until a file is loaded. After that ExecuteCore only replays _fileName1.
+    /// Stays true until a file is loaded. After that ExecuteCore only replays _fileName.
     /// </summary>
     private bool _runOnce = true;
 
@@ -80,11 +80,11 @@ namespace VideoEditor.Commands
         if (result != null && (bool) result && !string.IsNullOrEmpty(openFileDialog.FileName))
         {
           // Remembers the video shown now so undo can restore it; null when none is loaded.
-          _fileName0 = Model.VideoViewerModel.MediaPlayerModel.MediaElement.VideoFile == null
+          _previousFileName = Model.VideoViewerModel.MediaPlayerModel.MediaElement.VideoFile == null
                          ? null
                          : Model.VideoViewerModel.MediaPlayerModel.MediaElement.VideoFile.Uri.LocalPath;
-          _fileName1 = openFileDialog.FileName;
-          CheckResult mediaType = CheckMediaFile(_fileName1);
+          _fileName = openFileDialog.FileName;
+          CheckResult mediaType = CheckMediaFile(_fileName);
           switch (mediaType)
           {
             case CheckResult.Media:
@@ -99,7 +99,7 @@ namespace VideoEditor.Commands
                   return;
                 }
                 var sfd = new SaveFileDialog();
-                var extension = Path.GetExtension(_fileName1);
+                var extension = Path.GetExtension(_fileName);
                 if (extension != null)
                 {
                   string defaultFileName;
@@ -107,7 +107,7 @@ namespace VideoEditor.Commands
                   {
                     // "_v" adds two characters, so the two before ".flv" are dropped to stay
                     // within 254, e.g. "abcdef.flv" becomes "abcd.flv" and then "abcd_v.flv".
-                    defaultFileName = _fileName1;
+                    defaultFileName = _fileName;
                     if (defaultFileName.Length + 2 > 254)
                     {
                       defaultFileName = defaultFileName.Remove(defaultFileName.Length - 6, 2);
@@ -116,7 +116,7 @@ namespace VideoEditor.Commands
                   }
                   else
                   {
-                    defaultFileName = Path.ChangeExtension(_fileName1, ".flv");
+                    defaultFileName = Path.ChangeExtension(_fileName, ".flv");
                   }
                   sfd.DefaultExt = ".flv";
                   sfd.Filter = "Flv (.flv)|*.flv";
@@ -136,7 +136,7 @@ namespace VideoEditor.Commands
                 var keyFrame = 10;
                 var mediaInfo = new MediaInfo();
                 var culture = CultureInfo.CreateSpecificCulture("en-US");
-                if (mediaInfo.Open(_fileName1) > 0)
+                if (mediaInfo.Open(_fileName) > 0)
                 {
                   mediaInfo.Option("Inform", "Video;%BitRate%");
                   var inform = mediaInfo.Inform();
@@ -174,20 +174,20 @@ namespace VideoEditor.Commands
                 }
                 // Blocks until conversion ends. _convertionResult is set inside it and cleared
                 // again by a failed step or a confirmed cancel.
-                string convertationResult = ConvertToFlv(_fileName1, sfd.FileName, videoBitrate, keyFrame, audioBitrate, Application.Current.MainWindow.Dispatcher);
+                string convertedFile = ConvertToFlv(_fileName, sfd.FileName, videoBitrate, keyFrame, audioBitrate, Application.Current.MainWindow.Dispatcher);
                 if (!_convertionResult)
                 {
                   // On failure or cancel the partial output is removed; the source file is not
                   // touched.
-                  if (File.Exists(convertationResult)) File.Delete(convertationResult);
+                  if (File.Exists(convertedFile)) File.Delete(convertedFile);
                   return;
                 }
                 // From here on the converted file is the one loaded, undone and redone.
-                _fileName1 = sfd.FileName;
+                _fileName = sfd.FileName;
               }
               break;
             case CheckResult.Other:
-              Microsoft.Windows.Controls.MessageBox.Show(Model.MainWindow, string.Format("You should select media file.\nFile \"{0}\" doesn't contain video data.", Path.GetFileName(_fileName1)),
+              Microsoft.Windows.Controls.MessageBox.Show(Model.MainWindow, string.Format("You should select media file.\nFile \"{0}\" doesn't contain video data.", Path.GetFileName(_fileName)),
                                               "Add Video",
                                               MessageBoxButton.OK,
                                               MessageBoxImage.Asterisk,
@@ -195,13 +195,13 @@ namespace VideoEditor.Commands
               return;
           }
           // PlayableMedia reaches here with the original file unchanged.
-          Process(_fileName1);
+          Process(_fileName);
           _runOnce = false;
         }
       }
       else
       {
-        Process(_fileName1);
+        Process(_fileName);
       }
 
       Model.OnPropertyChanged("ProjectName");
@@ -217,7 +217,7 @@ namespace VideoEditor.Commands
       {
         return;
       }
-      Process(_fileName0);
+      Process(_previousFileName);
     }
 
     private void Process(string fileName)
@@ -434,9 +434,9 @@ namespace VideoEditor.Commands
     {
       if (Model.ProgressDialogModel.IsCanceled)
       {
-        var resulIsCanceledt = Microsoft.Windows.Controls.MessageBox.Show(Model.MainWindow, "Do you want to cancel video file conversion?", "Converting video file", 
+        var cancelAnswer = Microsoft.Windows.Controls.MessageBox.Show(Model.MainWindow, "Do you want to cancel video file conversion?", "Converting video file", 
           MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
-        if (resulIsCanceledt != MessageBoxResult.Yes)
+        if (cancelAnswer != MessageBoxResult.Yes)
         {
           // Clearing the flag stops the next tick from asking again.
           Model.ProgressDialogModel.IsCanceled = false;
