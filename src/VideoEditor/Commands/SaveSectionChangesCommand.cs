@@ -100,8 +100,7 @@ namespace VideoEditor.Commands
 
                                 _startingValues.Add(index, section.StartingFrame);
 
-                                int newStart = section.StartingFrame + difference;
-                                section.StartingFrame = newStart;
+                                section.StartingFrame += difference;
 
                                 _newStartingValues.Add(index, section.StartingFrame);
                             }
@@ -160,8 +159,7 @@ namespace VideoEditor.Commands
                                     _durationValues.Add(index, section.Duration);
                                     // Cut so the section ends exactly at the container's new end.
                                     // Example: start 40, container end 70, so duration becomes 30.
-                                    int newDuration = container.EndFrame - section.StartingFrame;
-                                    section.Duration = newDuration;
+                                    section.Duration = container.EndFrame - section.StartingFrame;
                                     _newDurationValues.Add(index, section.Duration);
                                 }
                             }
@@ -174,8 +172,7 @@ namespace VideoEditor.Commands
                             _durationValues.Add(index, lastSection.Duration);
                             // Example: last section ends at 90 and the container now ends at 100,
                             // so its duration grows by 10.
-                            int duration = container.MarkupSections.Last().Duration + endDifference;
-                            lastSection.Duration = duration;
+                            lastSection.Duration += endDifference;
                             _newDurationValues.Add(index, lastSection.Duration);
                         }
                     }
