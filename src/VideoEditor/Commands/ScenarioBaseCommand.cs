@@ -4,7 +4,7 @@ namespace VideoEditor.Commands
 {
     /// <summary>
     /// Base of the undoable commands that add or remove scenario commands of the project's selected
-    /// scenario, from the markup timeline. The newer commands name it ScenarioCommandBase.
+    /// scenario, from the markup timeline.
     /// </summary>
     public abstract class ScenarioBaseCommand : EditorCommand<MarkupTimelineModel>
     {
