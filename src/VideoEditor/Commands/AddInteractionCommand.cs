@@ -76,8 +76,8 @@ namespace VideoEditor.Commands
                 case ActiveObjectType.Popup:
                     Model.PropertyDialogModel.Dialog = new PopupPropertyWindow();
                     ActiveContentPopup popup = (ActiveContentPopup)activeObject.Content;
-                    // New popups and images start at 0.3 by 0.3, and sidebars at 0.3, which
-                    // presumably are fractions of the frame.
+                    // New popups and images start at 0.3 by 0.3, and sidebars at 0.3, as
+                    // fractions of the frame.
                     popup.Size = new System.Windows.Size(0.3, 0.3);
                     break;
                 case ActiveObjectType.Sidebar:

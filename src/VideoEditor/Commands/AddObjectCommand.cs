@@ -23,7 +23,7 @@ namespace VideoEditor.Commands
 
 
         /// <summary>
-        /// Defaults to true; nothing shown here reads or changes it.
+        /// Defaults to true; nothing in the project reads or changes it.
         /// </summary>
         private bool _runOnce = true;
         public bool RunOnce
