@@ -32,7 +32,7 @@ namespace VideoEditor.Commands
             ActioUser user = null;
 
             Model.MessageForeground = new SolidColorBrush(Colors.Orange);
-            Action addAction = () =>
+            Action authenticateAction = () =>
                 {
                     try
                     {
@@ -87,10 +87,10 @@ namespace VideoEditor.Commands
 
             Model.ShowProgress = Visibility.Visible;
 
-            var callAsyncResult = addAction.BeginInvoke(null,null);
+            var callAsyncResult = authenticateAction.BeginInvoke(null,null);
             Model.MainWindowModel.ProgressDialogModel.ShowBlock();
 
-            addAction.EndInvoke(callAsyncResult);
+            authenticateAction.EndInvoke(callAsyncResult);
 
             Model.ShowProgress = Visibility.Collapsed;
 

@@ -309,7 +309,7 @@ namespace VideoEditor.Commands
           _videoDuration = 0;
           // Polls for cancel every 500 ms on the UI dispatcher, because the worker is blocked in
           // WaitForExit.
-          timer = new DispatcherTimer(TimeSpan.FromMilliseconds(500), DispatcherPriority.Normal, TimerStop, disp);
+          timer = new DispatcherTimer(TimeSpan.FromMilliseconds(500), DispatcherPriority.Normal, TimerTick, disp);
           timer.Start();
           Model.ProgressDialogModel.IsCanceled = false;
           // Two passes: ffmpeg writes "dest.converted.flv", then yamdi adds metadata into
@@ -430,7 +430,7 @@ namespace VideoEditor.Commands
     /// Runs on every timer tick on the UI thread. It handles a pending cancel request, and
     /// otherwise caps progress at 100.
     /// </summary>
-    private void TimerStop(object sender, EventArgs args)
+    private void TimerTick(object sender, EventArgs args)
     {
       if (Model.ProgressDialogModel.IsCanceled)
       {
