@@ -89,8 +89,6 @@ public sealed partial class InteractionEditCommand : ModelCommandBase<MainWindow
             case ActiveObjectType.Link:
                 Model.PropertyDialogModel.SetDialog(new LinkPropertyWindow());
                 break;
-            case (ActiveObjectType.Popup | ActiveObjectType.Sidebar):
-                return;
             default:
                 return;
         }
