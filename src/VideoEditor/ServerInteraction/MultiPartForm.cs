@@ -107,9 +107,9 @@ namespace VideoEditor.ServerInteraction
         switch (pair.Type)
         {
           case MultiPartFormValueType.Data:
-            byte[] buffer2 = Encoding.UTF8.GetBytes(string.Format(ReservedStatics.blo(""), _boundary, pair.Name, pair.Value));
-            requestStream.Write(buffer2, 0, buffer2.Length);
-            _position += buffer2.Length;
+            byte[] data = Encoding.UTF8.GetBytes(string.Format(ReservedStatics.blo(""), _boundary, pair.Name, pair.Value));
+            requestStream.Write(data, 0, data.Length);
+            _position += data.Length;
             if (PositionChanged != null)
             {
               PositionChanged(this, new EventArgs<long>(_position));
@@ -131,12 +131,12 @@ namespace VideoEditor.ServerInteraction
               _position += header.Length;
 
               var buffer = new byte[65536];
-              int num4;
-              while ((num4 = file.Read(buffer, 0, 65536)) > 0)
+              int bytesRead;
+              while ((bytesRead = file.Read(buffer, 0, 65536)) > 0)
               {
-                requestStream.Write(buffer, 0, num4);
+                requestStream.Write(buffer, 0, bytesRead);
                 requestStream.Flush();
-                _position += num4;
+                _position += bytesRead;
                 if (PositionChanged != null)
                 {
                   PositionChanged(this, new EventArgs<long>(_position));
@@ -150,9 +150,9 @@ namespace VideoEditor.ServerInteraction
         }
       }
       {
-        byte[] buffer3 = Encoding.UTF8.GetBytes(string.Format(ReservedStatics.blo(""), _boundary));
-        requestStream.Write(buffer3, 0, buffer3.Length);
-        _position += buffer3.Length;
+        byte[] footer = Encoding.UTF8.GetBytes(string.Format(ReservedStatics.blo(""), _boundary));
+        requestStream.Write(footer, 0, footer.Length);
+        _position += footer.Length;
         requestStream.Flush();
         if (PositionChanged != null)
         {
