@@ -62,7 +62,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._canChangePortalAddress == value)
           return;
         this._canChangePortalAddress = value;
-        this.OnPropertyChanged<bool>((System.Linq.Expressions.Expression<Func<bool>>) (() => this.CanChangePortalAddress));
+        this.OnPropertyChanged(() => this.CanChangePortalAddress);
       }
     }
 
@@ -74,7 +74,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._showAttachedObjects == value)
           return;
         this._showAttachedObjects = value;
-        this.OnPropertyChanged<bool>((System.Linq.Expressions.Expression<Func<bool>>) (() => this.ShowAttachedObjects));
+        this.OnPropertyChanged(() => this.ShowAttachedObjects);
       }
     }
 
@@ -86,7 +86,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._allowEditOutsideCanvy == value)
           return;
         this._allowEditOutsideCanvy = value;
-        this.OnPropertyChanged<bool>((System.Linq.Expressions.Expression<Func<bool>>) (() => this.AllowEditOutsideCanvy));
+        this.OnPropertyChanged(() => this.AllowEditOutsideCanvy);
       }
     }
 
@@ -98,7 +98,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._showOpenSampleDialog == value)
           return;
         this._showOpenSampleDialog = value;
-        this.OnPropertyChanged<bool>((System.Linq.Expressions.Expression<Func<bool>>) (() => this.ShowOpenSampleDialog));
+        this.OnPropertyChanged(() => this.ShowOpenSampleDialog);
       }
     }
 
@@ -110,7 +110,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._showWelcomeScreen == value)
           return;
         this._showWelcomeScreen = value;
-        this.OnPropertyChanged<bool>((System.Linq.Expressions.Expression<Func<bool>>) (() => this.ShowWelcomeScreen));
+        this.OnPropertyChanged(() => this.ShowWelcomeScreen);
       }
     }
 
@@ -122,7 +122,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._startPreviewFromCursor == value)
           return;
         this._startPreviewFromCursor = value;
-        this.OnPropertyChanged<bool>((System.Linq.Expressions.Expression<Func<bool>>) (() => this.StartPreviewFromCursor));
+        this.OnPropertyChanged(() => this.StartPreviewFromCursor);
       }
     }
 
@@ -134,7 +134,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._markerPathBackground == value)
           return;
         this._markerPathBackground = value;
-        this.OnPropertyChanged<SolidColorBrush>((System.Linq.Expressions.Expression<Func<SolidColorBrush>>) (() => this.MarkerPathBackground));
+        this.OnPropertyChanged(() => this.MarkerPathBackground);
       }
     }
 
@@ -156,7 +156,7 @@ namespace VideoEditor.UI.Dialogs
           this.MarkerPathBackground = new SolidColorBrush(Colors.Gray);
           this.UrlLabelColor = new SolidColorBrush(Colors.Gray);
         }
-        this.OnPropertyChanged<bool>((System.Linq.Expressions.Expression<Func<bool>>) (() => this.UseCustomMarker));
+        this.OnPropertyChanged(() => this.UseCustomMarker);
       }
     }
 
@@ -170,7 +170,7 @@ namespace VideoEditor.UI.Dialogs
         this._selectedMarker = value;
         if (!string.IsNullOrEmpty(this._selectedMarker.MarkerUri))
           this.MarkerImageUri = new Uri(this._selectedMarker.MarkerUri);
-        this.OnPropertyChanged<MarkerFinder>((System.Linq.Expressions.Expression<Func<MarkerFinder>>) (() => this.SelectedMarker));
+        this.OnPropertyChanged(() => this.SelectedMarker);
       }
     }
 
@@ -182,7 +182,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._presetMarkers == value)
           return;
         this._presetMarkers = value;
-        this.OnPropertyChanged<ObservableCollection<MarkerFinder>>((System.Linq.Expressions.Expression<Func<ObservableCollection<MarkerFinder>>>) (() => this.PresetMarkers));
+        this.OnPropertyChanged(() => this.PresetMarkers);
       }
     }
 
@@ -193,15 +193,15 @@ namespace VideoEditor.UI.Dialogs
       {
         if (this._markerImageUri == value)
           return;
-        if (this._markerImageUri != (Uri) null)
+        if (this._markerImageUri != null)
         {
           this._gif.BadUri -= new EventHandler(this.GifBadUri);
           this._gif.FrameChanged -= new EventHandler(this.GifFrameChanged);
-          this._gif.Source = (Uri) null;
-          this._gif = (AnimatedGif) null;
+          this._gif.Source = null;
+          this._gif = null;
         }
         this._markerImageUri = value;
-        if (this._markerImageUri != (Uri) null)
+        if (this._markerImageUri != null)
         {
           this._gif = new AnimatedGif();
           this._gif.BadUri += new EventHandler(this.GifBadUri);
@@ -209,7 +209,7 @@ namespace VideoEditor.UI.Dialogs
           this._gif.Source = this._markerImageUri;
           this._prevMarkerImageUri = this._markerImageUri;
         }
-        this.OnPropertyChanged<Uri>((System.Linq.Expressions.Expression<Func<Uri>>) (() => this.MarkerImageUri));
+        this.OnPropertyChanged(() => this.MarkerImageUri);
       }
     }
 
@@ -221,7 +221,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._markerImageSource == value)
           return;
         this._markerImageSource = value;
-        this.OnPropertyChanged<BitmapSource>((System.Linq.Expressions.Expression<Func<BitmapSource>>) (() => this.MarkerImageSource));
+        this.OnPropertyChanged(() => this.MarkerImageSource);
       }
     }
 
@@ -284,7 +284,7 @@ namespace VideoEditor.UI.Dialogs
         if (Math.Abs(this._trackingSensitivity - value) < double.Epsilon)
           return;
         this._trackingSensitivity = value;
-        this.OnPropertyChanged<double>((System.Linq.Expressions.Expression<Func<double>>) (() => this.TrackingSensitivity));
+        this.OnPropertyChanged(() => this.TrackingSensitivity);
       }
     }
 
@@ -296,7 +296,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._markerPath == value)
           return;
         this._markerPath = string.IsNullOrEmpty(value) ? string.Empty : value.Replace(ReservedStatics.blo("\u001F"), string.Empty);
-        this.OnPropertyChanged<string>((System.Linq.Expressions.Expression<Func<string>>) (() => this.MarkerPath));
+        this.OnPropertyChanged(() => this.MarkerPath);
       }
     }
 
@@ -308,7 +308,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._updateFrequency == value)
           return;
         this._updateFrequency = value;
-        this.OnPropertyChanged<EnumUpdateFrequency>((System.Linq.Expressions.Expression<Func<EnumUpdateFrequency>>) (() => this.UpdateFrequency));
+        this.OnPropertyChanged(() => this.UpdateFrequency);
       }
     }
 
@@ -322,7 +322,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._borderColor == value)
           return;
         this._borderColor = value;
-        this.OnPropertyChanged<Color>((System.Linq.Expressions.Expression<Func<Color>>) (() => this.BorderColor));
+        this.OnPropertyChanged(() => this.BorderColor);
       }
     }
 
@@ -334,7 +334,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._hotspotBackground == value)
           return;
         this._hotspotBackground = value;
-        this.OnPropertyChanged<Color>((System.Linq.Expressions.Expression<Func<Color>>) (() => this.HotspotBackground));
+        this.OnPropertyChanged(() => this.HotspotBackground);
       }
     }
 
@@ -346,7 +346,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._onTimeBackground == value)
           return;
         this._onTimeBackground = value;
-        this.OnPropertyChanged<Color>((System.Linq.Expressions.Expression<Func<Color>>) (() => this.OnTimeBackground));
+        this.OnPropertyChanged(() => this.OnTimeBackground);
       }
     }
 
@@ -358,7 +358,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._trackingColor == value)
           return;
         this._trackingColor = value;
-        this.OnPropertyChanged<Color>((System.Linq.Expressions.Expression<Func<Color>>) (() => this.TrackingColor));
+        this.OnPropertyChanged(() => this.TrackingColor);
       }
     }
 
@@ -370,7 +370,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._newProjectLocation == value || string.IsNullOrEmpty(value) || !Directory.Exists(value))
           return;
         this._newProjectLocation = value;
-        this.OnPropertyChanged<string>((System.Linq.Expressions.Expression<Func<string>>) (() => this.NewProjectLocation));
+        this.OnPropertyChanged(() => this.NewProjectLocation);
       }
     }
 
@@ -382,7 +382,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._checkForUpdates == value)
           return;
         this._checkForUpdates = value;
-        this.OnPropertyChanged<bool>((System.Linq.Expressions.Expression<Func<bool>>) (() => this.CheckForUpdates));
+        this.OnPropertyChanged(() => this.CheckForUpdates);
       }
     }
 
@@ -394,7 +394,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._defaultVideoPortal == value)
           return;
         this._defaultVideoPortal = value.Replace(ReservedStatics.blo("\u001F"), string.Empty);
-        this.OnPropertyChanged<string>((System.Linq.Expressions.Expression<Func<string>>) (() => this.DefaultVideoPortal));
+        this.OnPropertyChanged(() => this.DefaultVideoPortal);
       }
     }
 
@@ -406,7 +406,7 @@ namespace VideoEditor.UI.Dialogs
         if (this._urlLabelColor == value)
           return;
         this._urlLabelColor = value;
-        this.OnPropertyChanged<SolidColorBrush>((System.Linq.Expressions.Expression<Func<SolidColorBrush>>) (() => this.UrlLabelColor));
+        this.OnPropertyChanged(() => this.UrlLabelColor);
       }
     }
 
@@ -445,24 +445,24 @@ namespace VideoEditor.UI.Dialogs
       this._borderColor = Colors.Black;
       if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("}PM[ZM|PSPM")) is string originalString1 && ColorConverter.ConvertFromString(originalString1) is Color color1)
         this._borderColor = color1;
-      this._hotspotBackground = Color.FromArgb((byte) 100, (byte) 0, (byte) 0, (byte) 0);
+      this._hotspotBackground = Color.FromArgb(100, 0, 0, 0);
       if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("}PM[ZM|PSPM")) is string originalString2 && ColorConverter.ConvertFromString(originalString2) is Color color2)
         this._hotspotBackground = color2;
-      this._onTimeBackground = Color.FromArgb((byte) 100, (byte) 0, (byte) 0, (byte) 0);
+      this._onTimeBackground = Color.FromArgb(100, 0, 0, 0);
       if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("}PM[ZM|PSPM")) is string originalString3 && ColorConverter.ConvertFromString(originalString3) is Color color3)
         this._onTimeBackground = color3;
-      this._trackingColor = Color.FromArgb((byte) 100, byte.MaxValue, byte.MaxValue, (byte) 0);
+      this._trackingColor = Color.FromArgb(100, byte.MaxValue, byte.MaxValue, 0);
       if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("kM^\\TVQX|PSPM")) is string originalString4 && ColorConverter.ConvertFromString(originalString4) is Color color4)
         this._trackingColor = color4;
       object valueParameter6 = XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("~JKPkM^\\TVQX"), ReservedStatics.blo("kM^\\TVQX"));
-      if (valueParameter6 == null || double.TryParse(valueParameter6 as string, NumberStyles.Any, (IFormatProvider) this._nfi, out this._trackingSensitivity))
+      if (valueParameter6 == null || double.TryParse(valueParameter6 as string, NumberStyles.Any, this._nfi, out this._trackingSensitivity))
         return;
       this._trackingSensitivity = 66.7;
     }
 
     private void GifBadUri(object sender, EventArgs e) => this.MarkerImageUri = this._prevMarkerImageUri;
 
-    private void GifFrameChanged(object sender, EventArgs e) => this.View.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+    private void GifFrameChanged(object sender, EventArgs e) => this.View.Dispatcher.BeginInvoke(new Action(() =>
     {
       if (this._gif.Bitmap == null)
         return;
