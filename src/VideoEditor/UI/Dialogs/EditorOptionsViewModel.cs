@@ -244,25 +244,24 @@ namespace VideoEditor.UI.Dialogs
           this.TrackingSensitivity = 10.0 / markupControlViewModel.TrackingSensitivity;
         }
         object valueParameter1 = XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("oMPUZ\\K"), ReservedStatics.blo("{ZY^JSKr^MTZMv["));
-        int result1;
-        if (!int.TryParse(valueParameter1 as string, out result1))
-          result1 = 0;
-        if (result1 > 0)
-          --result1;
+        int markerIndex;
+        if (!int.TryParse(valueParameter1 as string, out markerIndex))
+          markerIndex = 0;
+        if (markerIndex > 0)
+          --markerIndex;
         object valueParameter2 = XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("oMPUZ\\K"), ReservedStatics.blo("|JLKPRr^MTZMjMS"));
         this.MarkerPath = valueParameter2 as string;
         object valueParameter3 = XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("oMPUZ\\K"), ReservedStatics.blo("jLZ|JLKPRr^MTZM"));
-        int result2;
-        if (!int.TryParse(valueParameter3 as string, out result2))
-          result2 = 0;
-        int num = result2 == 1 ? 1 : 0;
-        this.UseCustomMarker = num != 0;
+        int useCustomMarker;
+        if (!int.TryParse(valueParameter3 as string, out useCustomMarker))
+          useCustomMarker = 0;
+        this.UseCustomMarker = useCustomMarker == 1;
         if (this.UseCustomMarker)
         {
           if (string.IsNullOrEmpty(this.MarkerPath))
           {
             this.UseCustomMarker = false;
-            this.SelectedMarker = this.PresetMarkers[result1];
+            this.SelectedMarker = this.PresetMarkers[markerIndex];
             this.MarkerImageUri = new Uri(this.SelectedMarker.MarkerUri);
             return;
           }
@@ -270,7 +269,7 @@ namespace VideoEditor.UI.Dialogs
         }
         else
         {
-          this.SelectedMarker = this.PresetMarkers[result1];
+          this.SelectedMarker = this.PresetMarkers[markerIndex];
           this.MarkerImageUri = new Uri(this.SelectedMarker.MarkerUri);
         }
       }
