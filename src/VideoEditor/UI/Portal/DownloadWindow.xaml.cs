@@ -11,11 +11,11 @@ namespace VideoEditor.UI.Portal
     public DownloadWindow()
     {
       this.InitializeComponent();
-      this.SourceInitialized += (EventHandler) ((sender, e) => {
-        if (!(PresentationSource.FromVisual((Visual) this) is HwndSource hwndSource))
+      this.SourceInitialized += (sender, e) => {
+        if (!(PresentationSource.FromVisual(this) is HwndSource hwndSource))
           return;
         hwndSource.AddHook(new HwndSourceHook(this.SourceHook));
-      });
+      };
     }
 
     private void WindowMouseDown(object sender, MouseButtonEventArgs e) => this.DragMove();
@@ -24,9 +24,9 @@ namespace VideoEditor.UI.Portal
     {
       if (this.DataContext is ProjectPropertiesModel dataContext && dataContext.IsStarted)
       {
-        if (Microsoft.Windows.Controls.MessageBox.Show((Window) this, ReservedStatics.blo("{P\u001FFPJ\u001FH^QK\u001FKP\u001F\\^Q\\ZS\u001FKWZ\u001F[PHQSP^[\u001FOMPUZ\\K\0"), ReservedStatics.blo("{PHQSP^[\u001FOMPUZ\\K"), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) != MessageBoxResult.Yes)
+        if (Microsoft.Windows.Controls.MessageBox.Show(this, ReservedStatics.blo("{P\u001FFPJ\u001FH^QK\u001FKP\u001F\\^Q\\ZS\u001FKWZ\u001F[PHQSP^[\u001FOMPUZ\\K\0"), ReservedStatics.blo("{PHQSP^[\u001FOMPUZ\\K"), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) != MessageBoxResult.Yes)
           return;
-        dataContext.DownloadCommand.Execute((object) false);
+        dataContext.DownloadCommand.Execute(false);
       }
       this.Close();
       Application.Current.MainWindow.Focus();
