@@ -104,25 +104,25 @@ namespace VideoEditor.UI.PropertyDialogs {
 	/// </summary>
 	private void TextBoxPreviewKeyDown(object sender, KeyEventArgs e) {
 	    var format = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();
-	    var key1 = Key.Oem2;
-	    var key2 = Key.OemPeriod;
+	    var altSeparatorKey = Key.Oem2;
+	    var separatorKey = Key.OemPeriod;
 	    if (format.NumberDecimalSeparator != ".") {
-	        key1 = Key.Oem1;
-	        key2 = Key.OemComma;
+	        altSeparatorKey = Key.Oem1;
+	        separatorKey = Key.OemComma;
 	    }
-	    var flag = e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9 || e.Key == Key.Decimal;
-	    var flag2 = e.Key >= Key.D0 && e.Key <= Key.D9 || e.Key == key1 || e.Key == key2;
-	    if ((flag2 || flag) && Keyboard.Modifiers != ModifierKeys.None) {
+	    var isNumPadDigit = e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9 || e.Key == Key.Decimal;
+	    var isDigit = e.Key >= Key.D0 && e.Key <= Key.D9 || e.Key == altSeparatorKey || e.Key == separatorKey;
+	    if ((isDigit || isNumPadDigit) && Keyboard.Modifiers != ModifierKeys.None) {
 	        e.Handled = true;
 	        return;
 	    }
-	    var flag3 = Keyboard.Modifiers != ModifierKeys.None && Keyboard.Modifiers != ModifierKeys.Shift ||
+	    var isOtherKeyAllowed = Keyboard.Modifiers != ModifierKeys.None && Keyboard.Modifiers != ModifierKeys.Shift ||
 	                (e.Key == Key.Back ||
 	                 e.Key == Key.Delete || e.Key == Key.Insert || e.Key == Key.Down || e.Key == Key.Left ||
 	                 e.Key == Key.Right || e.Key == Key.Up || e.Key == Key.Tab || e.Key == Key.Next ||
 	                 e.Key == Key.Prior || e.Key == Key.Return || e.Key == Key.Return || e.Key == Key.Escape ||
 	                 e.Key == Key.Home) || e.Key == Key.End;
-	    e.Handled = !flag3 && !flag2 && !flag;
+	    e.Handled = !isOtherKeyAllowed && !isDigit && !isNumPadDigit;
 	}
 
 	/// <summary>
@@ -168,18 +168,18 @@ namespace VideoEditor.UI.PropertyDialogs {
 	    // string would not match and the range check is skipped.
 	    if (!string.IsNullOrEmpty(textBox.SelectedText))
 	        return;
-	    double num;
-	    // A failed parse leaves num at 0, which passes both checks below.
+	    double value;
+	    // A failed parse leaves value at 0, which passes both checks below.
 	    double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat,
-	        out num);
-	    if (num > 100) {
+	        out value);
+	    if (value > 100) {
 	        e.Handled = true;
 	        return;
 	    }
-	    var num2 = Math.Round(num, 4);
+	    var rounded = Math.Round(value, 4);
 	    // Rounding to four places changes the value only if it has more decimals, e.g. 1.23456 ->
 	    // 1.2346.
-	    if (Math.Abs(num2 - num) > double.Epsilon)
+	    if (Math.Abs(rounded - value) > double.Epsilon)
 	        e.Handled = true;
 	}
 
