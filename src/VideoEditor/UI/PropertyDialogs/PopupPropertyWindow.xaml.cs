@@ -177,9 +177,7 @@ namespace VideoEditor.UI.PropertyDialogs
         private void ProcessResize(ResizeCommand command)
         {
             var handle = new WindowInteropHelper(this).Handle;
-            uint cmd = wmSyscommand;
-            var p = command;
-            SendMessage(handle, cmd, (int)p, 0);
+            SendMessage(handle, wmSyscommand, (int)command, 0);
         }
 
         /// <summary>
