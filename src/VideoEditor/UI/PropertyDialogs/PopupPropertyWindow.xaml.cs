@@ -168,9 +168,9 @@ namespace VideoEditor.UI.PropertyDialogs
                 e.Handled = true;
                 return;
             }
-            var epsilon = Math.Round(finalValue, 4);
+            var rounded = Math.Round(finalValue, 4);
             // At most four decimal places: 12.3456 passes, 12.34567 is rejected.
-            if (Math.Abs(epsilon - finalValue) > Double.Epsilon)
+            if (Math.Abs(rounded - finalValue) > Double.Epsilon)
                 e.Handled = true;
         }
         
