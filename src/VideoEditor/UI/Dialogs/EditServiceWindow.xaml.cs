@@ -50,8 +50,8 @@ namespace VideoEditor.UI.Dialogs
                 if (!string.IsNullOrEmpty(item.GroupId))
                 {
                      IEnumerable<ServiceFormVarItem> list = from x in item.ParentList.VarList where (((ServiceFormVarItem) x).GroupId == item.GroupId) select ((ServiceFormVarItem) x);
-                     var qq = list.ToList();
-                    foreach (ServiceFormVarItem itm in qq)
+                     var groupItems = list.ToList();
+                    foreach (ServiceFormVarItem itm in groupItems)
                     {
                         item.ParentList.VarList.Remove(itm);
                     }
@@ -90,12 +90,12 @@ namespace VideoEditor.UI.Dialogs
                     AddSingleItem(item, itm);
                     return;
                 }
-                IEnumerable<ServiceFormVarItem> qq =from x in item.VarList where (((ServiceFormVarItem) x).GroupId == itm.GroupId) select ((ServiceFormVarItem)x);
+                IEnumerable<ServiceFormVarItem> groupItems =from x in item.VarList where (((ServiceFormVarItem) x).GroupId == itm.GroupId) select ((ServiceFormVarItem)x);
                 string grpId = DateTime.Now.ToString("hh:mm:ss:ffff");
-                List<ServiceFormVarItem> qList = qq.Select(src => CreateItem(item, src, grpId)).ToList();
-                foreach (ServiceFormVarItem itmQuest in qList)
+                List<ServiceFormVarItem> newItems = groupItems.Select(src => CreateItem(item, src, grpId)).ToList();
+                foreach (ServiceFormVarItem newItem in newItems)
                 {
-                    item.VarList.Add(itmQuest);
+                    item.VarList.Add(newItem);
                 }
 
             }
