@@ -105,8 +105,8 @@ namespace VideoEditor.UI.PropertyDialogs
         private void window_endResize(object sender, MouseEventArgs e)
         {
             isResizing = false;
-            Rectangle i = (Rectangle)sender;
-            i.ReleaseMouseCapture();
+            Rectangle rectangle = (Rectangle)sender;
+            rectangle.ReleaseMouseCapture();
         }
 
         /// <summary>
@@ -115,46 +115,46 @@ namespace VideoEditor.UI.PropertyDialogs
         /// </summary>
         private void window_Resize(object sender, MouseEventArgs e)
         {
-            Rectangle i = (Rectangle)sender;
-            Window u = (Window)i.TemplatedParent;
+            Rectangle rectangle = (Rectangle)sender;
+            Window window = (Window)rectangle.TemplatedParent;
             if (isResizing == true)
             {
                 // Capturing the mouse keeps move events arriving when a fast drag leaves the thin
                 // edge rectangle.
-                i.CaptureMouse();
+                rectangle.CaptureMouse();
                 if(resizeType == ResizeType.Width)
                 {
                     // Width is set only above 380. For example, a pointer at X=400 gives a width
                     // of 405, while X=370 leaves the width unchanged.
-                    double wX = e.GetPosition(u).X + 5;
+                    double wX = e.GetPosition(window).X + 5;
                     if (wX > 380)
                     {
-                        u.Width = wX;
+                        window.Width = wX;
                     }
                 }
                 if (resizeType == ResizeType.Height)
                 {
-                     double hY = e.GetPosition(u).Y + 5;
+                     double hY = e.GetPosition(window).Y + 5;
                      // Height is set only above 350. For example, a pointer at Y=360 gives a
                      // height of 365.
                      if (hY > 350)
                      {
-                         u.Height = hY;
+                         window.Height = hY;
                      }
                 }
                 // A corner drag applies the same width and height limits independently, so one
                 // axis can change while the other stays put.
                 if (resizeType == ResizeType.AllR)
                 {
-                     double wX = e.GetPosition(u).X + 5;
+                     double wX = e.GetPosition(window).X + 5;
                      if (wX > 380)
                      {
-                         u.Width = wX;
+                         window.Width = wX;
                      }
-                     double hY = e.GetPosition(u).Y + 5;
+                     double hY = e.GetPosition(window).Y + 5;
                      if (hY > 350)
                      {
-                         u.Height = hY;
+                         window.Height = hY;
                      }
                 }
             }
