@@ -442,17 +442,17 @@ namespace VideoEditor.UI.Dialogs
       this._markerPathBackground = new SolidColorBrush(Colors.Gray);
       this._urlLabelColor = new SolidColorBrush(Colors.Black);
       this._borderColor = Colors.Black;
-      if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("}PM[ZM|PSPM")) is string originalString1 && ColorConverter.ConvertFromString(originalString1) is Color color1)
-        this._borderColor = color1;
+      if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("}PM[ZM|PSPM")) is string borderColorText && ColorConverter.ConvertFromString(borderColorText) is Color borderColor)
+        this._borderColor = borderColor;
       this._hotspotBackground = Color.FromArgb(100, 0, 0, 0);
-      if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("}PM[ZM|PSPM")) is string originalString2 && ColorConverter.ConvertFromString(originalString2) is Color color2)
-        this._hotspotBackground = color2;
+      if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("}PM[ZM|PSPM")) is string hotspotColorText && ColorConverter.ConvertFromString(hotspotColorText) is Color hotspotColor)
+        this._hotspotBackground = hotspotColor;
       this._onTimeBackground = Color.FromArgb(100, 0, 0, 0);
-      if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("}PM[ZM|PSPM")) is string originalString3 && ColorConverter.ConvertFromString(originalString3) is Color color3)
-        this._onTimeBackground = color3;
+      if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("}PM[ZM|PSPM")) is string onTimeColorText && ColorConverter.ConvertFromString(onTimeColorText) is Color onTimeColor)
+        this._onTimeBackground = onTimeColor;
       this._trackingColor = Color.FromArgb(100, byte.MaxValue, byte.MaxValue, 0);
-      if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("kM^\\TVQX|PSPM")) is string originalString4 && ColorConverter.ConvertFromString(originalString4) is Color color4)
-        this._trackingColor = color4;
+      if (XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("|PSPML"), ReservedStatics.blo("kM^\\TVQX|PSPM")) is string trackingColorText && ColorConverter.ConvertFromString(trackingColorText) is Color trackingColor)
+        this._trackingColor = trackingColor;
       object valueParameter6 = XmlSettingsProgram.GetValueParameter(ReservedStatics.blo("~JKPkM^\\TVQX"), ReservedStatics.blo("kM^\\TVQX"));
       if (valueParameter6 == null || double.TryParse(valueParameter6 as string, NumberStyles.Any, this._nfi, out this._trackingSensitivity))
         return;
