@@ -51,7 +51,7 @@ public sealed class ServiceApi
     /// <summary>
     /// The portal's form for editing the widget.
     /// </summary>
-    public ServiceFormData azu(string portal, Service service)
+    public ServiceFormData GetEditServiceForm(string portal, Service service)
     {
         return ServerInteractionModule.Instance.GetEditServiceForm(portal, service);
     }
@@ -65,7 +65,7 @@ public sealed class ServiceApi
     /// Starts the newer upload of the upload window's project: the project file, and the video
     /// unless the portal holds it already (the status query as the window opens sets FlvExist).
     /// </summary>
-    public void bac(UploadWindowModel model)
+    public void UploadProject(UploadWindowModel model)
     {
         ActioUser user = model.MainModel.User;
         ServerInteractionModule.Instance.UploadProject(user.PortalAddressExt, user.Login, user.Password,

@@ -22,7 +22,7 @@ namespace VideoEditor
             Model.ProgressVisibility = Visibility.Visible;
             Model.EnabledCancel = true;
 
-            ServiceApi.Instance.bac(Model);
+            ServiceApi.Instance.UploadProject(Model);
         }
     }
 }

@@ -118,8 +118,8 @@ public class PortalTests : IClassFixture<PortalFixture>
         Service news = types["text"].Services.Single();
         Assert.Equal("News", news.Name);
 
-        ServiceFormData edit = ServiceApi.Instance.azu(_portal, news);
+        ServiceFormData edit = ServiceApi.Instance.GetEditServiceForm(_portal, news);
         Assert.Equal("<p>a &amp; b</p>", HtmlSanitizer.DecodeText(((ServiceFormVarItem)edit.FormList[0]).VaribleValue, false));
-        Assert.Null(ServiceApi.Instance.azu(_portal, new Service { Id = "999", ServiceType = types["text"] }));
+        Assert.Null(ServiceApi.Instance.GetEditServiceForm(_portal, new Service { Id = "999", ServiceType = types["text"] }));
     }
 }

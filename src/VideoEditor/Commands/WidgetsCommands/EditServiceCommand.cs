@@ -25,7 +25,7 @@ namespace VideoEditor.Commands.WidgetsCommands {
 			Service service = this.Model.Services[this.Model.ServiceIndex];
             string name = HtmlSanitizer.DecodeText(service.Name, false);
 
-			ServiceFormData data = ServiceApi.Instance.azu(this.Model.User.PortalAddressExt, service);
+			ServiceFormData data = ServiceApi.Instance.GetEditServiceForm(this.Model.User.PortalAddressExt, service);
 			if (data == null) {
 				return;
 			}

@@ -9,7 +9,7 @@ namespace VideoEditor.UI.Dialogs
 {
     /// <summary>
     /// The upload window's model: the project and video SendProjectToWebCommand hands over, the
-    /// state the newer upload shows (StartUploadCommand, ServiceApi.bac) and what
+    /// state the newer upload shows (StartUploadCommand, ServiceApi.UploadProject) and what
     /// ServerInteractionModule reads and sets.
     /// </summary>
     public class UploadWindowModel : ModelBase
