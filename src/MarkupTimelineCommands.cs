@@ -182,13 +182,13 @@ public sealed class MarkupTimelineCommands : ViewModelBase
     /// <summary>
     /// Renames an object as the timeline's name editor asks; replaced after each run.
     /// </summary>
-    public RenameActiveObjectAction rW
+    public RenameActiveObjectAction RenameActiveObjectAction
     {
         get { return _renameActiveObjectAction; }
         set
         {
             _renameActiveObjectAction = value;
-            RaisePropertyChanged(() => rW);
+            RaisePropertyChanged(() => RenameActiveObjectAction);
         }
     }
 

@@ -30,7 +30,7 @@ public sealed class RenameActiveObjectAction : ModelCommandBase<MarkupTimelineMo
     if (!IsInitialized)
     {
       IsInitialized = true;
-      Model.Commands.rW = new RenameActiveObjectAction(Model);
+      Model.Commands.RenameActiveObjectAction = new RenameActiveObjectAction(Model);
     }
 
     _activeObject.Name = _newName;

@@ -76,7 +76,7 @@ namespace VideoEditor.Components.MarkupTimeline
             var textBox = e.EditingElement as TextBox;
             if (e.EditAction != DataGridEditAction.Commit || activeObject == null || textBox == null || textBox.Text == activeObject.Name)
                 return;
-            Model.Commands.rW.Execute(activeObject, activeObject.Name, textBox.Text);
+            Model.Commands.RenameActiveObjectAction.Execute(activeObject, activeObject.Name, textBox.Text);
         }
 
         /// <summary>
