@@ -24,10 +24,10 @@ public sealed class MarkupTimelineCommands : ViewModelBase
     private CopyActiveObjectCommand _copyActiveObjectCommand;
     private DeleteScenarioCommand _deleteScenarioCommand;
     private EditObjectCommand _editObjectCommand;
-    private RelayCommand _relayCommandA;
+    private RelayCommand _moveUpCommand;
     private PasteActiveObjectCommand _pasteActiveObjectCommand;
     private RenameActiveObjectAction _renameActiveObjectAction;
-    private RelayCommand _relayCommandB;
+    private RelayCommand _moveDownCommand;
 
     #endregion Fields
 
@@ -51,8 +51,8 @@ public sealed class MarkupTimelineCommands : ViewModelBase
         _pasteActiveObjectCommand = new PasteActiveObjectCommand(model);
         _renameActiveObjectAction = new RenameActiveObjectAction(model);
         // Move the selected object one place up or down the list, over the object there.
-        _relayCommandA = new RelayCommand(p => model.ChangeZindex(-1), p => model.CanChangeZindex(-1));
-        _relayCommandB = new RelayCommand(p => model.ChangeZindex(1), p => model.CanChangeZindex(1));
+        _moveUpCommand = new RelayCommand(p => model.ChangeZindex(-1), p => model.CanChangeZindex(-1));
+        _moveDownCommand = new RelayCommand(p => model.ChangeZindex(1), p => model.CanChangeZindex(1));
     }
 
     #endregion Constructors
@@ -194,12 +194,12 @@ public sealed class MarkupTimelineCommands : ViewModelBase
 
     public RelayCommand MoveUpCommand
     {
-        get { return _relayCommandA; }
+        get { return _moveUpCommand; }
     }
 
     public RelayCommand MoveDownCommand
     {
-        get { return _relayCommandB; }
+        get { return _moveDownCommand; }
     }
 
     public RenameActiveObjectCommand RenameActiveObjectCommand
