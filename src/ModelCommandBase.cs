@@ -359,7 +359,7 @@ public sealed partial class RegisterUserCommand : ModelCommandBase<VideoEditor.C
     /// </summary>
     private sealed class RegisterUserWorker
     {
-        public RegisterUserResult regusrRes;
+        public RegisterUserResult result;
         public RegisterUserCommand Command;
         public string portal;
         public string mail;
@@ -368,7 +368,7 @@ public sealed partial class RegisterUserCommand : ModelCommandBase<VideoEditor.C
         public void RegisterAndClose()
         {
             // Closes the progress dialog after the server call returns, whatever the result.
-            regusrRes = ServiceApi.Instance.RegisterUser(portal, mail, pwd);
+            result = ServiceApi.Instance.RegisterUser(portal, mail, pwd);
             Command.Model.MainWindowModel.ProgressDialogModel.Close();
         }
     }

@@ -18,6 +18,6 @@ public sealed partial class RegisterUserCommand
         model.MainWindowModel.ProgressDialogModel.ShowBlock();
         register.EndInvoke(handle);
         model.ShowProgress = Visibility.Collapsed;
-        return worker.regusrRes;
+        return worker.result;
     }
 }
