@@ -272,11 +272,11 @@ public sealed partial class RegisterUserCommand : ModelCommandBase<VideoEditor.C
     public override void Execute(object parameter)
     {
         if (Model == null) return;
-        VideoEditor.Model.ActioUser autorization = Model.MainWindowModel.User;
+        VideoEditor.Model.ActioUser user = Model.MainWindowModel.User;
 
         // The fields checked by CanExecute write through to the main window's user object, so its
         // credentials are the ones entered.
-        RegisterUserResult res = WorkWithServer(autorization.PortalAddressExt, autorization.Login, autorization.Password, Model);
+        RegisterUserResult res = WorkWithServer(user.PortalAddressExt, user.Login, user.Password, Model);
 
         // Orange is the default for every failure; only success switches to white.
         Model.MessageForeground = new SolidColorBrush(Colors.Orange);
@@ -287,13 +287,13 @@ public sealed partial class RegisterUserCommand : ModelCommandBase<VideoEditor.C
                 Model.MessageForeground = Brushes.White;
                 // After registration the user is marked offline rather than logged in on the
                 // portal.
-                autorization.IsOnline = false;
+                user.IsOnline = false;
 
                 // Copies the registered credentials into the view model before the config is
                 // saved.
-                Model.RememberMe = autorization.RememberMe;
-                Model.UserLogin = autorization.Login;
-                Model.UserPwd = autorization.Password;
+                Model.RememberMe = user.RememberMe;
+                Model.UserLogin = user.Login;
+                Model.UserPwd = user.Password;
                 RegistrationManager.Instance.SaveUserConfig();
                 break;
             case RegisterUserResult.ExistentMail:
