@@ -18,15 +18,15 @@ public sealed class ExportProjectInfoCommand : ModelCommandBase<MainWindowModel>
     {
       return;
     }
-    var quicProjectFileExt = Path.GetExtension(Model.Project.FileName);
-    if (string.IsNullOrEmpty(quicProjectFileExt))
+    var projectFileExt = Path.GetExtension(Model.Project.FileName);
+    if (string.IsNullOrEmpty(projectFileExt))
     {
       return;
     }
-    var quicProjectFile = Path.GetFileNameWithoutExtension(Model.Project.FileName) + ReservedStatics.blo("\u0011WKRS");
+    var infoFileName = Path.GetFileNameWithoutExtension(Model.Project.FileName) + ReservedStatics.blo("\u0011WKRS");
     var dlg = new System.Windows.Forms.SaveFileDialog
                 {
-                  FileName = quicProjectFile,
+                  FileName = infoFileName,
                   Filter = VideoEditor.Resources.LocalizedStrings.FileDialogHtmlFilter,
                   Title = VideoEditor.Resources.LocalizedStrings.SaveInfoProjectTitle,
                   InitialDirectory = Model.LastProjectFolder
