@@ -31,8 +31,7 @@ public sealed class ExportProjectInfoCommand : ModelCommandBase<MainWindowModel>
                   Title = VideoEditor.Resources.LocalizedStrings.SaveInfoProjectTitle,
                   InitialDirectory = Model.LastProjectFolder
                };
-    bool? result = (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK);
-    if (result == false) { return; }
+    if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK) { return; }
 
     using(var sw = new StreamWriter(dlg.FileName, false))
     {
