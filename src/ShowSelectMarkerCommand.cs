@@ -24,7 +24,6 @@ public sealed class ShowSelectMarkerCommand : ModelCommandBase<VideoEditor.MainW
     selectMarkerWindow.Owner = Model.MainWindow;
     selectMarkerWindow.MainWindowModel = Model;
     _selectMarkerWindow = selectMarkerWindow;
-    SelectMarkerViewModel selectMarkerViewModel = (SelectMarkerViewModel)_selectMarkerWindow.DataContext;
 
     _selectMarkerWindow.ShowDialog();
   }
