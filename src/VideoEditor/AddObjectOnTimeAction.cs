@@ -35,10 +35,9 @@ namespace VideoEditor
 
             _eventController = EventControllerFactory.GetController(this);
 
-            var w = new SelectObjectTypeView();
-            w.Owner = Application.Current.MainWindow;
-            w.ShowInTaskbar = false;
-            _selectObjectTypeView = w;
+            _selectObjectTypeView = new SelectObjectTypeView();
+            _selectObjectTypeView.Owner = Application.Current.MainWindow;
+            _selectObjectTypeView.ShowInTaskbar = false;
             _selectObjectTypeViewModel = (SelectObjectTypeViewModel)_selectObjectTypeView.DataContext;
             _selectObjectTypeViewModel.IsOnTimeObject = true;
             _selectObjectTypeViewModel.OkCommand = new RelayCommand(OnOk);
