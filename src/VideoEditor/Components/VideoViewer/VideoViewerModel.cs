@@ -41,8 +41,7 @@ namespace VideoEditor.Components.VideoViewer
 		private int _scale;
 		private int _scaleValue;
 		/// <summary>
-		/// Index into PlayerSpeed; 3 is the X1 entry in the SelectedSpeed switch, so playback
-		/// starts at normal speed.
+		/// Index into PlayerSpeed; playback starts at normal speed, X1.
 		/// </summary>
 		private int _selectedSpeed = (int) PlayerSpeed.X1;
 		private KeyValue<ZoomLevel, string> _selectedZoom;
